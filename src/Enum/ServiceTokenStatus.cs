@@ -1,0 +1,16 @@
+using System;
+
+namespace iService.Enum
+{
+    /// <summary>
+    /// Outcome of a service token check or renewal.
+    /// </summary>
+    public enum ServiceTokenStatus
+    {
+        Failed,
+
+        Success,
+
+        Renewed
+    }
+}

@@ -1,0 +1,44 @@
+using iService.Connector.Model;
+using iService.Helpers.Sqlite;
+using Newtonsoft.Json;
+using SQLite;
+
+namespace iService.Models.BusinessObjects.Lookup
+{
+    /// <summary>
+    /// Cached task status value, with Status capped at 25 characters.
+    /// </summary>
+    [JsonObject]
+    public class TaskStatus : LanneviaBusinessObject
+    {
+        [JsonProperty]
+        [MaxLength(25)]
+        public string Status { get; set; }
+
+        /// <summary>
+        /// Null input gives null; otherwise the ids and Status are copied by name.
+        /// </summary>
+        public override LanneviaBusinessObject CreateSqlModel(ReadResponse readResponse)
+        {
+            if (readResponse == null)
+                return null;
+
+            return new TaskStatus
+            {
+                BusObId = readResponse.BusObId,
+                BusObPublicId = readResponse.BusObPublicId,
+                BusObRecId = readResponse.BusObRecId,
+                Status = readResponse.ReadFieldInformation("Status")
+            };
+
+        }
+        public override void CreateBusinessObject()
+        {
+            SqlDbBase.Instance.CheckTable<TaskStatus>();
+        }
+        public override void DropTable()
+        {
+            SqlDbBase.Instance.DatabaseConnection.DropTable<TaskStatus>();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace iService.Models.BusinessObjects.Major
+{
+    /// <summary>
+    /// No extra columns; the type name matches the Summary name that RelatedProblem looks up.
+    /// </summary>
+    public class ChangeRequest : LanneviaBusinessObject
+    {
+    }
+}

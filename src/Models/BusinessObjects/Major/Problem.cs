@@ -1,0 +1,9 @@
+namespace iService.Models.BusinessObjects.Major
+{
+    /// <summary>
+    /// Business object Problem model.
+    /// </summary>
+    public class Problem : LanneviaBusinessObject
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms.Xaml;
+
+namespace iService.Views.Event
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Event
+    {
+    }
+}

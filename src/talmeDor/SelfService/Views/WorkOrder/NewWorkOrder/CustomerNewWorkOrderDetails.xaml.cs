@@ -1,0 +1,21 @@
+using talmeDor.Models.ViewModels;
+using talmeDor.Resources;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+namespace talmeDor.SelfService.Views.WorkOrder.NewWorkOrder
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CustomerNewWorkOrderDetails : ContentView
+    {
+        /// <summary>
+        /// Any ViewModelBase is accepted; the bound members must exist on the runtime type.
+        /// </summary>
+        public CustomerNewWorkOrderDetails(ViewModelBase viewModelBase)
+        {
+            InitializeComponent();
+            // Set after InitializeComponent so the XAML bindings (Title, Description, Save,
+            // SaveVisible) resolve against this view model.
+            BindingContext = viewModelBase;
+        }
+    }
+}
