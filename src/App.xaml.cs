@@ -9,6 +9,7 @@ using Permissions = Xamarin.Essentials.Permissions;
 
 using iService.Helpers;
 using iService.Views;
+using Login = iService.Views.Login;
 
 
 namespace iService

@@ -38,11 +38,11 @@ namespace iService.Controls
             this.MinimumHeightRequest = 45;
             // Both colours switch automatically when the system theme changes.
             this.SetAppThemeColor(Button.BackgroundColorProperty,
-                lightTheme: (Color)Application.Current.Resources["ElementBackgroundLight"],
-                darkTheme: (Color)Application.Current.Resources["ElementBackgroundDark"]);
+                light: (Color)Application.Current.Resources["ElementBackgroundLight"],
+                dark: (Color)Application.Current.Resources["ElementBackgroundDark"]);
             this.SetAppThemeColor(Button.TextColorProperty,
-                lightTheme: (Color)Application.Current.Resources["CustomButtonTextLight"],
-                darkTheme: (Color)Application.Current.Resources["CustomButtonTextDark"]);
+                light: (Color)Application.Current.Resources["CustomButtonTextLight"],
+                dark: (Color)Application.Current.Resources["CustomButtonTextDark"]);
         }
 
         protected override void OnPropertyChanged(string propertyName = null)

@@ -27,8 +27,8 @@ namespace iService.Controls
                 HorizontalOptions = LayoutOptions.StartAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
-            _headerLabel.SetAppThemeColor(Label.TextColorProperty, lightTheme: (Color)Application.Current.Resources["CustomLabelTextLight"],
-                darkTheme: (Color) Application.Current.Resources["CustomLabelTextDarkAlt1"]);
+            _headerLabel.SetAppThemeColor(Label.TextColorProperty, light: (Color)Application.Current.Resources["CustomLabelTextLight"],
+                dark: (Color) Application.Current.Resources["CustomLabelTextDarkAlt1"]);
 
             SvgImageResourceExtension svgImageResourceExtension = new SvgImageResourceExtension
             {
@@ -36,8 +36,8 @@ namespace iService.Controls
             };
             // The colour is set on the extension before ProvideValue, so the image source is built
             // with it.
-            svgImageResourceExtension.SetAppThemeColor(SvgImageResourceExtension.ImageColorProperty, lightTheme: (Color)Application.Current.Resources["ImageColorLight"],
-                darkTheme: (Color)Application.Current.Resources["ImageColorDark"]);
+            svgImageResourceExtension.SetAppThemeColor(SvgImageResourceExtension.ImageColorProperty, light: (Color)Application.Current.Resources["ImageColorLight"],
+                dark: (Color)Application.Current.Resources["ImageColorDark"]);
 
             // Hidden until ShowHtml is set to true.
             _htmlImage = new SvgCachedImage
@@ -99,10 +99,10 @@ namespace iService.Controls
                 Margin = new Thickness(-4),
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
-            _editor.SetAppThemeColor(Editor.TextColorProperty, lightTheme: (Color) Application.Current.Resources["EditorTextLight"],
-               darkTheme: (Color) Application.Current.Resources["EditorTextDark"]);
-            _editor.SetAppThemeColor(Editor.PlaceholderColorProperty, lightTheme: (Color) Application.Current.Resources["EditorPlaceHolderLight"],
-                darkTheme: (Color) Application.Current.Resources["EditorPlaceHolderDark"]);
+            _editor.SetAppThemeColor(Editor.TextColorProperty, light: (Color) Application.Current.Resources["EditorTextLight"],
+               dark: (Color) Application.Current.Resources["EditorTextDark"]);
+            _editor.SetAppThemeColor(Editor.PlaceholderColorProperty, light: (Color) Application.Current.Resources["EditorPlaceHolderLight"],
+                dark: (Color) Application.Current.Resources["EditorPlaceHolderDark"]);
             _editor.TextChanged += this.OnTextChangedEvent;
 
 
@@ -117,11 +117,11 @@ namespace iService.Controls
                 HasShadow = false
             };
             _frame.SetAppThemeColor(Frame.BackgroundColorProperty,
-                lightTheme: (Color)Application.Current.Resources["ScreenBackgroundLight"],
-                darkTheme: (Color)Application.Current.Resources["ScreenBackgroundDark"]);
+                light: (Color)Application.Current.Resources["ScreenBackgroundLight"],
+                dark: (Color)Application.Current.Resources["ScreenBackgroundDark"]);
             // This themed colour replaces the border colour set in the initializer above.
-            _frame.SetAppThemeColor(Frame.BorderColorProperty, lightTheme: (Color)Application.Current.Resources["EditorBorderLight"],
-                darkTheme: (Color)Application.Current.Resources["EditorBorderDark"]);
+            _frame.SetAppThemeColor(Frame.BorderColorProperty, light: (Color)Application.Current.Resources["EditorBorderLight"],
+                dark: (Color)Application.Current.Resources["EditorBorderDark"]);
 
             StackLayout stackLayout = new StackLayout
             {

@@ -11,6 +11,8 @@ namespace iService.Enum
 
         Success,
 
-        Renewed
+        Renewed,
+
+        Expired
     }
 }

@@ -40,7 +40,7 @@ namespace iService.Helpers
                     // Fails early when the camera permission is missing or capture is not
                     // supported. Subscribers still get an empty attachment so they can stop
                     // waiting.
-                    if (await Permissions.CheckStatusAsync<Permissions.Camera>() != PermissionStatus.Granted || !MediaPicker.IsCaptureSupported)
+                    if (await Xamarin.Essentials.Permissions.CheckStatusAsync<Xamarin.Essentials.Permissions.Camera>() != PermissionStatus.Granted || !MediaPicker.IsCaptureSupported)
                     {
                         Display.DisplayMessage(Resources.AppResources.No_Camera, Resources.AppResources.No_Camera_Value, Resources.AppResources.OK);
                         MessagingCenter.Send(attachment, "Attachment");
@@ -48,7 +48,7 @@ namespace iService.Helpers
                     }
 
                     // Storage read permission is also needed before the photo can be taken.
-                    if(await Permissions.CheckStatusAsync<Permissions.StorageRead>() != PermissionStatus.Granted)
+                    if(await Xamarin.Essentials.Permissions.CheckStatusAsync<Xamarin.Essentials.Permissions.StorageRead>() != PermissionStatus.Granted)
                     {
                         Display.DisplayMessage(Resources.AppResources.StorageError, Resources.AppResources.NoStorageAccess, Resources.AppResources.OK);
                         MessagingCenter.Send(attachment, "Attachment");
@@ -107,7 +107,7 @@ namespace iService.Helpers
                 {
                     var attachment = new Models.AttachmentsModel();
 
-                    if (await Permissions.CheckStatusAsync<Permissions.StorageRead>() != PermissionStatus.Granted)
+                    if (await Xamarin.Essentials.Permissions.CheckStatusAsync<Xamarin.Essentials.Permissions.StorageRead>() != PermissionStatus.Granted)
                     {
                         Display.DisplayMessage(Resources.AppResources.StorageError, Resources.AppResources.NoStorageAccess, Resources.AppResources.OK);
                         MessagingCenter.Send(attachment, "Attachment");

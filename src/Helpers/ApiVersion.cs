@@ -9,7 +9,7 @@ namespace iService.Helpers
         /// Picks the API version from the server's "major.minor" version string. A value without a
         /// dot or with non-numeric parts throws.
         /// </summary>
-        public static double Get(bool isUpdate)
+        public static double Get(bool isUpdate = false)
         {
             var apiVersion = StaticData.Instance.ActiveServiceInfo.ApiVersion.Split(Convert.ToChar("."));
             int majorVersion = int.Parse(apiVersion[0]);

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using iService.Connector.Client;
 using iService.Models;
 using iService.Views.Dialogs.Services.Implementation;
-using iService.Views.Dialogs.Services.Interface;
 using iService.Resources;
 
 namespace iService.Helpers
@@ -67,7 +66,7 @@ namespace iService.Helpers
         /// <param name="header">Alert header</param>
         /// <param name="body">Alert body</param>
         /// <param name="ok">Text of the accept button</param>
-        public static void DisplayMessage(string header, string body, string ok)
+        public static void DisplayMessage(string header, string body, string ok = "OK")
         {
             //Show the alert message on the main thread
             Device.BeginInvokeOnMainThread(async () => await new DialogService().ShowOkDialogAsync(header, body, ok));

@@ -21,7 +21,7 @@ namespace iService.Helpers
         public static async Task<ReadResponse> Update(ReadResponse readResponse)
         {
             //Check if we are able to get geo location from the device, else return the readResponse
-            if (await new Permissions.LocationWhenInUse().CheckStatusAsync() != PermissionStatus.Granted)
+            if (await new Xamarin.Essentials.Permissions.LocationWhenInUse().CheckStatusAsync() != PermissionStatus.Granted)
                 return readResponse;
 
             //Get the GEO co-ordinates from the device
@@ -42,7 +42,7 @@ namespace iService.Helpers
         public static async Task<BusinessObjectUploadModel> Update(BusinessObjectUploadModel businessObjectUploadModel)
         {
             //Check if we are able to get geo location from the device, else return the businessObjectUploadModel
-            if (await new Permissions.LocationWhenInUse().CheckStatusAsync() != PermissionStatus.Granted)
+            if (await new Xamarin.Essentials.Permissions.LocationWhenInUse().CheckStatusAsync() != PermissionStatus.Granted)
                 return businessObjectUploadModel;
 
             //Get the GEO co-ordinates from the device
@@ -63,7 +63,7 @@ namespace iService.Helpers
         public static async Task<BusinessObjectUploadModel> Update(RelatedBusinessObjectUploadModel relatedBusinessObjectUploadModel)
         {
             //Check if we are able to get geo location from the device, else return the relatedBusinessObjectUploadModel
-            if (await new Permissions.LocationWhenInUse().CheckStatusAsync() != PermissionStatus.Granted)
+            if (await new Xamarin.Essentials.Permissions.LocationWhenInUse().CheckStatusAsync() != PermissionStatus.Granted)
                 return relatedBusinessObjectUploadModel;
 
             //Get the GEO co-ordinates from the device
@@ -81,7 +81,7 @@ namespace iService.Helpers
         /// </summary>
         /// <param name="showMessage">Should we show a message</param>
         /// <returns>GEO locations</returns>
-        public static async Task<Location> GetGeoLocation(bool showMessage)
+        public static async Task<Location> GetGeoLocation(bool showMessage = true)
         {
             try
             {

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using iService.Constants;
 using iService.Interfaces;
 using iService.Models;
 using iService.Resources;

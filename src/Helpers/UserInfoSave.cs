@@ -26,7 +26,7 @@ namespace iService.Helpers
         {
             var summaries = SqlDbBase.Instance.DatabaseConnection.Table<Summary>();
 
-            var summary = summaries.SingleOrDefault(x => x.Name == nameof(UserLanneviaObjects.UserInfo));
+            var summary = summaries.SingleOrDefault(x => x.Name == nameof(Models.BusinessObjects.Major.UserInfo));
 
             if (summary == null) return false;
 

@@ -13,6 +13,7 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
+using Task = System.Threading.Tasks.Task;
 
 namespace iService.Helpers
 {
@@ -176,7 +177,7 @@ namespace iService.Helpers
             StaticData.Instance.ActiveToken = null;
             StaticData.Instance.ActiveAuthenticatedUser = new AuthenticatedUsersModel();
             StaticData.Instance.ActiveServiceInfo = LanneviaConnector.LanneviaServiceApi.Instance?.ServiceGetServiceInfoV1();
-            return LanneviaConnector.LanneviaServiceApi.Instance?.CheckTokenResponse() != default(CheckTokenResponse) &&
+            return LanneviaConnector.LanneviaServiceApi.Instance?.CheckTokenResponse() != ServiceTokenStatus.Failed &&
                    GetUser();
         }
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using iService.Connector.Model;
 using iService.Enum;
-using iService.Helpers.Offline;
 using iService.Models.LanneviaBusinessObjects;
 using iService.Models.ViewModels;
 using iService.Resources;
@@ -69,7 +68,7 @@ namespace iService.Models
         /// </summary>
         public async void SetMainScreen(string parameter, bool itemType = false, bool showSpinner = true)
         {
-            if (Instance.Type == UserType.Employee)
+            if (Instance.Type == UserType.User)
             {
                 if (Shell.Current != null)
                 {

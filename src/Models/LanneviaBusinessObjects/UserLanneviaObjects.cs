@@ -15,6 +15,7 @@ using iService.Resources;
 using SQLite;
 using Xamarin.Forms;
 using Console = System.Console;
+using LanneviaConnector = iService.Helpers.LanneviaConnector;
 
 namespace iService.Models.LanneviaBusinessObjects
 {
@@ -52,7 +53,7 @@ namespace iService.Models.LanneviaBusinessObjects
             return new MainScreenItemModel();
         }
 
-        public virtual MainScreenItemModel CreateListItem(ConfigurationItem configurationItem)
+        public virtual MainScreenItemModel CreateListItem(Models.BusinessObjects.Major.ConfigurationItem configurationItem)
         {
             return new MainScreenItemModel();
         }
@@ -220,7 +221,7 @@ namespace iService.Models.LanneviaBusinessObjects
         /// A null argument keeps the last team/own choice. Returns an empty list until the user's
         /// database is initialised.
         /// </summary>
-        public List<MainScreenItemModel> GetObjectList(bool? showTeamItems)
+        public List<MainScreenItemModel> GetObjectList(bool? showTeamItems = null)
         {
             if (showTeamItems != null)
                 _showTeamItems = showTeamItems.Value;
@@ -231,7 +232,7 @@ namespace iService.Models.LanneviaBusinessObjects
                 x.Name == StaticData.Instance.UserSelectLanneviaObjects.GetType().Name);
             if (summary?.Name == "ConfigurationItem")
             {
-                foreach (var configurationItem in SqlDbBase.Instance.GetTable<ConfigurationItem>().ToList())
+                foreach (var configurationItem in SqlDbBase.Instance.GetTable<Models.BusinessObjects.Major.ConfigurationItem>().ToList())
                     if (_showTeamItems)
                         allList.Add(CreateListItem(configurationItem));
                     else if (configurationItem.AssignedToID == StaticData.Instance.ActiveUser.RecordId)
@@ -273,7 +274,7 @@ namespace iService.Models.LanneviaBusinessObjects
         /// adds 0.4%. When nothing changed, the whole share is added at once.
         /// </summary>
         public virtual void GetObjects(UserLanneviaObjects businessObjects, int elements,
-            double dbBasicsNumber, bool? showTeamItems)
+            double dbBasicsNumber, bool? showTeamItems = null)
         {
             var count = 0;
             var showTeamItemsBl = showTeamItems ?? _showTeamItems;

@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using iService.ViewModels;
 using FFImageLoading.Forms;
 using iService.Controls;
 

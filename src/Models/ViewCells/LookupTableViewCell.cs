@@ -23,7 +23,7 @@ namespace iService.Models.ViewCells
 
             // The path is the string "LookupTableItem", so the bound item needs a property of that
             // name. Otherwise the label stays empty.
-            label.SetBinding(CustomLabel.TextProperty, nameof(LookupTableItem));
+            label.SetBinding(CustomLabel.TextProperty, nameof(LookupTableListItem.LookupTableItem));
 
             var mainStackLayout = new StackLayout
             {

@@ -5,7 +5,6 @@ using iService.Connector.Model;
 using iService.Controls;
 using iService.Enum;
 using iService.Helpers;
-using iService.Helpers.Converter;
 using iService.Helpers.Sqlite;
 using iService.Models.BusinessObjects.Major;
 using iService.Resources;

@@ -1,7 +1,6 @@
 using iService.Connector.Model;
 using iService.Helpers;
 using iService.Resources;
-using iService.Services;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -15,6 +14,7 @@ using Xamarin.Forms.Xaml;
 using static iService.Helpers.LanneviaConnector.LanneviaBusinessObjectApi;
 using static iService.Helpers.LanneviaConnector.LanneviaServiceApi;
 using Page = Rg.Plugins.Popup.Pages.PopupPage;
+using Permissions = Xamarin.Essentials.Permissions;
 
 namespace iService.Models.ViewModels
 { 

@@ -2,7 +2,6 @@ using FFImageLoading.Forms;
 using iService.Connector.Model;
 using iService.Helpers;
 using iService.Resources;
-using iService.Services;
 using iService.Views.Popup;
 using System;
 using System.Collections.Generic;
@@ -15,6 +14,7 @@ using Xamarin.Forms.Xaml;
 using static iService.Helpers.LanneviaConnector.LanneviaBusinessObjectApi;
 using static iService.Helpers.LanneviaConnector.LanneviaServiceApi;
 using Page = Rg.Plugins.Popup.Pages.PopupPage;
+using Permissions = Xamarin.Essentials.Permissions;
 
 namespace iService.Models.ViewModels
 {

@@ -21,6 +21,8 @@ using iService.Views.Popup;
 using iService.Views.User;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
+using Task = System.Threading.Tasks.Task;
+using Customer = iService.Models.BusinessObjects.Major.Customer;
 
 #endregion
 

@@ -13,6 +13,7 @@ using iService.Views.Dialogs.Services.Implementation;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Customer = iService.Models.BusinessObjects.Major.Customer;
 
 namespace iService.Models.ViewModels
 {

@@ -20,13 +20,14 @@ using iService.Views.Popup;
 using iService.Views.User;
 using iService.Connector.Model;
 
-using LookupTableListItem = iService.Models.ViewCells.LookupTableListItem;
+using LookupTableListItem = iService.Models.LookupTableListItem;
 using Team = iService.Connector.Model.Team;
 using Customer = iService.Models.BusinessObjects.Major.Customer;
 using Xamarin.Essentials;
 using iService.Resources;
 using iService.Connector;
 using Page = Xamarin.Forms.Page;
+using Task = System.Threading.Tasks.Task;
 
 namespace iService.Models.ViewModels
 {

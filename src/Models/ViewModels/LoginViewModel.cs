@@ -3,12 +3,10 @@ using System.Linq;
 using System.Net;
 using System.Windows.Input;
 using FFImageLoading.Svg.Forms;
-using iService.Connector.Enum;
 using iService.Connector.Model;
 using iService.Helpers;
 using iService.Helpers.LanneviaConnector;
 using iService.Interfaces;
-using iService.Models.ComboSearch;
 using iService.SelfService.Helpers;
 using iService.SelfService.Models.ViewModels;
 using iService.SelfService.Views.Profile;
@@ -17,6 +15,7 @@ using iService.Views.Popup;
 using iService.Enum;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
+using Login = iService.Views.Login;
 
 namespace iService.Models.ViewModels
 {

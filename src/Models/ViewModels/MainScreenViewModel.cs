@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
-using iService.Connector.Enum;
 using iService.Connector.Model;
 using iService.Controls;
 using iService.Helpers;
 using iService.Helpers.LanneviaConnector;
 using iService.Helpers.Database;
-using iService.Models.ComboSearch;
 using iService.Views;
 using iService.Enum;
 using Xamarin.Forms;
@@ -51,7 +49,7 @@ namespace iService.Models.ViewModels
             NewItemText = StaticData.Instance.UserSelectLanneviaObjects?.NewItemText;
 
             if (StaticData.Instance.UserSelectLanneviaObjects?.NewItemVisible != null)
-                NewItemVisible = StaticData.Instance.UserSelectLanneviaObjects.NewItemVisible.Value;
+                NewItemVisible = StaticData.Instance.UserSelectLanneviaObjects.NewItemVisible;
 
             Heading = StaticData.Instance.UserSelectLanneviaObjects?.MainScreenHeader;
         }

@@ -22,6 +22,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
+using Task = System.Threading.Tasks.Task;
 
 namespace iService.Models.ViewModels
 {
@@ -151,7 +152,7 @@ namespace iService.Models.ViewModels
             set
             {
                 _subPage = value;
-                OnPropertyChanged(name: "SubPage");
+                OnPropertyChanged(propertyName: "SubPage");
             }
         }
 
@@ -173,7 +174,7 @@ namespace iService.Models.ViewModels
             set
             {
                 ReadResponse.SetFieldInformation(ReadResponse: value, fieldname: "Service");
-                OnPropertyChanged(name: "Service");
+                OnPropertyChanged(propertyName: "Service");
             }
         }
 
@@ -189,7 +190,7 @@ namespace iService.Models.ViewModels
             set
             {
                 _saveVisible = value;
-                OnPropertyChanged(name: "SaveVisible");
+                OnPropertyChanged(propertyName: "SaveVisible");
             }
         }
 
@@ -199,7 +200,7 @@ namespace iService.Models.ViewModels
             set
             {
                 _closeVisible = value;
-                OnPropertyChanged(name: "CloseVisible");
+                OnPropertyChanged(propertyName: "CloseVisible");
             }
         }
 
@@ -233,7 +234,7 @@ namespace iService.Models.ViewModels
             set
             {
                 ReadResponse?.SetFieldInformation(ReadResponse: value, fieldname: "Priority");
-                OnPropertyChanged(name: "Priority");
+                OnPropertyChanged(propertyName: "Priority");
             }
         }
 
@@ -261,7 +262,7 @@ namespace iService.Models.ViewModels
             set
             {
                 ReadResponse?.SetFieldInformation(ReadResponse: value, fieldname: "OwnedBy");
-                OnPropertyChanged(name: "OwnedBy");
+                OnPropertyChanged(propertyName: "OwnedBy");
             }
         }
 
@@ -271,7 +272,7 @@ namespace iService.Models.ViewModels
             set
             {
                 ReadResponse?.SetFieldInformation(ReadResponse: value, fieldname: "OwnedByID");
-                OnPropertyChanged(name: "OwnedByID");
+                OnPropertyChanged(propertyName: "OwnedByID");
             }
         }
 
@@ -281,7 +282,7 @@ namespace iService.Models.ViewModels
             set
             {
                 ReadResponse?.SetFieldInformation(ReadResponse: value, fieldname: "OwnedByTeam");
-                OnPropertyChanged(name: "OwnedByTeam");
+                OnPropertyChanged(propertyName: "OwnedByTeam");
             }
         }
 
@@ -364,7 +365,7 @@ namespace iService.Models.ViewModels
                             MessagingCenter.Unsubscribe<object>(this, "CustomerSelected");
                         });
 
-                        await PopupNavigation.Instance.PushAsync(new BasePopUpPage(header: "Customer", basePage: new iService.Views.Customer.Customer(CustomerID, ReadResponse)));
+                        await PopupNavigation.Instance.PushAsync(new BasePopUpPage(header: "Customer", subPage: new iService.Views.Customer.Customer(CustomerID, ReadResponse)));
                     }),
                     Label = AppResources.Customer
                 };
@@ -489,13 +490,13 @@ namespace iService.Models.ViewModels
                 if (messageSender != null)
                 {
                     _attachmentsModels.Add(messageSender);
-                    Display.DisplayMessage(header: AppResources.AttachementAdded, message: AppResources.AttachementAddedToTheList, accept: AppResources.OK);
+                    Display.DisplayMessage(header: AppResources.AttachementAdded, body: AppResources.AttachementAddedToTheList, ok: AppResources.OK);
                 }
 
                 MessagingCenter.Unsubscribe<AttachmentsModel>(this, "AttachmentAdded");
             });
 
-            await PopupNavigation.Instance.PushAsync(new BasePopUpPage(header: "Attachments", basePage: new iService.Views.Attachment.Attachments(ReadResponse, _attachmentsModels)));
+            await PopupNavigation.Instance.PushAsync(new BasePopUpPage(header: "Attachments", subPage: new iService.Views.Attachment.Attachments(ReadResponse, _attachmentsModels)));
         });
 
         public string CallSource
@@ -647,7 +648,7 @@ namespace iService.Models.ViewModels
             // Each name is prefixed with a newline, so for two missing fields such as Owner and
             // Title the text is "\nOwner\nTitle", one name per line below the heading text.
             var result = message.Aggregate(string.Empty, (current, item) => current + "\n" + item);
-            Display.DisplayMessage(header: AppResources.MissingFields, message: AppResources.TheFollowingField + " " + result, accept: AppResources.OK);
+            Display.DisplayMessage(header: AppResources.MissingFields, body: AppResources.TheFollowingField + " " + result, ok: AppResources.OK);
 
             return false;
         }

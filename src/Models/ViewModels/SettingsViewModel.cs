@@ -11,7 +11,7 @@ namespace iService.Models.ViewModels
     using static iService.Helpers.Display;
     using iService.Helpers.Sqlite;
     using iService.Resources;
-    using iService.Views.Dialogs.Services.Contract;
+    using iService.Views.Dialogs.Services;
     using iService.Views.Dialogs.Services.Implementation;
     using Xamarin.Essentials;
     using Rg.Plugins.Popup.Services;

@@ -19,6 +19,8 @@ using iService.Views.Settings;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Login = iService.Views.Login;
+using Settings = iService.Views.Settings.Settings;
 
 #pragma warning disable 1591
 

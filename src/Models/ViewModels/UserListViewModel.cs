@@ -11,6 +11,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
+using Task = System.Threading.Tasks.Task;
 
 namespace iService.Models.ViewModels
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Input;
 using iService.Connector.Model;
 using iService.Enum;
-using iService.Extensions;
 using iService.Helpers;
 using iService.Helpers.Sqlite;
 using iService.Models.BusinessObjects.Major;

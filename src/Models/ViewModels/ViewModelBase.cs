@@ -20,6 +20,7 @@ using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using ActivityPopup = iService.Views.Popup.ActivityPopup;
+using Task = System.Threading.Tasks.Task;
 
 namespace iService.Models.ViewModels
 {
@@ -59,7 +60,7 @@ namespace iService.Models.ViewModels
 
         #region CommonAssets
         public ContentView ToolBar => new ToolBar(this);
-		public string ObjectType => StaticData.Instance.Type == ListType.User
+		public string ObjectType => StaticData.Instance.Type == UserType.User
 			? $"{StaticData.Instance.UserSelectLanneviaObjects.GetType().Name}"
 			: $"{StaticData.Instance.CustomerSelectLanneviaObjects.GetType().Name}";
 		public ContentView TaskBar => new TaskBar(this);
@@ -134,7 +135,7 @@ namespace iService.Models.ViewModels
         internal virtual void StoreAndUploadAttachmentModel(AttachmentsModel attachmentsModel)
         {
             // In the user list mode the upload is handed to LanneviaUpload with no progress popup.
-            if (StaticData.Instance.Type == ListType.User)
+            if (StaticData.Instance.Type == UserType.User)
             {
                 var lanneviaUpload = new LanneviaUpload();
                 Device.BeginInvokeOnMainThread(async () =>
@@ -235,7 +236,7 @@ namespace iService.Models.ViewModels
             if (string.IsNullOrEmpty(fieldName))
                 return;
 
-            var customerOrUser = StaticData.Instance.Type == ListType.User ? 
+            var customerOrUser = StaticData.Instance.Type == UserType.User ? 
                 $"{StaticData.Instance.UserSelectLanneviaObjects.GetType().Name}" : $"{StaticData.Instance.CustomerSelectLanneviaObjects.GetType().Name}";
             
             // The tab title is made from the object type name, the public id and the field name.

@@ -6,7 +6,6 @@ using iService.Helpers.Sqlite;
 using iService.Models.BusinessObjects.Lookup;
 using iService.Models.BusinessObjects.Major;
 using iService.Models.ViewCells;
-using iService.Rest.Dispatch;
 using iService.Resources;
 using iService.Views.ConfigurationItem;
 using iService.Views.Customer;
@@ -22,6 +21,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
+using Task = System.Threading.Tasks.Task;
 
 
 namespace iService.Models.ViewModels

@@ -12,6 +12,7 @@ using iService.Resources;
 using iService.Views;
 using iService.Views.Popup;
 using Rg.Plugins.Popup.Services;
+using Login = iService.Helpers.Login;
 
 namespace iService.SelfService.Helpers
 {

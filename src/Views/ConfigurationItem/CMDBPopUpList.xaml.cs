@@ -1,4 +1,3 @@
-using iService.ViewModels.ConfigurationItem;
 using System.Collections.Generic;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms.Xaml;

@@ -10,6 +10,7 @@ using System.Windows.Input;
 using iService.Resources;
 using iService.Helpers;
 using Xamarin.Forms;
+using Task = System.Threading.Tasks.Task;
 
 namespace iService.Views.ConfigurationItem
 {

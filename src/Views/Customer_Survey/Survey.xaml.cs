@@ -45,26 +45,26 @@ namespace iService.Views.Customer_Survey
             // The resource is found by its embedded manifest name, which is built from the
             // namespace and folder path. Moving or renaming the image file changes this string,
             // and the star would then show nothing.
-            I_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            Ii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            Iii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            Iv_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            V_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            I_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            Ii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            Iii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            Iv_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            V_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            I_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            Ii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            Iii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            Iv_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            V_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            I_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            Ii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            Iii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            Iv_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
-            V_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png", null);
+            I_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            Ii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            Iii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            Iv_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            V_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            I_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            Ii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            Iii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            Iv_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            V_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            I_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            Ii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            Iii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            Iv_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            V_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            I_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            Ii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            Iii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            Iv_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
+            V_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_outline.png");
         }
 
 
@@ -78,7 +78,7 @@ namespace iService.Views.Customer_Survey
             // The rating equals the number of stars this handler fills. Tapping star 3 gives 3 and
             // fills I, Ii and Iii of the row.
             _rating = 1;
-            I_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         /// <summary>
         /// Repeats every lower star, so each handler is correct on its own and does not depend on
@@ -87,23 +87,23 @@ namespace iService.Views.Customer_Survey
         void IIRate_Tapped(object sender, System.EventArgs e)
         {
             _rating = 2;
-            I_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         void IIIRate_Tapped(object sender, System.EventArgs e)
         {
             _rating = 3;
-            I_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         void IVRate_Tapped(object sender, System.EventArgs e)
         {
             _rating = 4;
-            I_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iv_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iv_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         /// <summary>
         /// The top of the scale: a rating of 5 fills all five job stars.
@@ -111,11 +111,11 @@ namespace iService.Views.Customer_Survey
         void VRate_Tapped(object sender, System.EventArgs e)
         {
             _rating = 5;
-            I_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iv_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            V_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iii_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iv_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            V_Job.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
 
         /// <summary>
@@ -125,37 +125,37 @@ namespace iService.Views.Customer_Survey
         void IRate_Tapped_Recommend(object sender, System.EventArgs e)
         {
             _rating = 1;
-            I_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         void IIRate_Tapped_Recommend(object sender, System.EventArgs e)
         {
             _rating = 2;
-            I_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         void IIIRate_Tapped_Recommend(object sender, System.EventArgs e)
         {
             _rating = 3;
-            I_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         void IVRate_Tapped_Recommend(object sender, System.EventArgs e)
         {
             _rating = 4;
-            I_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iv_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iv_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         void VRate_Tapped_Recommend(object sender, System.EventArgs e)
         {
             _rating = 5;
-            I_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iv_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            V_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iii_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iv_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            V_recommend.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
 
         /// <summary>
@@ -164,37 +164,37 @@ namespace iService.Views.Customer_Survey
         void IRate_Tapped_Happy(object sender, System.EventArgs e)
         {
             _rating = 1;
-            I_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         void IIRate_Tapped_Happy(object sender, System.EventArgs e)
         {
             _rating = 2;
-            I_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         void IIIRate_Tapped_Happy(object sender, System.EventArgs e)
         {
             _rating = 3;
-            I_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         void IVRate_Tapped_Happy(object sender, System.EventArgs e)
         {
             _rating = 4;
-            I_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iv_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iv_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         void VRate_Tapped_Happy(object sender, System.EventArgs e)
         {
             _rating = 5;
-            I_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iv_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            V_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iii_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iv_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            V_happy.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
 
         /// <summary>
@@ -204,39 +204,39 @@ namespace iService.Views.Customer_Survey
         void IRate_Tapped_Satisfied(object sender, System.EventArgs e)
         {
             _rating = 1;
-            I_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         void IIRate_Tapped_Satisfied(object sender, System.EventArgs e)
         {
             _rating = 2;
-            I_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         void IIIRate_Tapped_Satisfied(object sender, System.EventArgs e)
         {
             _rating = 3;
-            I_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         void IVRate_Tapped_Satisfied(object sender, System.EventArgs e)
         {
             _rating = 4;
-            I_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iv_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iv_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
         void VRate_Tapped_Satisfied(object sender, System.EventArgs e)
         {
             _rating = 5;
-            I_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Ii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
-            Iv_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            I_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Ii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iii_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
+            Iv_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
             // The filled image path must match the one in ResetRatings except for the file name,
             // or reset and tap would point at different folders.
-            V_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png", null);
+            V_satisfied.Source = ImageSource.FromResource("iService.Resources.Images.Feedback.Feedback.star_selected.png");
         }
 
 

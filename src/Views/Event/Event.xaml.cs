@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using FFImageLoading.Svg.Forms;
 using iService.Connector.Model;
-using iService.Helpers.Extensions;
 using iService.Helpers.Sqlite;
 using iService.Models;
 using iService.Models.ViewModels;

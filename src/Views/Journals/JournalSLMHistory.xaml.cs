@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using iService.Models.Journal;
 using iService.Connector;
 using iService.Controls;
 using iService.Models.ViewModels;

@@ -1,5 +1,4 @@
 using iService.Models.ViewModels;
-using iService.Views.General;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;

@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 
-using iService.Abstractions;
-using iService.Connector.Exceptions;
-using iService.Connector.Helpers;
 using iService.Connector.Model;
-using iService.Constants;
 using iService.Helpers.Sqlite;
 using iService.Models;
 using iService.Models.BusinessObjects.Lookup;

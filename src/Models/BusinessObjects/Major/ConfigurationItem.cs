@@ -11,7 +11,6 @@ using Xamarin.Forms;
 using CultureInfo = System.Globalization.CultureInfo;
 using FFImageLoading.Svg.Forms;
 using iService.Helpers.LanneviaConnector;
-using RestSharp;
 using Xamarin.Essentials;
 
 namespace iService.Models.BusinessObjects.Major

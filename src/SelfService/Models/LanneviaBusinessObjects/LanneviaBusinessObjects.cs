@@ -11,6 +11,7 @@ using iService.Resources;
 using iService.SelfService.Models.ViewModels;
 using iService.Views;
 using Xamarin.Forms;
+using LanneviaConnector = iService.Helpers.LanneviaConnector;
 
 namespace iService.SelfService.Models.LanneviaBusinessObjects
 {

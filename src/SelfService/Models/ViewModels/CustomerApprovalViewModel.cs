@@ -17,6 +17,7 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using iService.Views.Approvals;
+using Task = System.Threading.Tasks.Task;
 
 namespace iService.SelfService.Models.ViewModels
 {

@@ -15,6 +15,7 @@ using iService.Views.Popup;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using ConfigurationItem = iService.Models.BusinessObjects.Major.ConfigurationItem;
+using Task = System.Threading.Tasks.Task;
 
 namespace iService.SelfService.Models.ViewModels
 {

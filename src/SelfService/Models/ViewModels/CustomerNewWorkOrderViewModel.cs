@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using iService.Connector.ApiExtensions.RequestExtension;
 using iService.Connector.Model;
 using iService.Helpers;
 using iService.Helpers.LanneviaConnector;
@@ -21,8 +20,7 @@ using iService.Models.ViewCells;
 using iService.SelfService.Views.WorkOrder.NewWorkOrder;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
-using iService.Models.BusinessObjects.Minor;
-using iService.Connector.ApiExtensions.QueryRequestExtension;
+using Task = System.Threading.Tasks.Task;
 
 namespace iService.SelfService.Models.ViewModels
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using iService.Helpers;
 using iService.Models;
-using iService.Models.BusinessObjects.Minor;
 using iService.Models.ViewModels;
 using iService.Views;
 using iService.Views.Popup;

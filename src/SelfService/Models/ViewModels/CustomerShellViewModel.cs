@@ -23,6 +23,8 @@ using iService.Views.Dialogs.Services.Implementation;
 using iService.Views.Settings;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
+using Login = iService.Views.Login;
+using Settings = iService.Views.Settings.Settings;
 
 namespace iService.SelfService.Models.ViewModels
 {
@@ -62,7 +64,7 @@ namespace iService.SelfService.Models.ViewModels
         /// <summary>
         /// Close Flyout Command
         /// </summary>
-        public ICommand CloseFlyout => new Command(delegate
+        public ICommand CloseFlyout => new Command(delegate ()
         {
             // This toggles rather than closes: if the flyout is already hidden, running this
             // command opens it.
@@ -72,7 +74,7 @@ namespace iService.SelfService.Models.ViewModels
         /// <summary>
         /// Exit Command
         /// </summary>
-        public ICommand Exit => new Command(async delegate
+        public ICommand Exit => new Command(async delegate ()
         {
             try
             {
@@ -201,7 +203,7 @@ namespace iService.SelfService.Models.ViewModels
                 {
                     Label = AppResources.Approvals,
                     ImageSource = image.ProvideValue(),
-                    Command = new Command(delegate
+                    Command = new Command(delegate ()
                     {
                         // The same arguments are used for Incident and WorkOrder; only the screen
                         // key differs.
@@ -233,7 +235,7 @@ namespace iService.SelfService.Models.ViewModels
                 {
                     Label = AppResources.Incidents,
                     ImageSource = image.ProvideValue(),
-                    Command = new Command(delegate
+                    Command = new Command(delegate ()
                     {
                         StaticData.Instance.SetMainScreen("Incident", false, true);
                     })
@@ -290,7 +292,7 @@ namespace iService.SelfService.Models.ViewModels
                 {
                     Label = AppResources.MyProfile,
                     ImageSource = image.ProvideValue(),
-                    Command = new Command(delegate
+                    Command = new Command(delegate ()
                     {
                         // A new profile page is built on every tap, so no page state is kept
                         // between visits.
@@ -322,7 +324,7 @@ namespace iService.SelfService.Models.ViewModels
                 {
                     Label = AppResources.Settings,
                     ImageSource = image.ProvideValue(),
-                    Command = new Command(delegate
+                    Command = new Command(delegate ()
                     {
                         Shell.Current.CurrentItem = new Settings(new CustomerSettingsViewModel());
                     })
@@ -352,7 +354,7 @@ namespace iService.SelfService.Models.ViewModels
                 {
                     Label = AppResources.WorkOrder,
                     ImageSource = image.ProvideValue(),
-                    Command = new Command(delegate
+                    Command = new Command(delegate ()
                     {
                         StaticData.Instance.SetMainScreen("WorkOrder", false, true);
                     })

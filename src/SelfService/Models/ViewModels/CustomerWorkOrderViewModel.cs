@@ -13,7 +13,6 @@ using iService.Connector.Model;
 using iService.Controls;
 using iService.Helpers;
 using iService.Models;
-using iService.Models.BusinessObjects.Core;
 using iService.Models.BusinessObjects.Major;
 using iService.Models.ViewModels;
 using iService.Resources;

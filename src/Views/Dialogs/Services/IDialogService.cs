@@ -8,8 +8,6 @@ namespace iService.Views.Dialogs.Services
     /// </summary>
     public interface IDialogService
     {
-        Task ShowDialogAsync(string title, string message, string buttonText);
-
         Task ShowInformationDialogAsync(string message);
 
         Task ShowOkDialogAsync(string header, string message, string ok);
@@ -17,7 +15,7 @@ namespace iService.Views.Dialogs.Services
         /// <summary>
         /// The button texts default to "Yes" and "No".
         /// </summary>
-        Task<bool> ShowConfirmationDialogAsync(string message, string yesButtonText = "Yes", string noButtonText = "No");
+        Task<bool> ShowConfirmationDialogAsync(string header, string message, string yesButtonText = "Yes", string noButtonText = "No");
 
         Task CloseOpendDialogsAsync();
     }

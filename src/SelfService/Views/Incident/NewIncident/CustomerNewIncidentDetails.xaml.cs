@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using iService.Models.ViewModels;
 using System.Runtime.CompilerServices;
-using iService.Models.RepairManagement;
 
 namespace iService.SelfService.Views.Incident.NewIncident
 {
