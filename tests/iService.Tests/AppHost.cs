@@ -15,7 +15,13 @@ namespace iService.Tests
     /// </summary>
     public static class AppHost
     {
-        public const string CompanyCode = "DEVELOPMENT127.0.0.1:5000";
+        /// <summary>
+        /// The company code that points the app at the server stand-in (ISERVICE_TEST_SERVER, else
+        /// 127.0.0.1:5000).
+        /// </summary>
+        public static string Server => Environment.GetEnvironmentVariable("ISERVICE_TEST_SERVER") ?? "127.0.0.1:5000";
+
+        public static string CompanyCode => "DEVELOPMENT" + Server;
 
         public static string DeviceFolder => Environment.GetEnvironmentVariable("ISERVICE_DEVICE_FOLDER");
 
@@ -27,8 +33,8 @@ namespace iService.Tests
             var folder = Path.Combine(Path.GetTempPath(), "iService-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("ISERVICE_DEVICE_FOLDER", folder);
-            Environment.SetEnvironmentVariable("ISERVICE_SIGNUP_ENDPOINT", "http://127.0.0.1:5000/LanneviaAPI");
-            Environment.SetEnvironmentVariable("ISERVICE_ZOHO_URL", "http://127.0.0.1:5000/crm/v2");
+            Environment.SetEnvironmentVariable("ISERVICE_SIGNUP_ENDPOINT", "http://" + Server + "/LanneviaAPI");
+            Environment.SetEnvironmentVariable("ISERVICE_ZOHO_URL", "http://" + Server + "/crm/v2");
             prepareDevice?.Invoke(folder);
             HostPlatform.Init();
             App app = null;
@@ -57,9 +63,77 @@ namespace iService.Tests
             var until = DateTime.UtcNow.AddSeconds(seconds);
             while (!Run(condition))
             {
-                if (DateTime.UtcNow > until) throw new TimeoutException("The app did not get there in time.");
+                if (DateTime.UtcNow > until) throw new TimeoutException("The app did not get there in time: " + Run(Screen));
                 Task.Delay(50).Wait();
             }
+        }
+
+        /// <summary>
+        /// Logs a technician in from the login page, and waits for the shell.
+        /// </summary>
+        public static App LoginTechnician(string user = "amorgan", string password = "Demo#2025")
+        {
+            var app = Start(folder => File.WriteAllText(Path.Combine(folder, "preferences.json"), "{\"SignUpCompleted\":true}"));
+            Run(() =>
+            {
+                var login = (Models.ViewModels.LoginViewModel)app.MainPage.BindingContext;
+                login.CompanyCode = CompanyCode;
+                login.Username = user;
+                login.Password = password;
+                login.Login.Execute(null);
+            });
+            WaitFor(() => app.MainPage is Views.AppShell, 120);
+            return app;
+        }
+
+        /// <summary>
+        /// Taps the button with this text on the topmost popup that has one, else on the page.
+        /// </summary>
+        public static void Tap(string text)
+        {
+            WaitFor(() =>
+            {
+                var stack = Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack;
+                for (var i = stack.Count - 1; i >= 0; i--)
+                    if (Click(stack[i], text)) return true;
+                return Click(Application.Current.MainPage, text);
+            });
+        }
+
+        private static bool Click(Element element, string text)
+        {
+            if (element is Button button && button.Text == text)
+            {
+                ((IButtonController)button).SendClicked();
+                return true;
+            }
+
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                if (Click(child, text)) return true;
+            return false;
+        }
+
+        /// <summary>
+        /// What the user sees: the main page and the texts of the popups on top of it.
+        /// </summary>
+        public static string Screen()
+        {
+            var text = Application.Current.MainPage?.GetType().Name;
+            foreach (var popup in Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack)
+                text += " | " + popup.GetType().Name + ": " + string.Join(" / ", Texts(popup));
+            return text;
+        }
+
+        /// <summary>
+        /// The texts of the labels and buttons under an element.
+        /// </summary>
+        public static System.Collections.Generic.IEnumerable<string> Texts(Element element)
+        {
+            if (element is Label label && !string.IsNullOrEmpty(label.Text)) yield return label.Text;
+            if (element is Button button && !string.IsNullOrEmpty(button.Text)) yield return button.Text;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                foreach (var text in Texts(child))
+                    yield return text;
         }
     }
 }
