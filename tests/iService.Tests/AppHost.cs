@@ -135,5 +135,23 @@ namespace iService.Tests
                 foreach (var text in Texts(child))
                     yield return text;
         }
+
+        /// <summary>
+        /// Logs a customer in from the login page in self-service mode, and waits for the shell.
+        /// </summary>
+        public static App LoginCustomer(string email, string password)
+        {
+            var app = Start(folder => File.WriteAllText(Path.Combine(folder, "preferences.json"), "{\"SignUpCompleted\":true,\"WorkForceSelected\":1}"));
+            Run(() =>
+            {
+                var login = (Models.ViewModels.LoginViewModel)app.MainPage.BindingContext;
+                login.CompanyCode = CompanyCode;
+                login.Username = email;
+                login.Password = password;
+                login.Login.Execute(null);
+            });
+            WaitFor(() => app.MainPage is Views.AppShell, 120);
+            return app;
+        }
     }
 }
