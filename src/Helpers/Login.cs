@@ -55,6 +55,8 @@ namespace iService.Helpers
             iService.Helpers.LanneviaConnector.LanneviaTeamsApi.Instance = null;
             iService.Helpers.LanneviaConnector.LanneviaUsersApi.Instance = null;
             iService.Helpers.LanneviaConnector.LanneviaCoreApi.Instance = null;
+            //Close the previous user's database, so this user's own is opened
+            Sqlite.SqlDbBase.Instance = null;
         }
         
         /// <summary>

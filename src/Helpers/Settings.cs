@@ -134,7 +134,7 @@ namespace iService.Helpers
 
         public static string SelectUserAppThem
         {
-            get => Preferences.Get(nameof(SelectUserAppThem), string.Empty);
+            get => Preferences.Get(nameof(SelectUserAppThem), "Light");
             set => Preferences.Set(nameof(SelectUserAppThem), value);
         }
     }

@@ -40,6 +40,7 @@ namespace iService.Tests
             App app = null;
             Run(() =>
             {
+                Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false).Wait();
                 app = new App();
                 app.SendStart();
             });

@@ -69,13 +69,13 @@ namespace iService.Models.ViewModels
                 ? Settings.UserUserName
                 : Settings.CustomerUserName;
 
-            Password = Settings.WorkForceSelected == 0
-                ? Settings.UserPassword
-                : Settings.CustomerPassword;
-
             RememberPassword = Settings.WorkForceSelected == 0
                 ? Settings.UserRememberPassword
                 : Settings.CustomerRememberPassword;
+
+            Password = Settings.WorkForceSelected == 0
+                ? Settings.UserPassword
+                : Settings.CustomerPassword;
 
             if (!autoLogin)
                 return;
@@ -327,6 +327,8 @@ namespace iService.Models.ViewModels
         public ICommand Submit =>
             new Command(async () =>
             {
+                // The reset is for customers, so the customer company code is looked up.
+                StaticData.Instance.Type = UserType.Customer;
                 var connectionConfiguration = new Connections().GetConnectionConfiguration();
                 if (connectionConfiguration == null)
                 {
