@@ -237,7 +237,7 @@ namespace iService.Tests
         [Fact]
         public void CustomerResetsForgottenPassword()
         {
-            var email = NewCustomer();
+            var (email, busObId, recId) = NewCustomer();
             var app = AppHost.Start(SignedUp(customer: true));
             AppHost.Run(() =>
             {
@@ -252,9 +252,7 @@ namespace iService.Tests
 
             var password = AppHost.Run(() =>
             {
-                var summary = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1("Customer");
-                var id = LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(new SearchResultsRequest { BusObId = summary.BusObId, Filters = new List<FilterInfo> { new FilterInfo { FieldId = Field("Customer", "Email"), Operator = "eq", Value = email } } }).BusinessObjects.Single();
-                var customer = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectByRecIdV1(id.BusObId, id.BusObRecId);
+                var customer = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectByRecIdV1(busObId, recId);
                 Assert.Equal("True", customer.ReadFieldInformation("MobilePasswordReset"));
                 return customer.ReadFieldInformation("MobilePassword");
             });
@@ -432,30 +430,23 @@ namespace iService.Tests
                     yield return inner;
         }
 
-        private static string Field(string busOb, string name)
-        {
-            var summary = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1(busOb);
-            return LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSchemaV1(summary.BusObId).FieldDefinitions.Single(f => f.Name == name).FieldId;
-        }
-
         /// <summary>
         /// A new self-service customer with the mobile password Welcome1, saved through the app's
-        /// connector from a technician session; returns its e-mail.
+        /// connector from a technician session: its e-mail, business object and record ids.
         /// </summary>
-        private static string NewCustomer()
+        private static (string, string, string) NewCustomer()
         {
             AppHost.LoginTechnician();
             var email = "lee." + Guid.NewGuid().ToString("N").Substring(0, 8) + "@customer.example";
-            AppHost.Run(() =>
+            return AppHost.Run(() =>
             {
                 var summary = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1("CustomerInternal");
                 var template = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectTemplateV1(LanneviaBusinessObjectApi.CreateTemplateRequest(summary.BusObId, true, true));
                 var request = new SaveRequest { BusObId = summary.BusObId, Fields = template.Fields, Persist = true };
                 foreach (var (name, value) in new[] { ("Email", email), ("FirstName", "Lee"), ("LastName", "Marsh"), ("MobilePassword", "Welcome1") })
                     request.SetFieldInformation(value, name, true);
-                Assert.NotNull(LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(request).BusObRecId);
+                return (email, summary.BusObId, LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(request).BusObRecId);
             });
-            return email;
         }
     }
 }
