@@ -120,8 +120,8 @@ namespace LanneviaServer
             TryFind(busObId, recId) ?? throw new ApiError(404, "RecordNotFound", $"No record '{recId}' of {busObId}.");
 
         /// <summary>
-        /// Creates a record (no rec id) or changes one: sets the sent fields that are not marked clean, and moves
-        /// the last-modified field forward.
+        /// Creates a record (no rec id; it starts with its template's values) or changes one: sets the sent fields
+        /// that are not marked clean, and moves the last-modified field forward.
         /// </summary>
         public Record Save(Record request)
         {
@@ -132,6 +132,11 @@ namespace LanneviaServer
                 var publicIds = Records.Where(r => r.BusObId == schema.BusObId).Select(r => long.TryParse(r.BusObPublicId, out var n) ? n : 0);
                 record = new Record { BusObId = schema.BusObId, BusObRecId = NewId(), BusObPublicId = (publicIds.Append(100000).Max() + 1).ToString() };
                 Complete(record);
+                foreach (var field in Templates.GetValueOrDefault(schema.BusObId)?.Fields.Where(f => !string.IsNullOrEmpty(f.Value)) ?? Enumerable.Empty<Field>())
+                {
+                    Set(record, field.Name, field.Value);
+                }
+
                 Set(record, "CreatedDateTime", Now());
                 Records.Add(record);
             }

@@ -404,7 +404,7 @@ namespace iService.SelfService.Models.LanneviaBusinessObjects
 				// search for all items for the current customer
 				filters.Add(new FilterInfo
 				{
-					FieldId = schema.FieldDefinitions.SingleOrDefault(x => x.Name == "CustomerRecID")?.FieldId, Value = StaticData.Instance.ActiveCustomer.BusObRecId, Operator = ""
+					FieldId = schema.FieldDefinitions.SingleOrDefault(x => x.Name == "CustomerID")?.FieldId, Value = StaticData.Instance.ActiveCustomer.BusObRecId, Operator = ""
 				});
 
 				// date filter -> only show last 12 months

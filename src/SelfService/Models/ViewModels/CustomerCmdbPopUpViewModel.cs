@@ -124,15 +124,18 @@ namespace iService.SelfService.Models.ViewModels
 
         /// <summary>
         /// The order matters: the item must load first, because the owner and primary-user lookups
-        /// read their ids from it. With no item found, the view stays empty and the status image
-        /// stays hidden.
+        /// read their ids from it. With no item found, the view shows an empty item (the view's
+        /// two-way bindings write back into it) and the status image stays hidden.
         /// </summary>
         public CustomerCmdbPopUpViewModel(string busObRecId)
         {
             _configItemRecId = busObRecId;
             GetConfigItem();
             if (_configurationItem == null)
+            {
+                _configurationItem = new ConfigurationItem();
                 return;
+            }
             StatusImageVisible = true;
             OnPropertyChanged("StatusImage");
             if (!string.IsNullOrEmpty(OwnedByID))
@@ -238,12 +241,10 @@ namespace iService.SelfService.Models.ViewModels
 
         public string PrimaryUserVIPString
         {
-            // Shown as "YES"/"NO", but the setter goes through bool.Parse, which accepts only
-            // values such as "True" or "False".
             get => _configurationItem?.PrimaryUserVIP == null ? "NO" : _configurationItem?.PrimaryUserVIP == true ? "YES" : "NO";
             set
             {
-                _configurationItem.PrimaryUserVIP = bool.Parse(value);
+                _configurationItem.PrimaryUserVIP = value == "YES";
                 OnPropertyChanged("PrimaryUserVIPString");
             }
         }

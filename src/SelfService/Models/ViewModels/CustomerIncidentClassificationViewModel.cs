@@ -92,6 +92,17 @@ namespace iService.SelfService.Models.ViewModels
                 OnPropertyChanged(nameof(SubCategory));
             }
         }
+
+        /// <summary>
+        /// The incident's subcategory; incidents keep it in "Subcategory", work orders in "SubCategory".
+        /// </summary>
+        public string Subcategory => ReadResponse == null || string.IsNullOrEmpty(ReadResponse.ReadFieldInformation("Subcategory")) ? "N/A" : ReadResponse.ReadFieldInformation("Subcategory");
+
+        /// <summary>
+        /// The work order's cost center.
+        /// </summary>
+        public string CostCenter => ReadResponse?.ReadFieldInformation("CostCenter");
+
         public string SubcategoryID {
             get => ReadResponse?.ReadFieldInformation("SubcategoryID");
             set => ReadResponse?.SetFieldInformation(value, "SubcategoryID", false);

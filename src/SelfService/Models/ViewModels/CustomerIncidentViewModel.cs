@@ -8,10 +8,12 @@ using Xamarin.Forms;
 using Rg.Plugins.Popup.Services;
 using iService.Controls;
 using iService.Helpers;
+using iService.Helpers.LanneviaConnector;
 using iService.Models;
 using iService.Models.BusinessObjects.Major;
 using iService.Models.ViewModels;
 using iService.Resources;
+using Task = System.Threading.Tasks.Task;
 
 namespace iService.SelfService.Models.ViewModels
 {
@@ -24,7 +26,7 @@ namespace iService.SelfService.Models.ViewModels
         private readonly UserInfo _userInfo;
         
         /// <summary>
-        /// This relationship name selects which journals are listed for the customer view.
+        /// The relationship that links the customer's journal requests to the incident.
         /// </summary>
         protected internal override string JournalsRelationshipName => "Incident Owns Journal Customer Request";
 
@@ -264,7 +266,7 @@ namespace iService.SelfService.Models.ViewModels
                 TaskBarItem journal = new TaskBarItem
                 {
                     HorizontalOptions = LayoutOptions.Start,
-                    TapCommand = new Command(async () => { await PopupNavigation.Instance.PushAsync(new JournalsList(new CustomerJournalListViewModel(ReadResponse))); }),
+                    TapCommand = new Command(async () => { await PopupNavigation.Instance.PushAsync(new JournalsList(new CustomerJournalListViewModel(ReadResponse, JournalsRelationshipName))); }),
                     Label = AppResources.Journals,
                     Source = new SvgImageResourceExtension
                     {
@@ -286,10 +288,15 @@ namespace iService.SelfService.Models.ViewModels
                             if (messageSender != null)
                             {
                                 ConfigItemRecID = messageSender.BusObRecId;
-                                // The new config item is stored and uploaded straight away, only
-                                // when the command allows it at that moment.
-                                if (StoreAndUploadReadResponse.CanExecute(null))
-                                    StoreAndUploadReadResponse.Execute(null);
+                                // Customers keep no local database, so the new config item is saved
+                                // on the server straight away.
+                                Task.Run(() => LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(new SaveRequest
+                                {
+                                    BusObId = ReadResponse.BusObId,
+                                    BusObRecId = ReadResponse.BusObRecId,
+                                    Fields = ReadResponse.Fields,
+                                    Persist = true
+                                }, true));
                             }
 
                             // Unsubscribing after each message stops a later tap from adding a

@@ -33,9 +33,12 @@ namespace iService.SelfService.Models.ViewModels
         private SchemaResponse _schema;
 
         private iService.Views.Journals.Journals _page;
-        public CustomerJournalListViewModel(ReadResponse readResponse)
+        public CustomerJournalListViewModel(ReadResponse readResponse, string journalsRelationshipName)
         {
             ReadResponse = readResponse;
+            // Display name of the relationship that the new-journal request looks up in the parent
+            // schema to link the saved entry to this record.
+            JournalsRelationshipName = journalsRelationshipName;
             // Loading is queued on the main thread so the constructor returns before the activity
             // popup is pushed and the backend is queried.
             Device.BeginInvokeOnMainThread(async () =>
@@ -43,12 +46,6 @@ namespace iService.SelfService.Models.ViewModels
                 await GetJournals();
             });
         }
-
-        /// <summary>
-        /// Display name of the relationship that the new-journal request looks up in the parent
-        /// schema to link the saved entry to this record.
-        /// </summary>
-        protected internal override string JournalsRelationshipName => "Incident Owns Journals";
 
         public List<JournalListModel> ItemsListView
         {

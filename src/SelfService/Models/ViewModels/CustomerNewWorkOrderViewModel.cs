@@ -110,8 +110,8 @@ namespace iService.SelfService.Models.ViewModels
                     ReadResponse.SetFieldInformation("Low", "Priority");
                     ReadResponse.SetFieldInformation("Portal", "CallSource");
                     ReadResponse.SetFieldInformation(StaticData.Instance.ActiveCustomer.ReadFieldInformation("FullName"), "CustomerDisplayName");
-                    ReadResponse.SetFieldInformation(StaticData.Instance.ActiveCustomer.BusObRecId, "CustomerRecID");
-                    ReadResponse.SetFieldInformation(StaticData.Instance.ActiveCustomer.BusObId, "CustomerTypeID");
+                    ReadResponse.SetFieldInformation(StaticData.Instance.ActiveCustomer.BusObRecId, "CustomerID");
+                    ReadResponse.SetFieldInformation(StaticData.Instance.ActiveCustomer.BusObId, "CustomerTypeId");
 
                     founds = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1("IncidentSubCategory");
                     if (founds == null)

@@ -12,17 +12,18 @@ using System.Globalization;
 using iService.Connector.Model;
 using iService.Controls;
 using iService.Helpers;
+using iService.Helpers.LanneviaConnector;
 using iService.Models;
 using iService.Models.BusinessObjects.Major;
 using iService.Models.ViewModels;
 using iService.Resources;
-using iService.SelfService.Views.Incident;
 using iService.SelfService.Views.WorkOrder;
 using iService.Views.ConfigurationItem;
 using iService.Views.Journals;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
+using Task = System.Threading.Tasks.Task;
 
 namespace iService.SelfService.Models.ViewModels
 {
@@ -35,6 +36,11 @@ namespace iService.SelfService.Models.ViewModels
         /// This may be null; AvatarImage then falls back to the placeholder image.
         /// </summary>
         private readonly UserInfo _userInfo;
+
+        /// <summary>
+        /// The relationship that links the customer's journal requests to the work order.
+        /// </summary>
+        protected internal override string JournalsRelationshipName => "Work Order Owns Journals";
 
         /// <summary>
         /// Get Customer Work Order View Model
@@ -130,6 +136,21 @@ namespace iService.SelfService.Models.ViewModels
         /// Closing Details Is Visible
         /// </summary>
         public bool ClosingDetailsIsVisible => Status == "Work Complete" || Status == "Closed";
+
+        /// <summary>
+        /// Pending reason, shown by the pending popup
+        /// </summary>
+        public string PendingReason => ReadResponse?.ReadFieldInformation("PendingReason");
+
+        /// <summary>
+        /// Cause code, shown by the closed popup
+        /// </summary>
+        public string Cause => ReadResponse?.ReadFieldInformation("CauseCode");
+
+        /// <summary>
+        /// Closing description, shown by the closed popup
+        /// </summary>
+        public string CloseDescription => ReadResponse?.ReadFieldInformation("ClosedDescription");
 
         /// <summary>
         /// Status
@@ -277,7 +298,7 @@ namespace iService.SelfService.Models.ViewModels
                             TapCommand = new Command(async () =>
                             {
                                 await PopupNavigation.Instance.PushAsync(new JournalsList(new
-                                        CustomerJournalListViewModel(ReadResponse)),
+                                        CustomerJournalListViewModel(ReadResponse, JournalsRelationshipName)),
                                     true);
                             }),
                             Label = AppResources.Journals,
@@ -307,10 +328,15 @@ namespace iService.SelfService.Models.ViewModels
                                             // changing or uploading the configuration item.
                                             ConfigItemRecID = messageSender.BusObRecId;
 
-                                            if (StoreAndUploadReadResponse.CanExecute(null))
+                                            // Customers keep no local database, so the new config
+                                            // item is saved on the server straight away.
+                                            Task.Run(() => LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(new SaveRequest
                                             {
-                                                StoreAndUploadReadResponse.Execute(null);
-                                            }
+                                                BusObId = ReadResponse.BusObId,
+                                                BusObRecId = ReadResponse.BusObRecId,
+                                                Fields = ReadResponse.Fields,
+                                                Persist = true
+                                            }, true));
                                         }
                                         MessagingCenter.Unsubscribe<ConfigurationItem>(
                                             this, "ConfigurationItemSelected");
@@ -353,10 +379,8 @@ namespace iService.SelfService.Models.ViewModels
                             HorizontalOptions = LayoutOptions.Start,
                             TapCommand = new Command(async () =>
                             {
-                                // The closed popup is shared with incidents and gets this work
-                                // order view model.
                                 await PopupNavigation.Instance.PushAsync(
-                                    new CustomerIncidentClosed(this), true);
+                                    new CustomerWorkOrderClosed(this), true);
                             }),
                             Label = AppResources.Closed,
                             Source = new GradientSvgImageResourceExtension
