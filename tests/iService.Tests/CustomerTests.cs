@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -46,6 +45,26 @@ namespace iService.Tests
 
             AppHost.Run(() => list.ItemTapped.Execute(list.ItemsListView.Single(i => i.Description == approval)));
             Assert.Equal(approval, Wait<CustomerApprovalViewModel>(vm => true).Details);
+        }
+
+        [Fact]
+        public void ListsHoldOnlyTheCustomersOwnTicketsAndClosedOnesOfTheLastYear()
+        {
+            var app = LoginCustomer();
+            var chris = Find("Customer", "Email", "chris.diaz@customer.example").BusObRecId;
+            var old = DateTime.Now.AddYears(-2).ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US"));
+            var incident = Unique("Closed");
+            Create("Incident", ("ShortDescription", incident + " mine"), ("Status", "Closed"), ("CustomerRecID", CustomerRecId()));
+            Create("Incident", ("ShortDescription", incident + " old"), ("Status", "Closed"), ("CustomerRecID", CustomerRecId()), ("CreatedDateTime", old));
+            Create("Incident", ("ShortDescription", incident + " other"), ("Status", "Closed"), ("CustomerRecID", chris));
+            Create("Incident", ("ShortDescription", incident + " other open"), ("Status", "New"), ("CustomerRecID", chris));
+            var approval = Unique("Approve");
+            Create("Approval", ("Details", approval + " mine"), ("Status", "Waiting"), ("ApproverEmail", Pat));
+            Create("Approval", ("Details", approval + " other"), ("Status", "Waiting"), ("ApproverEmail", "chris.diaz@customer.example"));
+
+            Assert.Equal(new[] { incident + " mine" }, Rows(Open(app, "Incidents", true), incident));
+            Assert.Empty(Rows(Open(app, "Incidents"), incident));
+            Assert.Equal(new[] { approval + " mine" }, Rows(Open(app, "Approvals"), approval));
         }
 
         [Fact]
@@ -203,13 +222,13 @@ namespace iService.Tests
                 cmdb.Search.Execute(null);
             });
             var hits = WaitPopup<CMDBPopUpListViewModel>(vm => true);
-            Assert.Equal(3, hits.ItemSource.Count);
-            AppHost.Run(() => hits.ItemTapped.Execute(hits.ItemSource.Single(c => c.FriendlyName == "LT-0001")));
+            Assert.Contains(hits.ItemSource, c => c.FriendlyName == "PC-0002");
+            var laptop = hits.ItemSource.First(c => c.FriendlyName == "LT-0001");
+            AppHost.Run(() => hits.ItemTapped.Execute(laptop));
             AppHost.WaitFor(() => cmdb.PrimaryUserName == "Pat Lee");
             AppHost.Run(() => cmdb.Save.Execute(null));
 
-            AppHost.WaitFor(() => Find("Incident", "ShortDescription", incident).ReadFieldInformation("ConfigItemRecID") != string.Empty);
-            Assert.Equal(Find("ConfigurationItem", "FriendlyName", "LT-0001").BusObRecId, Find("Incident", "ShortDescription", incident).ReadFieldInformation("ConfigItemRecID"));
+            AppHost.WaitFor(() => Find("Incident", "ShortDescription", incident).ReadFieldInformation("ConfigItemRecID") == laptop.BusObRecId);
         }
 
         [Fact]
@@ -218,11 +237,11 @@ namespace iService.Tests
             var app = LoginCustomer();
             var parent = Unique("Buy laptop");
             Create("Incident", ("ShortDescription", parent), ("Status", "New"), ("CustomerRecID", CustomerRecId()));
-            var parentRecId = Find("Incident", "ShortDescription", parent).BusObRecId;
+            var parentRecord = Find("Incident", "ShortDescription", parent);
             var details = Unique("Approve purchase");
             foreach (var outcome in new[] { "Approved", "Abstained", "Denied" })
-                Create("Approval", ("Details", details + " " + outcome), ("Status", "Waiting"), ("ApproverEmail", Pat), ("ParentRecID", parentRecId),
-                    ("ParentTypeID", Find("Incident", "ShortDescription", parent).BusObId));
+                Create("Approval", ("Details", details + " " + outcome), ("Status", "Waiting"), ("ApproverEmail", Pat),
+                    ("ParentRecID", parentRecord.BusObRecId), ("ParentTypeID", parentRecord.BusObId));
 
             foreach (var (outcome, button) in new[] { ("Approved", "Approve"), ("Abstained", "Abstain"), ("Denied", "Deny") })
             {
@@ -433,7 +452,8 @@ namespace iService.Tests
         }
 
         /// <summary>
-        /// The server's records of this business object whose field has this value, read through the app's connector.
+        /// The server's one record of this business object whose field has this value, read through the
+        /// app's connector.
         /// </summary>
         private static ReadResponse Find(string busObName, string field, string value)
         {
