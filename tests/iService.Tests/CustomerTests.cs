@@ -290,18 +290,7 @@ namespace iService.Tests
         /// </summary>
         private static App LoginCustomer(string email = Pat)
         {
-            var app = AppHost.Start(folder => File.WriteAllText(Path.Combine(folder, "preferences.json"), "{\"SignUpCompleted\":true}"));
-            AppHost.Run(() => PopupNavigation.Instance.PopAllAsync());
-            AppHost.Run(() =>
-            {
-                var login = (Models.ViewModels.LoginViewModel)app.MainPage.BindingContext;
-                login.LoginSelector.Execute(null);
-                login.CompanyCode = AppHost.CompanyCode;
-                login.Username = email;
-                login.Password = "Welcome1";
-                login.Login.Execute(null);
-            });
-            AppHost.WaitFor(() => app.MainPage is AppShell, 120);
+            var app = AppHost.LoginCustomer(email, "Welcome1");
             Wait<CustomerMainScreenViewModel>(vm => vm.ItemsListView != null);
             return app;
         }
