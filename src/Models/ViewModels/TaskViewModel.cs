@@ -471,9 +471,9 @@ namespace iService.Models.ViewModels
                 Display.DisplayMessage(AppResources.EmailFailed, AppResources.OwnerDetailsNotAvailable, AppResources.OK);
                 return;
             }
-            // ParentOwnedByEmail returns "N/A" rather than empty, so this check does not stop a
-            // mail to "N/A"; the same holds for OwnedByEmail below.
-            if (string.IsNullOrEmpty(ParentOwnedByEmail))
+            // ParentOwnedByEmail returns "N/A" rather than empty; the same holds for OwnedByEmail
+            // below.
+            if (ParentOwnedByEmail == "N/A")
             {
                 Display.DisplayMessage(AppResources.Attention, AppResources.OwnerDetailsNotAvailable, AppResources.OK);
                 return;
@@ -502,7 +502,7 @@ namespace iService.Models.ViewModels
                 Display.DisplayMessage(AppResources.EmailFailed, AppResources.OwnerDetailsNotAvailable, AppResources.OK);
                 return;
             }
-            if (string.IsNullOrEmpty(OwnedByEmail))
+            if (OwnedByEmail == "N/A")
             {
                 Display.DisplayMessage(AppResources.Attention, AppResources.OwnerDetailsNotAvailable, AppResources.OK);
                 return;
@@ -601,7 +601,12 @@ namespace iService.Models.ViewModels
                     OwnedByID = _taskUser.BusObRecId;
                     OwnedByTeam = _taskUser.DefaultTeamName;
                     OwnedByTeamID = _taskUser.DefaultTeamID;
+                    OwnedByEmail = _taskUser.Email;
                     OnPropertyChanged(nameof(TaskAvatar));
+                    if (StoreAndUploadReadResponse.CanExecute(null))
+                    {
+                        StoreAndUploadReadResponse.Execute(null);
+                    }
                 }
 
                 MessagingCenter.Unsubscribe<UserInfo>(this, _id);
@@ -622,7 +627,7 @@ namespace iService.Models.ViewModels
 
             // Assigning Status runs the setter, which closes the popup, refreshes the page and
             // stores and uploads the record.
-            Status = "Hold";
+            Status = "On Hold";
         });
 
         public ICommand Closed => new Command(async () =>
@@ -642,7 +647,7 @@ namespace iService.Models.ViewModels
             }
 
             // "Reassigned" does not close the task: owner, owner id and mail are cleared, the
-            // chosen team id is set and the status goes back to "New".
+            // chosen team is set and the status goes back to "New".
             if (ReadResponse.ReadFieldInformation("CloseCode") == "Reassigned")
             {
                 var messageId = Guid.NewGuid().ToString();
@@ -658,6 +663,7 @@ namespace iService.Models.ViewModels
                             OwnedBy = string.Empty;
                             OwnedByID = string.Empty;
                             OwnedByEmail = string.Empty;
+                            OwnedByTeam = ((LookupTableListItem)messageSender).LookupTableItem;
                             OwnedByTeamID = ((LookupTableListItem)messageSender).LookupTableItemID;
                             // Assigning Status here saves and uploads the cleared owner together
                             // with the new team id.
