@@ -239,8 +239,10 @@ namespace iService.Tests
         /// </summary>
         public static App Ready()
         {
-            // Popups a failed test left open are not on the new device.
+            // Popups a failed test left open are not on the new device; an upload still running
+            // is let finish first.
             Host.HostPlatform.Init();
+            for (var i = 0; i < 100 && AppHost.Run(Uploading); i++) Task.Delay(100).Wait();
             AppHost.Run(() => PopupNavigation.Instance.PopAllAsync());
             var app = AppHost.LoginTechnician();
             AppHost.WaitFor(() => AppHost.Screen().Contains("New installation text"));
@@ -263,8 +265,11 @@ namespace iService.Tests
                 Fields = fields.Select(f => new FieldTemplateItem { Name = f.Name, Value = f.Value, Dirty = true }).ToList()
             });
 
+        private static bool Uploading() => PopupNavigation.Instance.PopupStack.OfType<Views.Popup.ActivityPopup>().Any();
+
         /// <summary>
-        /// Waits until the server's record meets the condition, and gives it.
+        /// Waits until the server's record meets the condition and the app has done uploading, and
+        /// gives the record.
         /// </summary>
         public static ReadResponse Server(string name, string recId, Func<ReadResponse, bool> condition)
         {
@@ -272,7 +277,7 @@ namespace iService.Tests
             while (true)
             {
                 var record = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectByRecIdV1(BusObId(name), recId);
-                if (record != null && condition(record)) return record;
+                if (record != null && condition(record) && !AppHost.Run(Uploading)) return record;
                 if (DateTime.UtcNow > until) throw new TimeoutException("The server's record did not change: " + AppHost.Run(AppHost.Screen));
                 Task.Delay(100).Wait();
             }
@@ -280,7 +285,7 @@ namespace iService.Tests
 
         /// <summary>
         /// Opens a flyout list (the team list when asked), pulls it to refresh, and taps the row
-        /// with the description; gives the view model of the page that opens.
+        /// with the description or id; gives the view model of the page that opens.
         /// </summary>
         public static T Open<T>(App app, string menu, string description, bool team = false)
         {
@@ -296,8 +301,8 @@ namespace iService.Tests
             }
 
             AppHost.Run(() => list.RefreshCommand.Execute(null));
-            AppHost.WaitFor(() => list.ItemsListView?.Any(i => i.Description == description) == true, 60);
-            AppHost.Run(() => list.ItemTapped.Execute(list.ItemsListView.First(i => i.Description == description)));
+            AppHost.WaitFor(() => list.ItemsListView?.Any(i => i.Description == description || i.BusObPublicId == description) == true, 60);
+            AppHost.Run(() => list.ItemTapped.Execute(list.ItemsListView.First(i => i.Description == description || i.BusObPublicId == description)));
             AppHost.WaitFor(() => Shell.Current.CurrentPage?.BindingContext is T);
             return AppHost.Run(() => (T)Shell.Current.CurrentPage.BindingContext);
         }
@@ -334,6 +339,15 @@ namespace iService.Tests
         /// Taps the status with this label on the status selector.
         /// </summary>
         public static void TapStatus(string label) => TapView<StatusItem>(s => s.Label == label);
+
+        /// <summary>
+        /// Taps the button with this text on the page the shell shows.
+        /// </summary>
+        public static void TapButton(string text)
+        {
+            AppHost.WaitFor(() => Find<Button>(Shell.Current.CurrentPage, b => b.Text == text) != null);
+            AppHost.Run(() => ((IButtonController)Find<Button>(Shell.Current.CurrentPage, b => b.Text == text)).SendClicked());
+        }
 
         /// <summary>
         /// Taps the item with this label on the page's task bar.

@@ -108,6 +108,10 @@ namespace iService.Models.LanneviaBusinessObjects
                 }
             }
 
+            // The cached row keeps the owner and the asset status as AssignedToID and Status; the
+            // page reads them as OwnedByID and AssetStatus.
+            readResponse.SetFieldInformation(config.AssignedToID, "OwnedByID", false);
+            readResponse.SetFieldInformation(config.Status, "AssetStatus", false);
             return new BasePage(new ConfigurationItemViewModel(readResponse));
         }
 

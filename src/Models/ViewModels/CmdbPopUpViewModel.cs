@@ -247,8 +247,8 @@ namespace iService.Models.ViewModels
             var page = new BarcodeScannerPage();
 
             // Subscribe before pushing the scanner so a scan result cannot arrive unheard. The
-            // handler unsubscribes and closes the scanner after the first message, even if it was
-            // empty.
+            // handler unsubscribes after the first message, even if it was empty; the scanner
+            // closes itself.
             MessagingCenter.Subscribe<string>(this, "ScanConfigurationItem", messageSender =>
             {
                 if (!string.IsNullOrEmpty(messageSender))
@@ -260,7 +260,6 @@ namespace iService.Models.ViewModels
                 }
 
                 MessagingCenter.Unsubscribe<string>(this, "ScanConfigurationItem");
-                PopupNavigation.Instance.RemovePageAsync(page);
             });
 
             await PopupNavigation.Instance.PushAsync(page);
@@ -315,11 +314,12 @@ namespace iService.Models.ViewModels
 
         private async Task Process()
         {
+            var activityPopup = new ActivityPopup();
             try
             {
-                // The activity popup is pushed first and always popped at the end of Process,
+                // The activity popup is pushed first and always removed at the end of Process,
                 // whether the search found items, found none, or threw.
-                await PopupNavigation.Instance.PushAsync(new ActivityPopup()).ConfigureAwait(false);
+                await PopupNavigation.Instance.PushAsync(activityPopup).ConfigureAwait(false);
                 ActivityPopupViewModel.Instance.Message = $"{AppResources.Searching}...";
 
                 if (!string.IsNullOrEmpty(SearchText))
@@ -411,8 +411,9 @@ namespace iService.Models.ViewModels
                 Display.DisplayMessage(AppResources.LoginError, exception.Message, AppResources.OK);
             }
 
-            // This pop balances the ActivityPopup pushed at the start of Process.
-            await PopupNavigation.Instance.PopAsync();
+            // This removal balances the ActivityPopup pushed at the start of Process; the list of
+            // several matches may be on top of it by now.
+            await PopupNavigation.Instance.RemovePageAsync(activityPopup);
         }
 
         private static List<ConfigurationItem> SearchConfigItem(string searchText)

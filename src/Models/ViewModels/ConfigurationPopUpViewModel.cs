@@ -49,6 +49,8 @@ namespace iService.Models.ViewModels
 
 		public string AssetStatus => _configurationItem?.Status;
 
+		public string SerialNumber => _configurationItem?.SerialNumber;
+
 		public string Barcode => _configurationItem?.Barcode;
 
 		/// <summary>

@@ -1,0 +1,188 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using iService.Controls;
+using iService.Helpers.Sqlite;
+using iService.Models;
+using iService.Models.ViewModels;
+using iService.Views.ConfigurationItem;
+using Rg.Plugins.Popup.Services;
+using SkiaSharp;
+using Xamarin.Forms;
+using Xunit;
+using ConfigurationItem = iService.Models.BusinessObjects.Major.ConfigurationItem;
+
+namespace iService.Tests
+{
+    public class ApprovalAndConfigItemTests
+    {
+        private const string Laptop = "6bb8f77671b23f3a4e301593417bb802d76b10a5bd";
+        private const string Printer = "ee59c9bbb8176ee96203f6449c7289ef067e39170b";
+        private const string SamRivera = "0250fd00aa0274b4a0f833d24d047318cb98dac364";
+
+        [Fact]
+        public void TechnicianDecidesApprovalsAndViewsTheirParent()
+        {
+            var app = Steps.Ready();
+            var (approve, approveId, parentId) = NewApproval();
+            var (deny, denyId, _) = NewApproval();
+            var me = AppHost.Run(() => StaticData.Instance.ActiveUser.RecordId);
+
+            var approval = Steps.Open<ApprovalViewModel>(app, "Approvals", approve);
+            Steps.TapTaskBar(approval, "Information");
+            var popup = AppHost.Run(() => PopupNavigation.Instance.PopupStack.Last());
+            Assert.True(Steps.Shows(popup, "Parent ChangeRequest " + parentId) && Steps.Shows(popup, "Sam Rivera") && Steps.Shows(popup, "Facilities Dispatch"));
+            Assert.True(Steps.Shows(popup, "Waiting for approval") && Steps.Shows(popup, "Parent of " + approve));
+            AppHost.Run(() => approval.Close.Execute(null));
+
+            AppHost.Run(() => Steps.Find<CustomEditor>(Shell.Current.CurrentPage, e => e.HeaderText == "Comments").Text = "Budget agreed");
+            Steps.TapButton("Approve");
+            var approved = Steps.Server("Approval", approveId, r => r.ReadFieldInformation("Status") == "Approved");
+            Assert.Equal(me, approved.ReadFieldInformation("ActualApprovedByID"));
+            Assert.Equal("Budget agreed", approved.ReadFieldInformation("ApproverComment"));
+            Assert.NotEmpty(approved.ReadFieldInformation("WhenApprovedDenied"));
+            AppHost.WaitFor(() => !Steps.Find<Button>(Shell.Current.CurrentPage, b => b.Text == "Deny").IsEnabled);
+
+            approval = Steps.Open<ApprovalViewModel>(app, "Approvals", deny);
+            Steps.TapButton("Deny");
+            Steps.Server("Approval", denyId, r => r.ReadFieldInformation("Status") == "Denied");
+        }
+
+        [Fact]
+        public void TechnicianChangesConfigItemStatus()
+        {
+            var app = Steps.Ready();
+            var before = Steps.Server("ConfigurationItem", Laptop, r => true).ReadFieldInformation("LastModifiedDateTime");
+            var item = Steps.Open<ConfigurationItemViewModel>(app, "Configuration items", "LT-0001");
+
+            AppHost.Run(() => item.StatusTapped.Execute(null));
+            Steps.TapStatus("Down");
+            var saved = Steps.Server("ConfigurationItem", Laptop, r => r.ReadFieldInformation("LastModifiedDateTime") != before);
+            Assert.Equal("Down", saved.ReadFieldInformation("AssetStatus"));
+        }
+
+        [Fact]
+        public void TechnicianFindsConfigItemsBySearchAndScanAndEditsOne()
+        {
+            var app = Steps.Ready();
+            Scan(AppHost.DeviceFolder, "PR-0003");
+            var item = Steps.Open<ConfigurationItemViewModel>(app, "Configuration items", "LT-0001");
+            Steps.TapTaskBar(item, "Edit");
+            var cmdb = AppHost.Run(() => (CmdbPopUpViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext);
+
+            AppHost.Run(() =>
+            {
+                cmdb.SearchText = "Facilities Dispatch";
+                cmdb.Search.Execute(null);
+            });
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.Last() is CMDBPopUpList);
+            AppHost.Run(() =>
+            {
+                var found = (CMDBPopUpListViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+                Assert.Equal(new[] { "PC-0002", "PR-0003" }, found.ItemSource.Select(c => c.FriendlyName).OrderBy(n => n));
+                found.ItemTapped.Execute(found.ItemSource.First(c => c.FriendlyName == "PC-0002"));
+            });
+            AppHost.WaitFor(() => cmdb.FriendlyName == "PC-0002" && PopupNavigation.Instance.PopupStack.Last().BindingContext == cmdb);
+
+            AppHost.Run(() => cmdb.OpenBarCodeScanner.Execute(null));
+            AppHost.WaitFor(() => cmdb.FriendlyName == "PR-0003" && PopupNavigation.Instance.PopupStack.Last().BindingContext == cmdb);
+            AppHost.Run(() => cmdb.UserTapped.Execute(null));
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.Last().BindingContext is UserListViewModel);
+            AppHost.Run(() =>
+            {
+                var users = (UserListViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+                users.ItemTapped.Execute(users.ItemSource.First(u => u.FullName == "Alex Morgan"));
+            });
+            AppHost.Run(() => cmdb.CustomerTapped.Execute(null));
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.Last().BindingContext is CustomerListViewModel);
+            AppHost.Run(() =>
+            {
+                var customers = (CustomerListViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+                customers.ItemTapped.Execute(customers.ItemSource.First(c => c.FullName == "Chris Diaz"));
+            });
+            AppHost.Run(() => cmdb.StatusTapped.Execute(null));
+            Steps.Pick<StatusListItem>(s => s.Status == "In Repair");
+            var name = "Printer " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            AppHost.Run(() =>
+            {
+                cmdb.FriendlyName = name;
+                cmdb.Save.Execute(null);
+            });
+
+            var saved = Steps.Server("ConfigurationItem", Printer, r => r.ReadFieldInformation("FriendlyName") == name);
+            var me = AppHost.Run(() => StaticData.Instance.ActiveUser.RecordId);
+            Assert.Equal(me, saved.ReadFieldInformation("OwnedByID"));
+            Assert.Equal("754e456f1cd358c920201ce3c2f87121cb8753da0d", saved.ReadFieldInformation("PrimaryUserRecID"));
+            Assert.Equal("In Repair", saved.ReadFieldInformation("AssetStatus"));
+            var stored = AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<ConfigurationItem>().Single(c => c.BusObRecId == Printer));
+            Assert.Equal((name, me, "Chris Diaz", "In Repair"), (stored.FriendlyName, stored.AssignedToID, stored.PrimaryUserName, stored.Status));
+        }
+
+        [Fact]
+        public void TechnicianViewsMoreInformationOnConfigItem()
+        {
+            var app = Steps.Ready();
+            var item = Steps.Open<ConfigurationItemViewModel>(app, "Configuration items", "LT-0001");
+            Steps.TapTaskBar(item, "Information");
+            var popup = AppHost.Run(() => PopupNavigation.Instance.PopupStack.Last());
+            foreach (var text in new[] { "Alex Morgan", "Computer", "LT-0001", "Laptop", "lt-0001", "Dell", "Active", "SN-LT-0001" })
+                Assert.True(Steps.Shows(popup, text), text + " is not shown");
+        }
+
+        [Fact]
+        public void OnlyTheOwnerChangesAConfigItemAndASearchNeedsAMatch()
+        {
+            var app = Steps.Ready();
+            var item = Steps.Open<ConfigurationItemViewModel>(app, "Configuration items", "PC-0002", true);
+            AppHost.Run(() => item.StatusTapped.Execute(null));
+            Steps.Dismiss("You cannot action this task");
+
+            Steps.TapTaskBar(item, "Edit");
+            var cmdb = AppHost.Run(() => (CmdbPopUpViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext);
+            AppHost.Run(() =>
+            {
+                cmdb.SearchText = "XX-9999";
+                cmdb.Search.Execute(null);
+            });
+            Steps.Dismiss("No config items found");
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.Last().BindingContext == cmdb);
+            Assert.Equal("PC-0002", cmdb.FriendlyName);
+        }
+
+        /// <summary>
+        /// An approval for amorgan, waiting, under a new change request of Sam Rivera's; its details
+        /// are new.
+        /// </summary>
+        private static (string Details, string RecId, string ParentPublicId) NewApproval()
+        {
+            var details = "Approve change " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var me = AppHost.Run(() => StaticData.Instance.ActiveUser.RecordId);
+            var change = Steps.Save("ChangeRequest", ("Title", details), ("ShortDescription", "Parent of " + details), ("Description", "Swap the core switch"),
+                ("Status", "Waiting for approval"), ("OwnedBy", "Sam Rivera"), ("OwnedByID", SamRivera), ("OwnedByTeam", "Facilities Dispatch"),
+                ("OwnedByEmail", "srivera@company.example"));
+            var approval = Steps.Save("Approval", ("Details", details), ("Status", "Waiting"), ("ApproverID", me), ("ApproverName", "Alex Morgan"),
+                ("Deadline", DateTime.Now.AddDays(2).ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US"))),
+                ("ParentRecID", change.BusObRecId), ("ParentTypeID", Steps.BusObId("ChangeRequest")), ("ParentTypeName", "ChangeRequest"),
+                ("ParentPublicID", change.BusObPublicId));
+            return (details, approval.BusObRecId, change.BusObPublicId);
+        }
+
+        /// <summary>
+        /// Puts a picture of a QR code with the text in the device's camera folder.
+        /// </summary>
+        private static void Scan(string folder, string text)
+        {
+            var pixels = new ZXing.BarcodeWriterPixelData
+            {
+                Format = ZXing.BarcodeFormat.QR_CODE,
+                Options = new ZXing.Common.EncodingOptions { Width = 200, Height = 200 }
+            }.Write(text);
+            using var bitmap = new SKBitmap(new SKImageInfo(pixels.Width, pixels.Height, SKColorType.Bgra8888));
+            Marshal.Copy(pixels.Pixels, 0, bitmap.GetPixels(), pixels.Pixels.Length);
+            using var png = SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Png, 100);
+            Directory.CreateDirectory(Path.Combine(folder, "Camera"));
+            File.WriteAllBytes(Path.Combine(folder, "Camera", "scan.png"), png.ToArray());
+        }
+    }
+}
