@@ -24,8 +24,8 @@ namespace iService.Tests
         public void TechnicianTakesOwnershipAndStartsTask()
         {
             var app = Steps.Ready();
-            var (title, recId) = NewTask(null);
-            NewTask(null);
+            var (title, recId) = NewTask(null, null);
+            NewTask(null, null);
             var task = Steps.Open<TaskViewModel>(app, "Tasks", title, true);
 
             AppHost.Run(() => task.StatusTapped.Execute(null));
@@ -47,8 +47,8 @@ namespace iService.Tests
         {
             var app = Steps.Ready();
             var me = AppHost.Run(() => StaticData.Instance.ActiveUser.RecordId);
-            var (title, recId) = NewTask(me, "In Progress");
-            NewTask(me, "In Progress");
+            var (title, recId) = NewTask(me, "Alex Morgan", "In Progress");
+            NewTask(me, "Alex Morgan", "In Progress");
             var task = Steps.Open<TaskViewModel>(app, "Tasks", title);
 
             AppHost.Run(() => task.StatusTapped.Execute(null));
@@ -72,8 +72,8 @@ namespace iService.Tests
         {
             var app = Steps.Ready();
             var me = AppHost.Run(() => StaticData.Instance.ActiveUser.RecordId);
-            var (closeTitle, closeId) = NewTask(me, "In Progress");
-            var (handTitle, handId) = NewTask(me, "In Progress");
+            var (closeTitle, closeId) = NewTask(me, "Alex Morgan", "In Progress");
+            var (handTitle, handId) = NewTask(me, "Alex Morgan", "In Progress");
 
             var task = Steps.Open<TaskViewModel>(app, "Tasks", closeTitle);
             Close(task, "Completed", "Fuser replaced");
@@ -95,13 +95,15 @@ namespace iService.Tests
         {
             var app = Steps.Ready();
             var me = AppHost.Run(() => StaticData.Instance.ActiveUser.RecordId);
-            var (title, recId) = NewTask(me, "In Progress", ("Cost", "42.50"), ("TimeSpent", "1.5"), ("TrackTime", "True"));
-            NewTask(me);
+            var (title, recId) = NewTask(me, "Alex Morgan", "In Progress", ("Supplier", "Acme Parts"), ("Cost", "42.50"), ("TimeSpent", "1.5"),
+                ("TrackTime", "True"));
+            NewTask(me, "Alex Morgan");
             var task = Steps.Open<TaskViewModel>(app, "Tasks", title);
 
             Steps.TapTaskBar(task, "Information");
             var popup = AppHost.Run(() => PopupNavigation.Instance.PopupStack.Last());
-            Assert.True(Steps.Shows(popup, "Alex Morgan") && Steps.Shows(popup, "42.50") && Steps.Shows(popup, "1.5") && Steps.Shows(popup, "YES"));
+            foreach (var text in new[] { "Alex Morgan", "1st Level Support", "Acme Parts", "42.50", "1.5", "YES" })
+                Assert.True(Steps.Shows(popup, text), text + " is not shown");
 
             Steps.TapView<PersonSelector>(p => true);
             AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.Last() is Views.User.UserList);
@@ -125,8 +127,8 @@ namespace iService.Tests
         {
             var app = Steps.Ready();
             var me = AppHost.Run(() => StaticData.Instance.ActiveUser.RecordId);
-            var (title, _) = NewTask(me);
-            NewTask(me);
+            var (title, _) = NewTask(me, "Alex Morgan");
+            NewTask(me, "Alex Morgan");
             var task = Steps.Open<TaskViewModel>(app, "Tasks", title);
 
             Steps.TapTaskBar(task, "Parent");
@@ -146,8 +148,8 @@ namespace iService.Tests
         {
             var app = Steps.Ready();
             var me = AppHost.Run(() => StaticData.Instance.ActiveUser.RecordId);
-            var (colleagues, _) = NewTask(SamRivera);
-            var (mine, recId) = NewTask(me, "In Progress");
+            var (colleagues, _) = NewTask(SamRivera, "Sam Rivera");
+            var (mine, recId) = NewTask(me, "Alex Morgan", "In Progress");
 
             var task = Steps.Open<TaskViewModel>(app, "Tasks", colleagues, true);
             AppHost.Run(() => task.StatusTapped.Execute(null));
@@ -176,8 +178,8 @@ namespace iService.Tests
         public void MailAndCallNeedTheOwnersDetails()
         {
             var app = Steps.Ready();
-            var (unowned, _) = NewTask(null);
-            var (stranger, _) = NewTask(Guid.NewGuid().ToString("N"));
+            var (unowned, _) = NewTask(null, null);
+            var (stranger, _) = NewTask(Guid.NewGuid().ToString("N"), "Former colleague");
 
             var task = Steps.Open<TaskViewModel>(app, "Tasks", unowned, true);
             AppHost.Run(() => task.OpenTaskMail.Execute(null));
@@ -211,7 +213,7 @@ namespace iService.Tests
         /// A task of the 1st Level Support team under a new incident of Sam Rivera's, owned by the
         /// given user (none when null); its title is new.
         /// </summary>
-        private static (string Title, string RecId) NewTask(string ownerId, string status = "New", params (string, string)[] more)
+        private static (string Title, string RecId) NewTask(string ownerId, string owner, string status = "New", params (string, string)[] more)
         {
             var title = "Task " + Guid.NewGuid().ToString("N").Substring(0, 8);
             var incidentId = Steps.BusObId("Incident");
@@ -221,7 +223,7 @@ namespace iService.Tests
             var recId = Steps.Save("Task", more.Concat(new[]
             {
                 ("Title", title), ("Description", "Replace the fuser"), ("Status", status), ("AssignedTeam", "1st Level Support"), ("AssignedTeamID", FirstLevel),
-                ("AssignedToID", ownerId ?? string.Empty), ("AssignedTo", ownerId == SamRivera ? "Sam Rivera" : ownerId == null ? string.Empty : "Alex Morgan"),
+                ("AssignedToID", ownerId ?? string.Empty), ("AssignedTo", owner ?? string.Empty),
                 ("ParentRecID", incident.BusObRecId), ("ParentTypeID", incidentId), ("ParentTypeName", "Incident"), ("ParentPublicID", incident.BusObPublicId)
             }).ToArray());
             return (title, recId.BusObRecId);
