@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using iService.Host;
 using Xamarin.Forms;
@@ -37,6 +38,8 @@ namespace iService.Tests
             Environment.SetEnvironmentVariable("ISERVICE_ZOHO_URL", "http://" + Server + "/crm/v2");
             prepareDevice?.Invoke(folder);
             HostPlatform.Init();
+            // The work that an earlier test left running (its busy popup still up) ends first.
+            WaitFor(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any(p => p is Views.Popup.ActivityPopup), 120);
             App app = null;
             Run(() =>
             {
