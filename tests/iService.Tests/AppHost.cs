@@ -36,6 +36,8 @@ namespace iService.Tests
             Environment.SetEnvironmentVariable("ISERVICE_SIGNUP_ENDPOINT", "http://" + Server + "/LanneviaAPI");
             Environment.SetEnvironmentVariable("ISERVICE_ZOHO_URL", "http://" + Server + "/crm/v2");
             prepareDevice?.Invoke(folder);
+            // The app keeps one database connection for the process; a new device opens its own.
+            Helpers.Sqlite.SqlDbBase.Instance = null;
             HostPlatform.Init();
             App app = null;
             Run(() =>

@@ -41,11 +41,13 @@ namespace iService.Models.ViewModels
         public ContentView Toolbar => new Views.ToolBar(this);
 
         /// <summary>
-        /// Gets the refresh command.
+        /// Gets the refresh command: a pull on a list shows a new Events page, read again from the
+        /// local database.
         /// </summary>
         /// <value>The refresh command.</value>
         public ICommand RefreshCommand => new Command(() =>
         {
+            Shell.Current.CurrentItem = new Views.Event.Event();
         });
 
         /// <summary>
