@@ -37,6 +37,8 @@ namespace iService.Tests
             Environment.SetEnvironmentVariable("ISERVICE_SIGNUP_ENDPOINT", "http://" + Server + "/LanneviaAPI");
             Environment.SetEnvironmentVariable("ISERVICE_ZOHO_URL", "http://" + Server + "/crm/v2");
             prepareDevice?.Invoke(folder);
+            // The app keeps one database connection for the process; a new device opens its own.
+            Helpers.Sqlite.SqlDbBase.Instance = null;
             HostPlatform.Init();
             // The work that an earlier test left running (its busy popup still up) ends first.
             WaitFor(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any(p => p is Views.Popup.ActivityPopup), 120);
