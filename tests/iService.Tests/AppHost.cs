@@ -156,7 +156,8 @@ namespace iService.Tests
                 login.Password = password;
                 login.Login.Execute(null);
             });
-            WaitFor(() => app.MainPage is Views.AppShell, 120);
+            // The main screen's first list load shows a spinner that a user waits for.
+            WaitFor(() => app.MainPage is Views.AppShell && Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count == 0, 120);
             return app;
         }
     }

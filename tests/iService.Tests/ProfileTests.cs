@@ -194,7 +194,6 @@ namespace iService.Tests
         public void TechnicianSeesEventsByDay()
         {
             // First the server gets the records (through the app's connector), then a new device downloads them.
-            ClearPopups();
             AppHost.LoginTechnician();
             var mark = Guid.NewGuid().ToString("N").Substring(0, 8);
             var today = DateTime.Today.AddHours(15);
@@ -240,7 +239,6 @@ namespace iService.Tests
         /// </summary>
         private static App Technician(bool download)
         {
-            ClearPopups();
             var app = AppHost.LoginTechnician();
             AppHost.Tap("YES");
             AppHost.Tap(download ? "YES" : "NO");
@@ -251,32 +249,8 @@ namespace iService.Tests
         /// <summary>
         /// A customer logged in to self-service from the login page with the MobilePassword of Customers.json.
         /// </summary>
-        private static App Customer(string email)
-        {
-            ClearPopups();
-            var app = AppHost.Start(folder => File.WriteAllText(Path.Combine(folder, "preferences.json"), "{\"SignUpCompleted\":true}"));
-            AppHost.Run(() =>
-            {
-                var login = (LoginViewModel)app.MainPage.BindingContext;
-                login.LoginSelector.Execute(null);
-                login.CompanyCode = AppHost.CompanyCode;
-                login.Username = email;
-                login.Password = "Welcome1";
-                login.Login.Execute(null);
-            });
-            // The main screen's first list load shows a spinner that a user waits for.
-            AppHost.WaitFor(() => app.MainPage is AppShell && PopupNavigation.Instance.PopupStack.Count == 0, 120);
-            return app;
-        }
+        private static App Customer(string email) => AppHost.LoginCustomer(email, "Welcome1");
 
-        /// <summary>
-        /// Takes away the popups an earlier test left (the popup stack outlives the app).
-        /// </summary>
-        private static void ClearPopups()
-        {
-            Host.HostPlatform.Init();
-            AppHost.Run(() => PopupNavigation.Instance.PopAllAsync());
-        }
 
         /// <summary>
         /// Taps a flyout item of the shell and returns the page it shows.
