@@ -26,6 +26,11 @@ namespace Rg.Plugins.Popup.Services
         {
             private readonly List<PopupPage> _stack = new List<PopupPage>();
 
+            /// <summary>
+            /// The pages being hidden, with the task that takes each off the stack.
+            /// </summary>
+            private readonly Dictionary<PopupPage, Task> _hiding = new Dictionary<PopupPage, Task>();
+
             public IReadOnlyList<PopupPage> PopupStack
             {
                 get
@@ -75,19 +80,50 @@ namespace Rg.Plugins.Popup.Services
                 }
             }
 
+            /// <summary>
+            /// A phone plays the hiding animation before it takes the page off the stack, so until
+            /// then the page stays on top and removing it again waits for the same removal.
+            /// </summary>
             public Task RemovePageAsync(PopupPage page, bool animate = true)
             {
                 lock (_stack)
                 {
-                    if (!_stack.Remove(page))
+                    if (_hiding.TryGetValue(page, out var hiding))
+                    {
+                        return hiding;
+                    }
+
+                    if (!_stack.Contains(page))
                     {
                         return Task.FromException(new InvalidOperationException("The popup page is not shown."));
                     }
+
+                    if (animate)
+                    {
+                        return _hiding[page] = HideAfterAnimationAsync(page);
+                    }
+                }
+
+                Hide(page);
+                return Task.CompletedTask;
+            }
+
+            private async Task HideAfterAnimationAsync(PopupPage page)
+            {
+                await Task.Yield();
+                Hide(page);
+            }
+
+            private void Hide(PopupPage page)
+            {
+                lock (_stack)
+                {
+                    _stack.Remove(page);
+                    _hiding.Remove(page);
                 }
 
                 page.SendDisappearing();
                 page.Parent = null;
-                return Task.CompletedTask;
             }
         }
     }

@@ -1,0 +1,305 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using iService.Connector.Model;
+using iService.Controls;
+using iService.Helpers.LanneviaConnector;
+using iService.Helpers.Sqlite;
+using iService.Models;
+using iService.Models.BusinessObjects.Major;
+using iService.Models.ViewModels;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xunit;
+
+namespace iService.Tests
+{
+    /// <summary>
+    /// The technician's work lists and incidents (issue 12): J23, J25–J32 and a change made offline.
+    /// </summary>
+    public class IncidentTests
+    {
+
+        [Fact]
+        public void ListsOwnAndTeamItemsFromTheFlyoutAndOpensOne()
+        {
+            Ready();
+            var unowned = TeamIncident();
+            var lists = new[]
+            {
+                ("Approvals", "My approvals", "Teams approvals"),
+                ("Tasks", "My tasks", "Team task"),
+                ("Work order", "My work orders", "Teams work orders"),
+                ("Configuration items", "My configs", "Team config items"),
+                ("Incidents", "My incidents", "Teams incidents")
+            };
+            foreach (var (menu, mine, team) in lists)
+            {
+                Flyout(menu);
+                List(mine);
+                TapItem(team);
+                List(team);
+            }
+
+            var incidents = List("Teams incidents");
+            AppHost.Run(() => incidents.RefreshCommand.Execute(null));
+            AppHost.WaitFor(() => incidents.ItemsListView.Any(i => i.Description == unowned));
+            TapItem("My incidents");
+            Assert.DoesNotContain(List("My incidents").ItemsListView, i => i.Description == unowned);
+
+            Flyout("Configuration items");
+            Assert.Equal(new[] { "LT-0001" }, List("My configs").ItemsListView.Select(i => i.BusObPublicId));
+            TapItem("Team config items");
+            var cis = List("Team config items");
+            Assert.Subset(cis.ItemsListView.Select(i => i.BusObPublicId).ToHashSet(), new HashSet<string> { "LT-0001", "PC-0002", "PR-0003" });
+            AppHost.Run(() => cis.ItemTapped.Execute(cis.ItemsListView.Single(i => i.BusObPublicId == "PC-0002")));
+            Assert.Equal("PC-0002", Page<ConfigurationItemViewModel>().FriendlyName);
+
+            Flyout("Incidents");
+            TapItem("Teams incidents");
+            Open(unowned);
+        }
+
+        [Fact]
+        public void LogsNewIncident()
+        {
+            Ready();
+            TapItem("New incident");
+            var form = Page<NewIncidentViewModel>();
+            AppHost.Run(() => form.Save.Execute(null));
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Missing fields"));
+            Assert.Contains("Requestor", AppHost.Run(AppHost.Screen));
+            AppHost.Tap("OK");
+
+            var first = NewIncident(form, "Lee");
+            TapItem("New incident");
+            var second = NewIncident(Page<NewIncidentViewModel>(), "Diaz");
+
+            var list = Page<MainScreenViewModel>();
+            AppHost.WaitFor(() => list.ItemsListView?.Count(i => i.Description == first || i.Description == second) == 2);
+            foreach (var text in new[] { first, second })
+            {
+                var row = Local(text);
+                Assert.Matches("^[0-9a-f]{42}$", row.BusObRecId);
+                var stored = AppHost.Run(() => LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectByRecIdV1(row.BusObId, row.BusObRecId));
+                Assert.Equal(text + " in room 101", stored.ReadFieldInformation("Description"));
+                Assert.Equal(Me, stored.ReadFieldInformation("AssignedToID"));
+                Assert.Equal("Phone", stored.ReadFieldInformation("CallSource"));
+                Assert.Equal("Laptop repair", stored.ReadFieldInformation("Subcategory"));
+                Assert.NotEmpty(stored.ReadFieldInformation("Priority"));
+            }
+
+            Assert.NotEqual(Local(first).ReadFieldInformation("CustomerRecID"), Local(second).ReadFieldInformation("CustomerRecID"));
+            Assert.Empty(AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<BusinessObjectUploadModel>().ToList()));
+        }
+
+        /// <summary>
+        /// Fills in and saves the open new-incident form: customer, classification, texts.
+        /// </summary>
+        private static string NewIncident(NewIncidentViewModel incident, string customer)
+        {
+            var text = "Printer jam " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            TapItem("Customer");
+            AppHost.Run(() => Popup<CustomerViewModel>().CustomerTapped.Execute(null));
+            AppHost.WaitFor(() => Popup<CustomerListViewModel>() != null);
+            AppHost.Run(() =>
+            {
+                var list = Popup<CustomerListViewModel>();
+                list.SearchText = customer;
+                list.Search.Execute(null);
+            });
+            Pick<Customer>(c => c.LastName == customer);
+            AppHost.Tap("SAVE");
+            AppHost.Tap("YES");
+            CloseTop();
+
+            TapItem("Classification");
+            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenSource.Execute(null));
+            Pick<LookupTableListItem>(i => i.LookupTableItem == "Phone");
+            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenService.Execute(null));
+            Pick<LookupTableListItem>(i => i.LookupTableItem == "Desktop Support");
+            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenCategory.Execute(null));
+            Pick<LookupTableListItem>(i => i.LookupTableItem == "Hardware");
+            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenSubCategory.Execute(null));
+            Pick<LookupTableListItem>(i => i.LookupTableItem == "Laptop repair");
+            AppHost.Run(() => Popup<IncidentClassificationViewModel>().Save.Execute(null));
+            AppHost.Tap("YES");
+            CloseTop();
+
+            AppHost.Run(() =>
+            {
+                incident.ShortDescription = text;
+                incident.Description = text + " in room 101";
+                incident.Save.Execute(null);
+            });
+            AppHost.WaitFor(() => AppHost.Screen().Contains("uploaded"));
+            AppHost.Tap("OK");
+            return text;
+        }
+
+        /// <summary>
+        /// The active user's record id.
+        /// </summary>
+        private static string Me => StaticData.Instance.ActiveUser.RecordId;
+
+        /// <summary>
+        /// The local copy of the incident with this short description.
+        /// </summary>
+        private static ReadResponse Local(string text) => AppHost.Run(() =>
+            SqlDbBase.Instance.DatabaseConnection.Table<ReadResponse>().ToList().Single(r => r.ReadFieldInformation("ShortDescription") == text));
+
+        /// <summary>
+        /// An incident of the 1st Level Support team that nobody owns yet, saved on the server through the
+        /// app's connector as the service desk would log it; returns its short description.
+        /// </summary>
+        private static string TeamIncident()
+        {
+            var text = "Heating off " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            AppHost.Run(() =>
+            {
+                var template = SqlDbBase.Instance.DatabaseConnection.Table<TemplateResponse>().ToList().Single(t => t.BusObName == "Incident");
+                var values = new Dictionary<string, string>
+                {
+                    ["ShortDescription"] = text,
+                    ["Description"] = text + " in building A",
+                    ["Status"] = "New",
+                    ["AssignedTeam"] = "1st Level Support",
+                    ["AssignedTeamID"] = "c14f4ccf814be49631113cf864d527cdbff72a6a96",
+                    ["CreatedDateTime"] = DateTime.Now.ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US"))
+                };
+                var request = new SaveRequest { BusObId = template.BusObId, Fields = template.Fields, Persist = true };
+                foreach (var value in values) request.SetFieldInformation(value.Value, value.Key);
+                LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(request);
+            });
+            return text;
+        }
+
+        /// <summary>
+        /// Opens the incident with this short description from the list shown.
+        /// </summary>
+        private static IncidentViewModel Open(string text)
+        {
+            var list = Page<MainScreenViewModel>();
+            AppHost.WaitFor(() => list.ItemsListView?.Any(i => i.Description == text) == true);
+            AppHost.Run(() => list.ItemTapped.Execute(list.ItemsListView.Single(i => i.Description == text)));
+            AppHost.WaitFor(() => (Shell.Current.CurrentPage.BindingContext as IncidentViewModel)?.ShortDescription == text);
+            return Page<IncidentViewModel>();
+        }
+
+        /// <summary>
+        /// Taps this entry of the flyout menu.
+        /// </summary>
+        private static void Flyout(string label)
+        {
+            AppHost.Run(() =>
+            {
+                var shell = (ShellViewModel)Shell.Current.BindingContext;
+                shell.ItemTapped.Execute(shell.ItemsListView.Single(f => f.Label == label));
+            });
+        }
+
+        /// <summary>
+        /// Waits for the main screen to show the list with this heading.
+        /// </summary>
+        private static MainScreenViewModel List(string heading)
+        {
+            AppHost.WaitFor(() => (Shell.Current.CurrentPage.BindingContext as MainScreenViewModel)?.Heading == heading);
+            return Page<MainScreenViewModel>();
+        }
+
+        /// <summary>
+        /// A technician logged in on a new device, the first download done and the incident list shown.
+        /// </summary>
+        private static MainScreenViewModel Ready(string user = "amorgan")
+        {
+            AppHost.LoginTechnician(user);
+            AppHost.Tap("YES");
+            AppHost.Tap("YES");
+            AppHost.WaitFor(() => !PopupNavigation.Instance.PopupStack.Any(), 120);
+            return Page<MainScreenViewModel>();
+        }
+
+        /// <summary>
+        /// Waits for the shell to show a page whose view model is a T, and returns that view model.
+        /// </summary>
+        private static T Page<T>() where T : class
+        {
+            AppHost.WaitFor(() => Shell.Current?.CurrentPage?.BindingContext is T);
+            return AppHost.Run(() => (T)Shell.Current.CurrentPage.BindingContext);
+        }
+
+        /// <summary>
+        /// The view model of this type on the popup stack, the topmost first; null when none shows one.
+        /// </summary>
+        private static T Popup<T>() where T : class
+        {
+            foreach (var popup in PopupNavigation.Instance.PopupStack.Reverse())
+            {
+                var found = Find<Element>(popup, e => e.BindingContext is T);
+                if (found != null) return (T)found.BindingContext;
+            }
+
+            return null;
+        }
+
+        private static System.Collections.Generic.IEnumerable<string> Tree(Element e)
+        {
+            yield return e.GetType().Name + ":" + e.BindingContext?.GetType().Name;
+            foreach (var c in ((IElementController)e).LogicalChildren) foreach (var t in Tree(c)) yield return t;
+        }
+
+        private static TElement Find<TElement>(Element element, Func<TElement, bool> match) where TElement : Element
+        {
+            if (element is TElement found && match(found)) return found;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                var inner = Find(child, match);
+                if (inner != null) return inner;
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Taps the taskbar or status item with this label on the topmost popup that has one, else on the page.
+        /// </summary>
+        private static void TapItem(string label)
+        {
+            AppHost.WaitFor(() =>
+            {
+                Func<View, bool> match = v => (v as TaskBarItem)?.Label == label || (v as StatusItem)?.Label == label;
+                var item = PopupNavigation.Instance.PopupStack.Reverse().Select(p => Find(p, match)).FirstOrDefault(v => v != null)
+                           ?? Find(Shell.Current.CurrentPage, match);
+                if (item == null) return false;
+                Assert.True(item.IsEnabled, label + " is not enabled");
+                item.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(item);
+                return true;
+            });
+        }
+
+        /// <summary>
+        /// Closes the picker popup on top once the dialogs above it are gone.
+        /// </summary>
+        private static void CloseTop()
+        {
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Popup.BasePopUpPage);
+            AppHost.Run(() => ((Views.Popup.BasePopUpPage)PopupNavigation.Instance.PopupStack.Last()).Close.Execute(null));
+        }
+
+        /// <summary>
+        /// Taps the first row that matches in a list on the topmost popup.
+        /// </summary>
+        private static void Pick<T>(Func<T, bool> match)
+        {
+            AppHost.WaitFor(() =>
+            {
+                var top = PopupNavigation.Instance.PopupStack.LastOrDefault();
+                var list = top == null ? null : Find<ListView>(top, l => l.ItemsSource?.OfType<T>().Any(match) == true);
+                if (list == null) return false;
+                var rows = list.ItemsSource.Cast<object>().ToList();
+                list.NotifyRowTapped(rows.IndexOf(rows.OfType<T>().First(match)), null);
+                return true;
+            });
+        }
+    }
+}
