@@ -24,7 +24,7 @@ namespace iService.Tests
         public void ListsOwnAndTeamItemsFromTheFlyoutAndOpensOne()
         {
             Ready();
-            var unowned = TeamIncident();
+            var unowned = ServiceDeskIncident();
             var lists = new[]
             {
                 ("Approvals", "My approvals", "Teams approvals"),
@@ -79,9 +79,8 @@ namespace iService.Tests
             AppHost.WaitFor(() => list.ItemsListView?.Count(i => i.Description == first || i.Description == second) == 2);
             foreach (var text in new[] { first, second })
             {
-                var row = Local(text);
-                Assert.Matches("^[0-9a-f]{42}$", row.BusObRecId);
-                var stored = AppHost.Run(() => LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectByRecIdV1(row.BusObId, row.BusObRecId));
+                Assert.Matches("^[0-9a-f]{42}$", AppHost.Run(() => Local(text)).BusObRecId);
+                var stored = AppHost.Run(() => Server(text));
                 Assert.Equal(text + " in room 101", stored.ReadFieldInformation("Description"));
                 Assert.Equal(Me, stored.ReadFieldInformation("AssignedToID"));
                 Assert.Equal("Phone", stored.ReadFieldInformation("CallSource"));
@@ -89,8 +88,201 @@ namespace iService.Tests
                 Assert.NotEmpty(stored.ReadFieldInformation("Priority"));
             }
 
-            Assert.NotEqual(Local(first).ReadFieldInformation("CustomerRecID"), Local(second).ReadFieldInformation("CustomerRecID"));
+            Assert.NotEqual(AppHost.Run(() => Local(first)).ReadFieldInformation("CustomerRecID"), AppHost.Run(() => Local(second)).ReadFieldInformation("CustomerRecID"));
             Assert.Empty(AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<BusinessObjectUploadModel>().ToList()));
+        }
+
+        [Fact]
+        public void TakesOwnershipAndMovesIncidentsThroughTheirStatuses()
+        {
+            Ready();
+            var unowned = ServiceDeskIncident();
+            var own = Log();
+
+            TapItem("Teams incidents");
+            var list = List("Teams incidents");
+            AppHost.Run(() => list.RefreshCommand.Execute(null));
+            var incident = Open(unowned);
+            AppHost.Run(() => incident.StatusTapped.Execute(null));
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Take ownership"));
+            AppHost.Tap("YES");
+            Pick<LookupTableListItem>(t => t.LookupTableItem == "DEMO TEAM");
+            Choose("Accept on site", unowned, "Accept on Site");
+            Move(incident, "Drive to site", unowned, "Drive to Site");
+            Move(incident, "Arrive on site", unowned, "Arrive on Site");
+            Move(incident, "In progress", unowned, "In Progress");
+            var taken = AppHost.Run(() => Server(unowned));
+            Assert.Equal(Me, taken.ReadFieldInformation("AssignedToID"));
+            Assert.Equal("DEMO TEAM", taken.ReadFieldInformation("AssignedTeam"));
+
+            Flyout("Incidents");
+            incident = Open(own);
+            AppHost.Run(() => incident.StatusTapped.Execute(null));
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Incidents.IncidentStatusSelector);
+            Assert.Equal(new[] { "Accept on site", "Accept remote" }, AppHost.Run(() => Enabled(PopupNavigation.Instance.PopupStack.Last()).ToArray()));
+            AppHost.Run(() => PopupNavigation.Instance.PopAsync());
+            Move(incident, "Accept remote", own, "Accept Remote");
+            Move(incident, "In progress", own, "In Progress");
+        }
+
+        [Fact]
+        public void PendsAnIncident()
+        {
+            Ready();
+            var text = Log();
+            var incident = InProgress(text);
+            AppHost.Run(() => incident.StatusTapped.Execute(null));
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Incidents.IncidentStatusSelector);
+            TapItem("Pending");
+            AppHost.WaitFor(() => incident.PendEnabled && !PopupNavigation.Instance.PopupStack.Any());
+            AppHost.Run(() => incident.OpenPendingReason.Execute(null));
+            Pick<LookupTableListItem>(r => r.LookupTableItem == "Awaiting Parts");
+            AppHost.Run(() => incident.PendingDescription = "Waiting for a new fuser");
+
+            AppHost.Run(() => incident.Pend.Execute(null));
+            PickDate(DateTime.Today);
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Date incorrect"));
+            AppHost.Tap("OK");
+            AppHost.Run(() => incident.Pend.Execute(null));
+            PickDate(DateTime.Today.AddDays(3));
+
+            AppHost.WaitFor(() => Server(text).ReadFieldInformation("Status") == "Pending" && !PopupNavigation.Instance.PopupStack.Any());
+            var stored = AppHost.Run(() => Server(text));
+            Assert.Equal("Awaiting Parts", stored.ReadFieldInformation("PendingReason"));
+            Assert.Equal("Waiting for a new fuser", stored.ReadFieldInformation("PendingDescription"));
+            Assert.Equal(DateTime.Today.AddDays(3), DateTime.Parse(stored.ReadFieldInformation("ReviewByDeadline")).Date);
+        }
+
+        [Fact]
+        public void ResolvesAnIncident()
+        {
+            Ready();
+            var text = Log();
+            var incident = InProgress(text);
+            AppHost.Run(() => incident.StatusTapped.Execute(null));
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Incidents.IncidentStatusSelector);
+            TapItem("Resolved");
+            AppHost.WaitFor(() => incident.ResolveEnabled && !PopupNavigation.Instance.PopupStack.Any());
+            AppHost.Run(() => incident.OpenResolutionCause.Execute(null));
+            Pick<LookupTableListItem>(r => r.LookupTableItem == "Hardware Failure");
+
+            AppHost.Run(() => incident.Resolve.Execute(null));
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Closure description missing"));
+            AppHost.Tap("OK");
+            AppHost.Run(() =>
+            {
+                incident.Billable = true;
+                incident.CloseDescription = "Replaced the fuser";
+                incident.Resolve.Execute(null);
+            });
+
+            AppHost.WaitFor(() => Server(text).ReadFieldInformation("Status") == "Resolved" && !PopupNavigation.Instance.PopupStack.Any());
+            var stored = AppHost.Run(() => Server(text));
+            Assert.Equal("Hardware Failure", stored.ReadFieldInformation("Cause"));
+            Assert.Equal("Replaced the fuser", stored.ReadFieldInformation("CloseDescription"));
+            Assert.Equal("True", stored.ReadFieldInformation("Billable"));
+        }
+
+        [Fact]
+        public void IncidentWithOpenTasksIsNotResolved()
+        {
+            Ready();
+            var text = ServiceDeskIncident(("AssignedTo", "Alex Morgan"), ("AssignedToID", "1cc3e89a46bb116ce045650619ea6b8c5cf5fe1ff7"), ("Status", "In Progress"), ("HasNoOpenTasks", "False"));
+            var list = Page<MainScreenViewModel>();
+            AppHost.Run(() => list.RefreshCommand.Execute(null));
+            var incident = Open(text);
+            AppHost.Run(() => incident.StatusTapped.Execute(null));
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Incidents.IncidentStatusSelector);
+            TapItem("Resolved");
+            AppHost.WaitFor(() => incident.ResolveEnabled && !PopupNavigation.Instance.PopupStack.Any());
+            AppHost.Run(() =>
+            {
+                incident.Cause = "Unknown";
+                incident.CloseDescription = "Done";
+                incident.Resolve.Execute(null);
+            });
+
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Tasks incomplete"));
+            AppHost.Tap("OK");
+            Assert.Equal("PreResolve", AppHost.Run(() => incident.Status));
+            Assert.Equal("In Progress", AppHost.Run(() => Server(text)).ReadFieldInformation("Status"));
+        }
+
+        /// <summary>
+        /// Logs an incident and opens it, then moves it to In Progress (accepted remotely).
+        /// </summary>
+        private static IncidentViewModel InProgress(string text)
+        {
+            var incident = Open(text);
+            Move(incident, "Accept remote", text, "Accept Remote");
+            Move(incident, "In progress", text, "In Progress");
+            return incident;
+        }
+
+        /// <summary>
+        /// Taps the date on the calendar popup twice, as the calendar asks.
+        /// </summary>
+        private static void PickDate(DateTime date)
+        {
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Popup.Calender);
+            AppHost.Run(() =>
+            {
+                var calendar = Find<XamForms.Controls.Calendar>(PopupNavigation.Instance.PopupStack.Last(), c => true);
+                for (var tap = 0; tap < 2; tap++)
+                {
+                    calendar.SelectedDate = date;
+                    calendar.DateCommand.Execute(date);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Taps the status icon, then this status in the selector, and waits for the server to hold the status.
+        /// </summary>
+        private static void Move(IncidentViewModel incident, string label, string text, string status)
+        {
+            AppHost.Run(() => incident.StatusTapped.Execute(null));
+            Choose(label, text, status);
+        }
+
+        /// <summary>
+        /// Taps this status in the selector once it shows, and waits for the server to hold the status.
+        /// </summary>
+        private static void Choose(string label, string text, string status)
+        {
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Incidents.IncidentStatusSelector);
+            TapItem(label);
+            AppHost.WaitFor(() => Server(text).ReadFieldInformation("Status") == status && !PopupNavigation.Instance.PopupStack.Any());
+        }
+
+        /// <summary>
+        /// The labels of the status items a user can tap under this element.
+        /// </summary>
+        private static IEnumerable<string> Enabled(Element element)
+        {
+            if (element is StatusItem item && item.IsEnabled) yield return item.Label;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                foreach (var label in Enabled(child))
+                    yield return label;
+        }
+
+        /// <summary>
+        /// Logs a new incident from the list's taskbar for Pat Lee; returns its short description.
+        /// </summary>
+        private static string Log()
+        {
+            TapItem("New incident");
+            return NewIncident(Page<NewIncidentViewModel>(), "Lee");
+        }
+
+        /// <summary>
+        /// The server's record of the incident with this short description, read through the app's connector
+        /// (on the UI thread, as Local).
+        /// </summary>
+        private static ReadResponse Server(string text)
+        {
+            var row = Local(text);
+            return LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectByRecIdV1(row.BusObId, row.BusObRecId);
         }
 
         /// <summary>
@@ -143,32 +335,29 @@ namespace iService.Tests
         private static string Me => StaticData.Instance.ActiveUser.RecordId;
 
         /// <summary>
-        /// The local copy of the incident with this short description.
+        /// The local copy of the incident with this short description (call it on the UI thread).
         /// </summary>
-        private static ReadResponse Local(string text) => AppHost.Run(() =>
-            SqlDbBase.Instance.DatabaseConnection.Table<ReadResponse>().ToList().Single(r => r.ReadFieldInformation("ShortDescription") == text));
+        private static ReadResponse Local(string text) =>
+            SqlDbBase.Instance.DatabaseConnection.Table<ReadResponse>().ToList().Single(r => r.ReadFieldInformation("ShortDescription") == text);
 
         /// <summary>
-        /// An incident of the 1st Level Support team that nobody owns yet, saved on the server through the
-        /// app's connector as the service desk would log it; returns its short description.
+        /// An incident of the 1st Level Support team, nobody's unless the fields say so, saved on the server
+        /// through the app's connector as the service desk would log it; returns its short description.
         /// </summary>
-        private static string TeamIncident()
+        private static string ServiceDeskIncident(params (string Name, string Value)[] fields)
         {
             var text = "Heating off " + Guid.NewGuid().ToString("N").Substring(0, 8);
             AppHost.Run(() =>
             {
                 var template = SqlDbBase.Instance.DatabaseConnection.Table<TemplateResponse>().ToList().Single(t => t.BusObName == "Incident");
-                var values = new Dictionary<string, string>
-                {
-                    ["ShortDescription"] = text,
-                    ["Description"] = text + " in building A",
-                    ["Status"] = "New",
-                    ["AssignedTeam"] = "1st Level Support",
-                    ["AssignedTeamID"] = "c14f4ccf814be49631113cf864d527cdbff72a6a96",
-                    ["CreatedDateTime"] = DateTime.Now.ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US"))
-                };
                 var request = new SaveRequest { BusObId = template.BusObId, Fields = template.Fields, Persist = true };
-                foreach (var value in values) request.SetFieldInformation(value.Value, value.Key);
+                request.SetFieldInformation(text, "ShortDescription");
+                request.SetFieldInformation(text + " in building A", "Description");
+                request.SetFieldInformation("New", "Status");
+                request.SetFieldInformation("1st Level Support", "AssignedTeam");
+                request.SetFieldInformation("c14f4ccf814be49631113cf864d527cdbff72a6a96", "AssignedTeamID");
+                request.SetFieldInformation(DateTime.Now.ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US")), "CreatedDateTime");
+                foreach (var field in fields) request.SetFieldInformation(field.Value, field.Name);
                 LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(request);
             });
             return text;
