@@ -208,6 +208,48 @@ namespace iService.Tests
             Assert.Equal("In Progress", AppHost.Run(() => Server(text)).ReadFieldInformation("Status"));
         }
 
+        [Fact]
+        public void ReassignsAnIncidentToAnotherUserAndTeam()
+        {
+            Ready("srivera");
+            var text = Log();
+            var incident = Open(text);
+
+            AppHost.Run(() => incident.User.Execute(null));
+            AppHost.WaitFor(() => Popup<UserViewModel>() != null);
+            AppHost.Run(() => Popup<UserViewModel>().UserTapped.Execute(null));
+            AppHost.WaitFor(() => Popup<UserListViewModel>() != null);
+            AppHost.Run(() =>
+            {
+                var users = Popup<UserListViewModel>();
+                users.SearchText = "Kim";
+                users.Search.Execute(null);
+            });
+            Pick<UserInfo>(u => u.LastName == "Kim");
+            Pick<Connector.Model.Team>(t => t.TeamName == "2nd Level Support");
+            AppHost.Tap("SAVE");
+            AppHost.Tap("NO");
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.User.User);
+            Assert.Equal(Me, AppHost.Run(() => incident.OwnedByID));
+            AppHost.Tap("SAVE");
+            AppHost.Tap("YES");
+            AppHost.WaitFor(() => Server(text).ReadFieldInformation("AssignedTo") == "Jo Kim");
+            AppHost.Run(() => Popup<UserViewModel>().Close.Execute(null));
+            Assert.Equal("2nd Level Support", AppHost.Run(() => Server(text)).ReadFieldInformation("AssignedTeam"));
+
+            AppHost.WaitFor(() => !PopupNavigation.Instance.PopupStack.Any());
+            AppHost.Run(() => incident.StatusTapped.Execute(null));
+            AppHost.WaitFor(() => AppHost.Screen().Contains("You cannot action this task"));
+            AppHost.Tap("OK");
+
+            Flyout("Incidents");
+            Assert.DoesNotContain(List("My incidents").ItemsListView, i => i.Description == text);
+            TapItem("Teams incidents");
+            var team = List("Teams incidents");
+            AppHost.Run(() => team.RefreshCommand.Execute(null));
+            Open(text);
+        }
+
         /// <summary>
         /// Logs an incident and opens it, then moves it to In Progress (accepted remotely).
         /// </summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using iService.Connector.Model;
 using iService.Helpers;
+using Newtonsoft.Json;
 using SQLite;
 using Xamarin.Forms;
 
@@ -36,10 +37,20 @@ namespace iService.Models.BusinessObjects.Major
 		}
 
 		/// <summary>
-		/// The user's teams; SQLite keeps them as UserTeamMemberShipModel rows.
+		/// The user's teams; SQLite keeps them in TeamsJson (and as UserTeamMemberShipModel rows).
 		/// </summary>
 		[Ignore]
 		public List<Team> Teams { get; set; }
+
+		/// <summary>
+		/// The SQLite column behind Teams, so a user read back from SQLite has his teams.
+		/// </summary>
+		[JsonIgnore]
+		public string TeamsJson
+		{
+			get => JsonConvert.SerializeObject(Teams);
+			set => Teams = value == null ? null : JsonConvert.DeserializeObject<List<Team>>(value);
+		}
 
 		[MaxLength(50)]
 		public string FirstName { get; set; }
