@@ -250,6 +250,103 @@ namespace iService.Tests
             Open(text);
         }
 
+        [Fact]
+        public void ChangesTheCustomerOfAnIncident()
+        {
+            Ready();
+            var text = Log();
+            var incident = Open(text);
+            var lee = AppHost.Run(() => incident.CustomerRecID);
+
+            TapItem("Customer");
+            AppHost.Run(() => Popup<CustomerViewModel>().CustomerTapped.Execute(null));
+            AppHost.WaitFor(() => Popup<CustomerListViewModel>() != null);
+            AppHost.Run(() => Popup<CustomerListViewModel>().Close.Execute(null));
+            AppHost.WaitFor(() => Popup<CustomerListViewModel>() == null);
+            Assert.False(AppHost.Run(() => Popup<CustomerViewModel>().SaveVisible));
+
+            AppHost.Run(() => Popup<CustomerViewModel>().CustomerTapped.Execute(null));
+            AppHost.WaitFor(() => Popup<CustomerListViewModel>() != null);
+            AppHost.Run(() =>
+            {
+                var list = Popup<CustomerListViewModel>();
+                list.SearchText = "Sales";
+                list.Search.Execute(null);
+            });
+            AppHost.WaitFor(() => Popup<CustomerListViewModel>().ItemSource.All(c => c.Department == "Sales"));
+            Pick<Customer>(c => c.LastName == "Diaz");
+            AppHost.Tap("SAVE");
+            AppHost.Tap("YES");
+            AppHost.WaitFor(() => Server(text).ReadFieldInformation("CustomerRecID") != lee);
+            CloseTop();
+            Assert.Equal("Diaz", AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<Customer>().ToList()
+                .Single(c => c.BusObRecId == Server(text).ReadFieldInformation("CustomerRecID")).LastName));
+        }
+
+        [Fact]
+        public void ChangesTheClassificationOfAnIncident()
+        {
+            Ready();
+            var text = ServiceDeskIncident(("AssignedTo", "Alex Morgan"), ("AssignedToID", "1cc3e89a46bb116ce045650619ea6b8c5cf5fe1ff7"), ("CallSource", "Portal"));
+            var list = Page<MainScreenViewModel>();
+            AppHost.Run(() => list.RefreshCommand.Execute(null));
+            var incident = Open(text);
+
+            TapItem("Classification");
+            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenCategory.Execute(null));
+            Assert.Single(PopupNavigation.Instance.PopupStack);
+            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenSource.Execute(null));
+            Pick<LookupTableListItem>(i => i.LookupTableItem == "Email");
+            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenService.Execute(null));
+            Pick<LookupTableListItem>(i => i.LookupTableItem == "Email");
+            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenCategory.Execute(null));
+            Pick<LookupTableListItem>(i => i.LookupTableItem == "Mailbox");
+            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenSubCategory.Execute(null));
+            Pick<LookupTableListItem>(i => i.LookupTableItem == "Mailbox full");
+            AppHost.Run(() => Popup<IncidentClassificationViewModel>().Save.Execute(null));
+            AppHost.Tap("YES");
+            AppHost.WaitFor(() => Server(text).ReadFieldInformation("Subcategory") == "Mailbox full");
+            CloseTop();
+
+            var stored = AppHost.Run(() => Server(text));
+            Assert.Equal("Email", stored.ReadFieldInformation("Service"));
+            Assert.Equal("Mailbox", stored.ReadFieldInformation("Category"));
+            Assert.Equal("Incident", stored.ReadFieldInformation("IncidentType"));
+            Assert.Equal("Email", stored.ReadFieldInformation("CallSource"));
+            Assert.NotEmpty(stored.ReadFieldInformation("Priority"));
+        }
+
+        [Fact]
+        public void LinksAConfigurationItemToAnIncident()
+        {
+            Ready();
+            var text = Log();
+            var incident = Open(text);
+
+            TapItem("Config item");
+            AppHost.WaitFor(() => Popup<CmdbPopUpViewModel>() != null);
+            AppHost.Run(() =>
+            {
+                var cmdb = Popup<CmdbPopUpViewModel>();
+                cmdb.SearchText = "ZZ-9999";
+                cmdb.Search.Execute(null);
+            });
+            AppHost.WaitFor(() => AppHost.Screen().Contains("No config items found"));
+            AppHost.Tap("OK");
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.ConfigurationItem.CMDBPopUp);
+            AppHost.Run(() =>
+            {
+                var cmdb = Popup<CmdbPopUpViewModel>();
+                cmdb.SearchText = "PR-0003";
+                cmdb.Search.Execute(null);
+            });
+            AppHost.WaitFor(() => Popup<CmdbPopUpViewModel>().FriendlyName == "PR-0003" && PopupNavigation.Instance.PopupStack.Count == 1);
+            AppHost.Run(() => Popup<CmdbPopUpViewModel>().Save.Execute(null));
+            var printer = AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<ConfigurationItem>().ToList().Single(c => c.FriendlyName == "PR-0003").BusObRecId);
+            AppHost.WaitFor(() => Server(text).ReadFieldInformation("ConfigItemRecID") == printer);
+            AppHost.Run(() => Popup<CmdbPopUpViewModel>().Close.Execute(null));
+        }
+
         /// <summary>
         /// Logs an incident and opens it, then moves it to In Progress (accepted remotely).
         /// </summary>
@@ -443,6 +540,7 @@ namespace iService.Tests
         /// </summary>
         private static MainScreenViewModel Ready(string user = "amorgan")
         {
+            PopupNavigation.Instance.PopAllAsync(false).Wait();
             AppHost.LoginTechnician(user);
             AppHost.Tap("YES");
             AppHost.Tap("YES");

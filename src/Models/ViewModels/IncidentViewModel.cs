@@ -743,7 +743,7 @@ namespace iService.Models.ViewModels
                                 ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("SubcategoryID"), "SubcategoryID");
                                 ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("Impact"), "Impact");
                                 ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("Urgency"), "Urgency");
-                                ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("Source"), "Source");
+                                ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("CallSource"), "CallSource");
                                 Priority = messageSender.ReadFieldInformation("Priority");
                                 IncidentType = messageSender.ReadFieldInformation("IncidentType");
 
