@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using iService.Connector.Model;
 using iService.Controls;
@@ -42,7 +43,7 @@ namespace iService.Tests
             }
 
             var incidents = List("Teams incidents");
-            AppHost.Run(() => incidents.RefreshCommand.Execute(null));
+            Refresh(incidents);
             AppHost.WaitFor(() => incidents.ItemsListView.Any(i => i.Description == unowned));
             TapItem("My incidents");
             Assert.DoesNotContain(List("My incidents").ItemsListView, i => i.Description == unowned);
@@ -101,7 +102,7 @@ namespace iService.Tests
 
             TapItem("Teams incidents");
             var list = List("Teams incidents");
-            AppHost.Run(() => list.RefreshCommand.Execute(null));
+            Refresh(list);
             var incident = Open(unowned);
             AppHost.Run(() => incident.StatusTapped.Execute(null));
             AppHost.WaitFor(() => AppHost.Screen().Contains("Take ownership"));
@@ -146,7 +147,7 @@ namespace iService.Tests
             AppHost.Run(() => incident.Pend.Execute(null));
             PickDate(DateTime.Today.AddDays(3));
 
-            AppHost.WaitFor(() => Server(text).ReadFieldInformation("Status") == "Pending" && !PopupNavigation.Instance.PopupStack.Any());
+            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("Status") == "Pending" && !PopupNavigation.Instance.PopupStack.Any());
             var stored = AppHost.Run(() => Server(text));
             Assert.Equal("Awaiting Parts", stored.ReadFieldInformation("PendingReason"));
             Assert.Equal("Waiting for a new fuser", stored.ReadFieldInformation("PendingDescription"));
@@ -176,7 +177,7 @@ namespace iService.Tests
                 incident.Resolve.Execute(null);
             });
 
-            AppHost.WaitFor(() => Server(text).ReadFieldInformation("Status") == "Resolved" && !PopupNavigation.Instance.PopupStack.Any());
+            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("Status") == "Resolved" && !PopupNavigation.Instance.PopupStack.Any());
             var stored = AppHost.Run(() => Server(text));
             Assert.Equal("Hardware Failure", stored.ReadFieldInformation("Cause"));
             Assert.Equal("Replaced the fuser", stored.ReadFieldInformation("CloseDescription"));
@@ -189,7 +190,7 @@ namespace iService.Tests
             Ready();
             var text = ServiceDeskIncident(("AssignedTo", "Alex Morgan"), ("AssignedToID", "1cc3e89a46bb116ce045650619ea6b8c5cf5fe1ff7"), ("Status", "In Progress"), ("HasNoOpenTasks", "False"));
             var list = Page<MainScreenViewModel>();
-            AppHost.Run(() => list.RefreshCommand.Execute(null));
+            Refresh(list);
             var incident = Open(text);
             AppHost.Run(() => incident.StatusTapped.Execute(null));
             AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Incidents.IncidentStatusSelector);
@@ -233,7 +234,7 @@ namespace iService.Tests
             Assert.Equal(Me, AppHost.Run(() => incident.OwnedByID));
             AppHost.Tap("SAVE");
             AppHost.Tap("YES");
-            AppHost.WaitFor(() => Server(text).ReadFieldInformation("AssignedTo") == "Jo Kim");
+            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("AssignedTo") == "Jo Kim" && PopupNavigation.Instance.PopupStack.Last() is Views.User.User);
             AppHost.Run(() => Popup<UserViewModel>().Close.Execute(null));
             Assert.Equal("2nd Level Support", AppHost.Run(() => Server(text)).ReadFieldInformation("AssignedTeam"));
 
@@ -246,7 +247,7 @@ namespace iService.Tests
             Assert.DoesNotContain(List("My incidents").ItemsListView, i => i.Description == text);
             TapItem("Teams incidents");
             var team = List("Teams incidents");
-            AppHost.Run(() => team.RefreshCommand.Execute(null));
+            Refresh(team);
             Open(text);
         }
 
@@ -277,7 +278,7 @@ namespace iService.Tests
             Pick<Customer>(c => c.LastName == "Diaz");
             AppHost.Tap("SAVE");
             AppHost.Tap("YES");
-            AppHost.WaitFor(() => Server(text).ReadFieldInformation("CustomerRecID") != lee);
+            AppHost.WaitFor(() => (Server(text)?.ReadFieldInformation("CustomerRecID") ?? lee) != lee);
             CloseTop();
             Assert.Equal("Diaz", AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<Customer>().ToList()
                 .Single(c => c.BusObRecId == Server(text).ReadFieldInformation("CustomerRecID")).LastName));
@@ -289,7 +290,7 @@ namespace iService.Tests
             Ready();
             var text = ServiceDeskIncident(("AssignedTo", "Alex Morgan"), ("AssignedToID", "1cc3e89a46bb116ce045650619ea6b8c5cf5fe1ff7"), ("CallSource", "Portal"));
             var list = Page<MainScreenViewModel>();
-            AppHost.Run(() => list.RefreshCommand.Execute(null));
+            Refresh(list);
             var incident = Open(text);
 
             TapItem("Classification");
@@ -305,7 +306,7 @@ namespace iService.Tests
             Pick<LookupTableListItem>(i => i.LookupTableItem == "Mailbox full");
             AppHost.Run(() => Popup<IncidentClassificationViewModel>().Save.Execute(null));
             AppHost.Tap("YES");
-            AppHost.WaitFor(() => Server(text).ReadFieldInformation("Subcategory") == "Mailbox full");
+            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("Subcategory") == "Mailbox full");
             CloseTop();
 
             var stored = AppHost.Run(() => Server(text));
@@ -343,8 +344,36 @@ namespace iService.Tests
             AppHost.WaitFor(() => Popup<CmdbPopUpViewModel>().FriendlyName == "PR-0003" && PopupNavigation.Instance.PopupStack.Count == 1);
             AppHost.Run(() => Popup<CmdbPopUpViewModel>().Save.Execute(null));
             var printer = AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<ConfigurationItem>().ToList().Single(c => c.FriendlyName == "PR-0003").BusObRecId);
-            AppHost.WaitFor(() => Server(text).ReadFieldInformation("ConfigItemRecID") == printer);
+            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("ConfigItemRecID") == printer && PopupNavigation.Instance.PopupStack.Last() is Views.ConfigurationItem.CMDBPopUp);
             AppHost.Run(() => Popup<CmdbPopUpViewModel>().Close.Execute(null));
+        }
+
+        [Fact]
+        public void ChangeMadeOfflineIsUploadedAtTheNextSync()
+        {
+            Ready();
+            var text = Log();
+            var incident = Open(text);
+            var offline = Path.Combine(AppHost.DeviceFolder, "offline");
+            File.WriteAllText(offline, string.Empty);
+            AppHost.Run(() => incident.StatusTapped.Execute(null));
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Incidents.IncidentStatusSelector);
+            TapItem("Accept remote");
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Has been stored and will be uploaded"));
+            AppHost.Tap("OK");
+            var queued = AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<BusinessObjectUploadModel>().ToList());
+            Assert.Equal("Accept Remote", Assert.Single(queued).ReadFieldInformation("Status"));
+
+            Flyout("Incidents");
+            var list = List("My incidents");
+            Refresh(list);
+            Assert.Single(AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<BusinessObjectUploadModel>().ToList()));
+            File.Delete(offline);
+            Assert.Equal("New", AppHost.Run(() => Server(text)).ReadFieldInformation("Status"));
+
+            Refresh(list);
+            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("Status") == "Accept Remote");
+            AppHost.WaitFor(() => !SqlDbBase.Instance.DatabaseConnection.Table<BusinessObjectUploadModel>().Any());
         }
 
         /// <summary>
@@ -391,7 +420,7 @@ namespace iService.Tests
         {
             AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Incidents.IncidentStatusSelector);
             TapItem(label);
-            AppHost.WaitFor(() => Server(text).ReadFieldInformation("Status") == status && !PopupNavigation.Instance.PopupStack.Any());
+            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("Status") == status && !PopupNavigation.Instance.PopupStack.Any());
         }
 
         /// <summary>
@@ -416,7 +445,7 @@ namespace iService.Tests
 
         /// <summary>
         /// The server's record of the incident with this short description, read through the app's connector
-        /// (on the UI thread, as Local).
+        /// (on the UI thread, as Local); null while an upload of the app renews the token.
         /// </summary>
         private static ReadResponse Server(string text)
         {
@@ -524,6 +553,15 @@ namespace iService.Tests
                 var shell = (ShellViewModel)Shell.Current.BindingContext;
                 shell.ItemTapped.Execute(shell.ItemsListView.Single(f => f.Label == label));
             });
+        }
+
+        /// <summary>
+        /// Pulls the list down to sync, and waits for the sync to end.
+        /// </summary>
+        private static void Refresh(MainScreenViewModel list)
+        {
+            AppHost.Run(() => list.RefreshCommand.Execute(null));
+            AppHost.WaitFor(() => !StaticData.Instance.ManualUpdateInProgress && !PopupNavigation.Instance.PopupStack.Any());
         }
 
         /// <summary>
