@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using iService.Connector.Model;
@@ -9,6 +10,7 @@ using iService.Helpers.Sqlite;
 using iService.Models;
 using iService.Models.BusinessObjects.Major;
 using iService.Models.ViewModels;
+using iService.Views.Incidents;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
@@ -16,25 +18,25 @@ using Xunit;
 namespace iService.Tests
 {
     /// <summary>
-    /// The technician's work lists and incidents (issue 12): J23, J25–J32 and a change made offline.
+    /// The technician's work lists and incidents: J23, J25–J32 and a change made offline.
     /// </summary>
     public class IncidentTests
     {
+        private const string Morgan = "1cc3e89a46bb116ce045650619ea6b8c5cf5fe1ff7";
 
         [Fact]
         public void ListsOwnAndTeamItemsFromTheFlyoutAndOpensOne()
         {
             Ready();
             var unowned = ServiceDeskIncident();
-            var lists = new[]
+            foreach (var (menu, mine, team) in new[]
             {
                 ("Approvals", "My approvals", "Teams approvals"),
                 ("Tasks", "My tasks", "Team task"),
                 ("Work order", "My work orders", "Teams work orders"),
                 ("Configuration items", "My configs", "Team config items"),
                 ("Incidents", "My incidents", "Teams incidents")
-            };
-            foreach (var (menu, mine, team) in lists)
+            })
             {
                 Flyout(menu);
                 List(mine);
@@ -62,34 +64,33 @@ namespace iService.Tests
         }
 
         [Fact]
-        public void LogsNewIncident()
+        public void LogsNewIncidents()
         {
             Ready();
             TapItem("New incident");
             var form = Page<NewIncidentViewModel>();
             AppHost.Run(() => form.Save.Execute(null));
-            AppHost.WaitFor(() => AppHost.Screen().Contains("Missing fields"));
-            Assert.Contains("Requestor", AppHost.Run(AppHost.Screen));
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Missing fields") && AppHost.Screen().Contains("Requestor"));
             AppHost.Tap("OK");
 
-            var first = NewIncident(form, "Lee");
+            var first = NewIncident("Lee");
             TapItem("New incident");
-            var second = NewIncident(Page<NewIncidentViewModel>(), "Diaz");
+            var second = NewIncident("Diaz");
 
-            var list = Page<MainScreenViewModel>();
-            AppHost.WaitFor(() => list.ItemsListView?.Count(i => i.Description == first || i.Description == second) == 2);
-            foreach (var text in new[] { first, second })
+            var list = List("My incidents");
+            AppHost.WaitFor(() => list.ItemsListView.Count(i => i.Description == first || i.Description == second) == 2);
+            foreach (var (text, customer) in new[] { (first, "Lee"), (second, "Diaz") })
             {
                 Assert.Matches("^[0-9a-f]{42}$", AppHost.Run(() => Local(text)).BusObRecId);
                 var stored = AppHost.Run(() => Server(text));
                 Assert.Equal(text + " in room 101", stored.ReadFieldInformation("Description"));
-                Assert.Equal(Me, stored.ReadFieldInformation("AssignedToID"));
+                Assert.Equal(Morgan, stored.ReadFieldInformation("AssignedToID"));
+                Assert.Equal(customer, AppHost.Run(() => CustomerOf(stored)).LastName);
                 Assert.Equal("Phone", stored.ReadFieldInformation("CallSource"));
                 Assert.Equal("Laptop repair", stored.ReadFieldInformation("Subcategory"));
                 Assert.NotEmpty(stored.ReadFieldInformation("Priority"));
             }
 
-            Assert.NotEqual(AppHost.Run(() => Local(first)).ReadFieldInformation("CustomerRecID"), AppHost.Run(() => Local(second)).ReadFieldInformation("CustomerRecID"));
             Assert.Empty(AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<BusinessObjectUploadModel>().ToList()));
         }
 
@@ -101,8 +102,7 @@ namespace iService.Tests
             var own = Log();
 
             TapItem("Teams incidents");
-            var list = List("Teams incidents");
-            Refresh(list);
+            Refresh(List("Teams incidents"));
             var incident = Open(unowned);
             AppHost.Run(() => incident.StatusTapped.Execute(null));
             AppHost.WaitFor(() => AppHost.Screen().Contains("Take ownership"));
@@ -113,16 +113,14 @@ namespace iService.Tests
             Move(incident, "Arrive on site", unowned, "Arrive on Site");
             Move(incident, "In progress", unowned, "In Progress");
             var taken = AppHost.Run(() => Server(unowned));
-            Assert.Equal(Me, taken.ReadFieldInformation("AssignedToID"));
+            Assert.Equal(Morgan, taken.ReadFieldInformation("AssignedToID"));
             Assert.Equal("DEMO TEAM", taken.ReadFieldInformation("AssignedTeam"));
 
             Flyout("Incidents");
             incident = Open(own);
-            AppHost.Run(() => incident.StatusTapped.Execute(null));
-            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Incidents.IncidentStatusSelector);
+            StatusSelector(incident);
             Assert.Equal(new[] { "Accept on site", "Accept remote" }, AppHost.Run(() => Enabled(PopupNavigation.Instance.PopupStack.Last()).ToArray()));
-            AppHost.Run(() => PopupNavigation.Instance.PopAsync());
-            Move(incident, "Accept remote", own, "Accept Remote");
+            Choose("Accept remote", own, "Accept Remote");
             Move(incident, "In progress", own, "In Progress");
         }
 
@@ -132,8 +130,7 @@ namespace iService.Tests
             Ready();
             var text = Log();
             var incident = InProgress(text);
-            AppHost.Run(() => incident.StatusTapped.Execute(null));
-            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Incidents.IncidentStatusSelector);
+            StatusSelector(incident);
             TapItem("Pending");
             AppHost.WaitFor(() => incident.PendEnabled && !PopupNavigation.Instance.PopupStack.Any());
             AppHost.Run(() => incident.OpenPendingReason.Execute(null));
@@ -147,8 +144,7 @@ namespace iService.Tests
             AppHost.Run(() => incident.Pend.Execute(null));
             PickDate(DateTime.Today.AddDays(3));
 
-            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("Status") == "Pending" && !PopupNavigation.Instance.PopupStack.Any());
-            var stored = AppHost.Run(() => Server(text));
+            var stored = Stored(text, "Status", "Pending");
             Assert.Equal("Awaiting Parts", stored.ReadFieldInformation("PendingReason"));
             Assert.Equal("Waiting for a new fuser", stored.ReadFieldInformation("PendingDescription"));
             Assert.Equal(DateTime.Today.AddDays(3), DateTime.Parse(stored.ReadFieldInformation("ReviewByDeadline")).Date);
@@ -159,11 +155,7 @@ namespace iService.Tests
         {
             Ready();
             var text = Log();
-            var incident = InProgress(text);
-            AppHost.Run(() => incident.StatusTapped.Execute(null));
-            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Incidents.IncidentStatusSelector);
-            TapItem("Resolved");
-            AppHost.WaitFor(() => incident.ResolveEnabled && !PopupNavigation.Instance.PopupStack.Any());
+            var incident = Resolving(InProgress(text));
             AppHost.Run(() => incident.OpenResolutionCause.Execute(null));
             Pick<LookupTableListItem>(r => r.LookupTableItem == "Hardware Failure");
 
@@ -177,8 +169,7 @@ namespace iService.Tests
                 incident.Resolve.Execute(null);
             });
 
-            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("Status") == "Resolved" && !PopupNavigation.Instance.PopupStack.Any());
-            var stored = AppHost.Run(() => Server(text));
+            var stored = Stored(text, "Status", "Resolved");
             Assert.Equal("Hardware Failure", stored.ReadFieldInformation("Cause"));
             Assert.Equal("Replaced the fuser", stored.ReadFieldInformation("CloseDescription"));
             Assert.Equal("True", stored.ReadFieldInformation("Billable"));
@@ -188,14 +179,9 @@ namespace iService.Tests
         public void IncidentWithOpenTasksIsNotResolved()
         {
             Ready();
-            var text = ServiceDeskIncident(("AssignedTo", "Alex Morgan"), ("AssignedToID", "1cc3e89a46bb116ce045650619ea6b8c5cf5fe1ff7"), ("Status", "In Progress"), ("HasNoOpenTasks", "False"));
-            var list = Page<MainScreenViewModel>();
-            Refresh(list);
-            var incident = Open(text);
-            AppHost.Run(() => incident.StatusTapped.Execute(null));
-            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Incidents.IncidentStatusSelector);
-            TapItem("Resolved");
-            AppHost.WaitFor(() => incident.ResolveEnabled && !PopupNavigation.Instance.PopupStack.Any());
+            var text = ServiceDeskIncident(("AssignedTo", "Alex Morgan"), ("AssignedToID", Morgan), ("Status", "In Progress"), ("HasNoOpenTasks", "False"));
+            Refresh(Page<MainScreenViewModel>());
+            var incident = Resolving(Open(text));
             AppHost.Run(() =>
             {
                 incident.Cause = "Unknown";
@@ -222,16 +208,15 @@ namespace iService.Tests
             AppHost.WaitFor(() => Popup<UserListViewModel>() != null);
             AppHost.Run(() =>
             {
-                var users = Popup<UserListViewModel>();
-                users.SearchText = "Kim";
-                users.Search.Execute(null);
+                Popup<UserListViewModel>().SearchText = "Kim";
+                Popup<UserListViewModel>().Search.Execute(null);
             });
             Pick<UserInfo>(u => u.LastName == "Kim");
-            Pick<Connector.Model.Team>(t => t.TeamName == "2nd Level Support");
+            Pick<Team>(t => t.TeamName == "2nd Level Support");
             AppHost.Tap("SAVE");
             AppHost.Tap("NO");
             AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.User.User);
-            Assert.Equal(Me, AppHost.Run(() => incident.OwnedByID));
+            Assert.Equal("Sam Rivera", AppHost.Run(() => incident.OwnedBy));
             AppHost.Tap("SAVE");
             AppHost.Tap("YES");
             AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("AssignedTo") == "Jo Kim" && PopupNavigation.Instance.PopupStack.Last() is Views.User.User);
@@ -246,8 +231,7 @@ namespace iService.Tests
             Flyout("Incidents");
             Assert.DoesNotContain(List("My incidents").ItemsListView, i => i.Description == text);
             TapItem("Teams incidents");
-            var team = List("Teams incidents");
-            Refresh(team);
+            Refresh(List("Teams incidents"));
             Open(text);
         }
 
@@ -256,8 +240,7 @@ namespace iService.Tests
         {
             Ready();
             var text = Log();
-            var incident = Open(text);
-            var lee = AppHost.Run(() => incident.CustomerRecID);
+            Open(text);
 
             TapItem("Customer");
             AppHost.Run(() => Popup<CustomerViewModel>().CustomerTapped.Execute(null));
@@ -266,50 +249,25 @@ namespace iService.Tests
             AppHost.WaitFor(() => Popup<CustomerListViewModel>() == null);
             Assert.False(AppHost.Run(() => Popup<CustomerViewModel>().SaveVisible));
 
-            AppHost.Run(() => Popup<CustomerViewModel>().CustomerTapped.Execute(null));
-            AppHost.WaitFor(() => Popup<CustomerListViewModel>() != null);
-            AppHost.Run(() =>
-            {
-                var list = Popup<CustomerListViewModel>();
-                list.SearchText = "Sales";
-                list.Search.Execute(null);
-            });
-            AppHost.WaitFor(() => Popup<CustomerListViewModel>().ItemSource.All(c => c.Department == "Sales"));
-            Pick<Customer>(c => c.LastName == "Diaz");
-            AppHost.Tap("SAVE");
-            AppHost.Tap("YES");
-            AppHost.WaitFor(() => (Server(text)?.ReadFieldInformation("CustomerRecID") ?? lee) != lee);
+            ChooseCustomer("Sales", "Diaz");
+            AppHost.WaitFor(() => Server(text) is ReadResponse stored && CustomerOf(stored).LastName == "Diaz");
             CloseTop();
-            Assert.Equal("Diaz", AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<Customer>().ToList()
-                .Single(c => c.BusObRecId == Server(text).ReadFieldInformation("CustomerRecID")).LastName));
         }
 
         [Fact]
         public void ChangesTheClassificationOfAnIncident()
         {
             Ready();
-            var text = ServiceDeskIncident(("AssignedTo", "Alex Morgan"), ("AssignedToID", "1cc3e89a46bb116ce045650619ea6b8c5cf5fe1ff7"), ("CallSource", "Portal"));
-            var list = Page<MainScreenViewModel>();
-            Refresh(list);
-            var incident = Open(text);
+            var text = ServiceDeskIncident(("AssignedTo", "Alex Morgan"), ("AssignedToID", Morgan), ("CallSource", "Portal"));
+            Refresh(Page<MainScreenViewModel>());
+            Open(text);
 
             TapItem("Classification");
             AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenCategory.Execute(null));
             Assert.Single(PopupNavigation.Instance.PopupStack);
-            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenSource.Execute(null));
-            Pick<LookupTableListItem>(i => i.LookupTableItem == "Email");
-            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenService.Execute(null));
-            Pick<LookupTableListItem>(i => i.LookupTableItem == "Email");
-            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenCategory.Execute(null));
-            Pick<LookupTableListItem>(i => i.LookupTableItem == "Mailbox");
-            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenSubCategory.Execute(null));
-            Pick<LookupTableListItem>(i => i.LookupTableItem == "Mailbox full");
-            AppHost.Run(() => Popup<IncidentClassificationViewModel>().Save.Execute(null));
-            AppHost.Tap("YES");
-            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("Subcategory") == "Mailbox full");
-            CloseTop();
+            Classify("Email", "Email", "Mailbox", "Mailbox full");
 
-            var stored = AppHost.Run(() => Server(text));
+            var stored = Stored(text, "Subcategory", "Mailbox full");
             Assert.Equal("Email", stored.ReadFieldInformation("Service"));
             Assert.Equal("Mailbox", stored.ReadFieldInformation("Category"));
             Assert.Equal("Incident", stored.ReadFieldInformation("IncidentType"));
@@ -322,27 +280,18 @@ namespace iService.Tests
         {
             Ready();
             var text = Log();
-            var incident = Open(text);
+            Open(text);
 
             TapItem("Config item");
             AppHost.WaitFor(() => Popup<CmdbPopUpViewModel>() != null);
-            AppHost.Run(() =>
-            {
-                var cmdb = Popup<CmdbPopUpViewModel>();
-                cmdb.SearchText = "ZZ-9999";
-                cmdb.Search.Execute(null);
-            });
+            SearchConfigItem("ZZ-9999");
             AppHost.WaitFor(() => AppHost.Screen().Contains("No config items found"));
             AppHost.Tap("OK");
             AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.ConfigurationItem.CMDBPopUp);
-            AppHost.Run(() =>
-            {
-                var cmdb = Popup<CmdbPopUpViewModel>();
-                cmdb.SearchText = "PR-0003";
-                cmdb.Search.Execute(null);
-            });
+            SearchConfigItem("PR-0003");
             AppHost.WaitFor(() => Popup<CmdbPopUpViewModel>().FriendlyName == "PR-0003" && PopupNavigation.Instance.PopupStack.Count == 1);
             AppHost.Run(() => Popup<CmdbPopUpViewModel>().Save.Execute(null));
+
             var printer = AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<ConfigurationItem>().ToList().Single(c => c.FriendlyName == "PR-0003").BusObRecId);
             AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("ConfigItemRecID") == printer && PopupNavigation.Instance.PopupStack.Last() is Views.ConfigurationItem.CMDBPopUp);
             AppHost.Run(() => Popup<CmdbPopUpViewModel>().Close.Execute(null));
@@ -356,8 +305,7 @@ namespace iService.Tests
             var incident = Open(text);
             var offline = Path.Combine(AppHost.DeviceFolder, "offline");
             File.WriteAllText(offline, string.Empty);
-            AppHost.Run(() => incident.StatusTapped.Execute(null));
-            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Incidents.IncidentStatusSelector);
+            StatusSelector(incident);
             TapItem("Accept remote");
             AppHost.WaitFor(() => AppHost.Screen().Contains("Has been stored and will be uploaded"));
             AppHost.Tap("OK");
@@ -365,19 +313,134 @@ namespace iService.Tests
             Assert.Equal("Accept Remote", Assert.Single(queued).ReadFieldInformation("Status"));
 
             Flyout("Incidents");
-            var list = List("My incidents");
-            Refresh(list);
+            Refresh(List("My incidents"));
             Assert.Single(AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<BusinessObjectUploadModel>().ToList()));
             File.Delete(offline);
             Assert.Equal("New", AppHost.Run(() => Server(text)).ReadFieldInformation("Status"));
 
-            Refresh(list);
-            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("Status") == "Accept Remote");
-            AppHost.WaitFor(() => !SqlDbBase.Instance.DatabaseConnection.Table<BusinessObjectUploadModel>().Any());
+            Refresh(List("My incidents"));
+            Stored(text, "Status", "Accept Remote");
+            Assert.Empty(AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<BusinessObjectUploadModel>().ToList()));
         }
 
         /// <summary>
-        /// Logs an incident and opens it, then moves it to In Progress (accepted remotely).
+        /// A technician logged in on a new device, the first download done and the incident list shown (with the
+        /// team's items, as the download leaves it).
+        /// </summary>
+        private static void Ready(string user = "amorgan")
+        {
+            PopupNavigation.Instance.PopAllAsync(false).Wait();
+            AppHost.LoginTechnician(user);
+            AppHost.Tap("YES");
+            AppHost.Tap("YES");
+            AppHost.WaitFor(() => !PopupNavigation.Instance.PopupStack.Any(), 120);
+        }
+
+        /// <summary>
+        /// Logs a new incident for Pat Lee from the list's taskbar; returns its short description.
+        /// </summary>
+        private static string Log()
+        {
+            TapItem("New incident");
+            return NewIncident("Lee");
+        }
+
+        /// <summary>
+        /// Fills in and saves the new-incident form shown: customer, classification and texts; returns the
+        /// short description.
+        /// </summary>
+        private static string NewIncident(string customer)
+        {
+            var form = Page<NewIncidentViewModel>();
+            var text = "Printer jam " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            TapItem("Customer");
+            ChooseCustomer(customer, customer);
+            CloseTop();
+            TapItem("Classification");
+            Classify("Phone", "Desktop Support", "Hardware", "Laptop repair");
+            AppHost.Run(() =>
+            {
+                form.ShortDescription = text;
+                form.Description = text + " in room 101";
+                form.Save.Execute(null);
+            });
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Has been successfully uploaded"));
+            AppHost.Tap("OK");
+            return text;
+        }
+
+        /// <summary>
+        /// An incident of the 1st Level Support team, nobody's unless the fields say so, saved on the server
+        /// through the app's connector as the service desk would log it; returns its short description.
+        /// </summary>
+        private static string ServiceDeskIncident(params (string Name, string Value)[] fields)
+        {
+            var text = "Heating off " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            AppHost.Run(() =>
+            {
+                var template = SqlDbBase.Instance.DatabaseConnection.Table<TemplateResponse>().ToList().Single(t => t.BusObName == "Incident");
+                var request = new SaveRequest { BusObId = template.BusObId, Fields = template.Fields, Persist = true };
+                request.SetFieldInformation(text, "ShortDescription");
+                request.SetFieldInformation("New", "Status");
+                request.SetFieldInformation("1st Level Support", "AssignedTeam");
+                request.SetFieldInformation("c14f4ccf814be49631113cf864d527cdbff72a6a96", "AssignedTeamID");
+                request.SetFieldInformation(DateTime.Now.ToString(CultureInfo.GetCultureInfo("en-US")), "CreatedDateTime");
+                foreach (var field in fields) request.SetFieldInformation(field.Value, field.Name);
+                LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(request);
+            });
+            return text;
+        }
+
+        /// <summary>
+        /// On the customer popup: taps the card, searches the customer list and picks the customer, then
+        /// saves and confirms.
+        /// </summary>
+        private static void ChooseCustomer(string search, string lastName)
+        {
+            AppHost.Run(() => Popup<CustomerViewModel>().CustomerTapped.Execute(null));
+            AppHost.WaitFor(() => Popup<CustomerListViewModel>() != null);
+            AppHost.Run(() =>
+            {
+                Popup<CustomerListViewModel>().SearchText = search;
+                Popup<CustomerListViewModel>().Search.Execute(null);
+            });
+            Pick<Customer>(c => c.LastName == lastName);
+            AppHost.Tap("SAVE");
+            AppHost.Tap("YES");
+        }
+
+        /// <summary>
+        /// On the classification popup: picks source, service, category and subcategory, then saves,
+        /// confirms and closes it.
+        /// </summary>
+        private static void Classify(string source, string service, string category, string subcategory)
+        {
+            var pickers = new (Func<IncidentClassificationViewModel, System.Windows.Input.ICommand>, string)[]
+            {
+                (c => c.OpenSource, source), (c => c.OpenService, service), (c => c.OpenCategory, category), (c => c.OpenSubCategory, subcategory)
+            };
+            foreach (var (picker, value) in pickers)
+            {
+                AppHost.Run(() => picker(Popup<IncidentClassificationViewModel>()).Execute(null));
+                Pick<LookupTableListItem>(i => i.LookupTableItem == value);
+            }
+
+            AppHost.Run(() => Popup<IncidentClassificationViewModel>().Save.Execute(null));
+            AppHost.Tap("YES");
+            CloseTop();
+        }
+
+        private static void SearchConfigItem(string text)
+        {
+            AppHost.Run(() =>
+            {
+                Popup<CmdbPopUpViewModel>().SearchText = text;
+                Popup<CmdbPopUpViewModel>().Search.Execute(null);
+            });
+        }
+
+        /// <summary>
+        /// Opens the incident and moves it to In Progress, accepted remotely.
         /// </summary>
         private static IncidentViewModel InProgress(string text)
         {
@@ -385,6 +448,53 @@ namespace iService.Tests
             Move(incident, "Accept remote", text, "Accept Remote");
             Move(incident, "In progress", text, "In Progress");
             return incident;
+        }
+
+        /// <summary>
+        /// Chooses Resolved in the status selector and waits for the resolve form.
+        /// </summary>
+        private static IncidentViewModel Resolving(IncidentViewModel incident)
+        {
+            StatusSelector(incident);
+            TapItem("Resolved");
+            AppHost.WaitFor(() => incident.ResolveEnabled && !PopupNavigation.Instance.PopupStack.Any());
+            return incident;
+        }
+
+        /// <summary>
+        /// Taps the status icon, then this status, and waits for the server to hold the status.
+        /// </summary>
+        private static void Move(IncidentViewModel incident, string label, string text, string status)
+        {
+            StatusSelector(incident);
+            Choose(label, text, status);
+        }
+
+        private static void StatusSelector(IncidentViewModel incident)
+        {
+            AppHost.Run(() => incident.StatusTapped.Execute(null));
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is IncidentStatusSelector);
+        }
+
+        /// <summary>
+        /// Taps this status in the selector once it shows, and waits for the server to hold the status.
+        /// </summary>
+        private static void Choose(string label, string text, string status)
+        {
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is IncidentStatusSelector);
+            TapItem(label);
+            Stored(text, "Status", status);
+        }
+
+        /// <summary>
+        /// The labels of the status items a user can tap under this element.
+        /// </summary>
+        private static IEnumerable<string> Enabled(Element element)
+        {
+            if (element is StatusItem item && item.IsEnabled) yield return item.Label;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                foreach (var label in Enabled(child))
+                    yield return label;
         }
 
         /// <summary>
@@ -405,47 +515,14 @@ namespace iService.Tests
         }
 
         /// <summary>
-        /// Taps the status icon, then this status in the selector, and waits for the server to hold the status.
+        /// The local copy of the incident with this short description (call it on the UI thread).
         /// </summary>
-        private static void Move(IncidentViewModel incident, string label, string text, string status)
-        {
-            AppHost.Run(() => incident.StatusTapped.Execute(null));
-            Choose(label, text, status);
-        }
+        private static ReadResponse Local(string text) =>
+            SqlDbBase.Instance.DatabaseConnection.Table<ReadResponse>().ToList().Single(r => r.ReadFieldInformation("ShortDescription") == text);
 
         /// <summary>
-        /// Taps this status in the selector once it shows, and waits for the server to hold the status.
-        /// </summary>
-        private static void Choose(string label, string text, string status)
-        {
-            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Incidents.IncidentStatusSelector);
-            TapItem(label);
-            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("Status") == status && !PopupNavigation.Instance.PopupStack.Any());
-        }
-
-        /// <summary>
-        /// The labels of the status items a user can tap under this element.
-        /// </summary>
-        private static IEnumerable<string> Enabled(Element element)
-        {
-            if (element is StatusItem item && item.IsEnabled) yield return item.Label;
-            foreach (var child in ((IElementController)element).LogicalChildren)
-                foreach (var label in Enabled(child))
-                    yield return label;
-        }
-
-        /// <summary>
-        /// Logs a new incident from the list's taskbar for Pat Lee; returns its short description.
-        /// </summary>
-        private static string Log()
-        {
-            TapItem("New incident");
-            return NewIncident(Page<NewIncidentViewModel>(), "Lee");
-        }
-
-        /// <summary>
-        /// The server's record of the incident with this short description, read through the app's connector
-        /// (on the UI thread, as Local); null while an upload of the app renews the token.
+        /// The server's record of the incident, read through the app's connector (on the UI thread, as Local);
+        /// null while an upload of the app renews the token.
         /// </summary>
         private static ReadResponse Server(string text)
         {
@@ -454,82 +531,19 @@ namespace iService.Tests
         }
 
         /// <summary>
-        /// Fills in and saves the open new-incident form: customer, classification, texts.
+        /// Waits for the server to hold this value and the app to finish uploading; returns the record.
         /// </summary>
-        private static string NewIncident(NewIncidentViewModel incident, string customer)
+        private static ReadResponse Stored(string text, string field, string value)
         {
-            var text = "Printer jam " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            TapItem("Customer");
-            AppHost.Run(() => Popup<CustomerViewModel>().CustomerTapped.Execute(null));
-            AppHost.WaitFor(() => Popup<CustomerListViewModel>() != null);
-            AppHost.Run(() =>
-            {
-                var list = Popup<CustomerListViewModel>();
-                list.SearchText = customer;
-                list.Search.Execute(null);
-            });
-            Pick<Customer>(c => c.LastName == customer);
-            AppHost.Tap("SAVE");
-            AppHost.Tap("YES");
-            CloseTop();
-
-            TapItem("Classification");
-            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenSource.Execute(null));
-            Pick<LookupTableListItem>(i => i.LookupTableItem == "Phone");
-            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenService.Execute(null));
-            Pick<LookupTableListItem>(i => i.LookupTableItem == "Desktop Support");
-            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenCategory.Execute(null));
-            Pick<LookupTableListItem>(i => i.LookupTableItem == "Hardware");
-            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenSubCategory.Execute(null));
-            Pick<LookupTableListItem>(i => i.LookupTableItem == "Laptop repair");
-            AppHost.Run(() => Popup<IncidentClassificationViewModel>().Save.Execute(null));
-            AppHost.Tap("YES");
-            CloseTop();
-
-            AppHost.Run(() =>
-            {
-                incident.ShortDescription = text;
-                incident.Description = text + " in room 101";
-                incident.Save.Execute(null);
-            });
-            AppHost.WaitFor(() => AppHost.Screen().Contains("uploaded"));
-            AppHost.Tap("OK");
-            return text;
+            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation(field) == value && !PopupNavigation.Instance.PopupStack.Any());
+            return AppHost.Run(() => Server(text));
         }
 
         /// <summary>
-        /// The active user's record id.
+        /// The local customer record of the incident's requestor (call it on the UI thread, as Local).
         /// </summary>
-        private static string Me => StaticData.Instance.ActiveUser.RecordId;
-
-        /// <summary>
-        /// The local copy of the incident with this short description (call it on the UI thread).
-        /// </summary>
-        private static ReadResponse Local(string text) =>
-            SqlDbBase.Instance.DatabaseConnection.Table<ReadResponse>().ToList().Single(r => r.ReadFieldInformation("ShortDescription") == text);
-
-        /// <summary>
-        /// An incident of the 1st Level Support team, nobody's unless the fields say so, saved on the server
-        /// through the app's connector as the service desk would log it; returns its short description.
-        /// </summary>
-        private static string ServiceDeskIncident(params (string Name, string Value)[] fields)
-        {
-            var text = "Heating off " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            AppHost.Run(() =>
-            {
-                var template = SqlDbBase.Instance.DatabaseConnection.Table<TemplateResponse>().ToList().Single(t => t.BusObName == "Incident");
-                var request = new SaveRequest { BusObId = template.BusObId, Fields = template.Fields, Persist = true };
-                request.SetFieldInformation(text, "ShortDescription");
-                request.SetFieldInformation(text + " in building A", "Description");
-                request.SetFieldInformation("New", "Status");
-                request.SetFieldInformation("1st Level Support", "AssignedTeam");
-                request.SetFieldInformation("c14f4ccf814be49631113cf864d527cdbff72a6a96", "AssignedTeamID");
-                request.SetFieldInformation(DateTime.Now.ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US")), "CreatedDateTime");
-                foreach (var field in fields) request.SetFieldInformation(field.Value, field.Name);
-                LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(request);
-            });
-            return text;
-        }
+        private static Customer CustomerOf(ReadResponse incident) =>
+            SqlDbBase.Instance.DatabaseConnection.Table<Customer>().ToList().Single(c => c.BusObRecId == incident.ReadFieldInformation("CustomerRecID"));
 
         /// <summary>
         /// Opens the incident with this short description from the list shown.
@@ -543,9 +557,6 @@ namespace iService.Tests
             return Page<IncidentViewModel>();
         }
 
-        /// <summary>
-        /// Taps this entry of the flyout menu.
-        /// </summary>
         private static void Flyout(string label)
         {
             AppHost.Run(() =>
@@ -553,15 +564,6 @@ namespace iService.Tests
                 var shell = (ShellViewModel)Shell.Current.BindingContext;
                 shell.ItemTapped.Execute(shell.ItemsListView.Single(f => f.Label == label));
             });
-        }
-
-        /// <summary>
-        /// Pulls the list down to sync, and waits for the sync to end.
-        /// </summary>
-        private static void Refresh(MainScreenViewModel list)
-        {
-            AppHost.Run(() => list.RefreshCommand.Execute(null));
-            AppHost.WaitFor(() => !StaticData.Instance.ManualUpdateInProgress && !PopupNavigation.Instance.PopupStack.Any());
         }
 
         /// <summary>
@@ -574,16 +576,12 @@ namespace iService.Tests
         }
 
         /// <summary>
-        /// A technician logged in on a new device, the first download done and the incident list shown.
+        /// Pulls the list down to sync, and waits for the sync to end.
         /// </summary>
-        private static MainScreenViewModel Ready(string user = "amorgan")
+        private static void Refresh(MainScreenViewModel list)
         {
-            PopupNavigation.Instance.PopAllAsync(false).Wait();
-            AppHost.LoginTechnician(user);
-            AppHost.Tap("YES");
-            AppHost.Tap("YES");
-            AppHost.WaitFor(() => !PopupNavigation.Instance.PopupStack.Any(), 120);
-            return Page<MainScreenViewModel>();
+            AppHost.Run(() => list.RefreshCommand.Execute(null));
+            AppHost.WaitFor(() => !StaticData.Instance.ManualUpdateInProgress && !PopupNavigation.Instance.PopupStack.Any());
         }
 
         /// <summary>
@@ -600,35 +598,19 @@ namespace iService.Tests
         /// </summary>
         private static T Popup<T>() where T : class
         {
-            foreach (var popup in PopupNavigation.Instance.PopupStack.Reverse())
-            {
-                var found = Find<Element>(popup, e => e.BindingContext is T);
-                if (found != null) return (T)found.BindingContext;
-            }
-
-            return null;
-        }
-
-        private static System.Collections.Generic.IEnumerable<string> Tree(Element e)
-        {
-            yield return e.GetType().Name + ":" + e.BindingContext?.GetType().Name;
-            foreach (var c in ((IElementController)e).LogicalChildren) foreach (var t in Tree(c)) yield return t;
+            return PopupNavigation.Instance.PopupStack.Reverse().Select(p => Find<Element>(p, e => e.BindingContext is T)?.BindingContext as T)
+                .FirstOrDefault(vm => vm != null);
         }
 
         private static TElement Find<TElement>(Element element, Func<TElement, bool> match) where TElement : Element
         {
             if (element is TElement found && match(found)) return found;
-            foreach (var child in ((IElementController)element).LogicalChildren)
-            {
-                var inner = Find(child, match);
-                if (inner != null) return inner;
-            }
-
-            return null;
+            return ((IElementController)element).LogicalChildren.Select(child => Find(child, match)).FirstOrDefault(inner => inner != null);
         }
 
         /// <summary>
-        /// Taps the taskbar or status item with this label on the topmost popup that has one, else on the page.
+        /// Taps the enabled taskbar or status item with this label on the topmost popup that has one, else on
+        /// the page.
         /// </summary>
         private static void TapItem(string label)
         {
@@ -645,16 +627,7 @@ namespace iService.Tests
         }
 
         /// <summary>
-        /// Closes the picker popup on top once the dialogs above it are gone.
-        /// </summary>
-        private static void CloseTop()
-        {
-            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Popup.BasePopUpPage);
-            AppHost.Run(() => ((Views.Popup.BasePopUpPage)PopupNavigation.Instance.PopupStack.Last()).Close.Execute(null));
-        }
-
-        /// <summary>
-        /// Taps the first row that matches in a list on the topmost popup.
+        /// Taps the first matching row of a list on the topmost popup.
         /// </summary>
         private static void Pick<T>(Func<T, bool> match)
         {
@@ -662,11 +635,19 @@ namespace iService.Tests
             {
                 var top = PopupNavigation.Instance.PopupStack.LastOrDefault();
                 var list = top == null ? null : Find<ListView>(top, l => l.ItemsSource?.OfType<T>().Any(match) == true);
-                if (list == null) return false;
-                var rows = list.ItemsSource.Cast<object>().ToList();
-                list.NotifyRowTapped(rows.IndexOf(rows.OfType<T>().First(match)), null);
-                return true;
+                var rows = list?.ItemsSource.Cast<object>().ToList();
+                list?.NotifyRowTapped(rows.IndexOf(rows.OfType<T>().First(match)), null);
+                return list != null;
             });
+        }
+
+        /// <summary>
+        /// Closes the picker popup on top once the dialogs and progress above it are gone.
+        /// </summary>
+        private static void CloseTop()
+        {
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.Popup.BasePopUpPage);
+            AppHost.Run(() => ((Views.Popup.BasePopUpPage)PopupNavigation.Instance.PopupStack.Last()).Close.Execute(null));
         }
     }
 }
