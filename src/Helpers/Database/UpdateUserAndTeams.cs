@@ -130,7 +130,7 @@ namespace iService.Helpers.Database
                             }
                         }
 
-                        SqlDbBase.Instance.InsertOrUpdate(UserInfo.CreateSqlModel(businessObject, list, teamResponse?.Teams));
+                        SqlDbBase.Instance.InsertOrUpdate(UserInfo.CreateSqlModel(response, list, teamResponse?.Teams));
                     }
 
                     request.Filters.Clear();

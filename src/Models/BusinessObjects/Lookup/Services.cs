@@ -71,10 +71,10 @@ namespace iService.Models.BusinessObjects.Lookup
         /// </summary>
         public override List<FilterInfo> CreateSearchFilter()
         {
-            // The summary is looked up by the class name "Services", not by Name. If no summary
-            // row exists, cachedBusObInfo is null and the next query throws. SingleOrDefault also
-            // throws if there are duplicates.
-            var cachedBusObInfo = SqlDbBase.Instance.DatabaseConnection.Table<Summary>().SingleOrDefault(x => x.Name == GetType().Name);
+            // The summary is looked up by Name ("Service"). If no summary row exists,
+            // cachedBusObInfo is null and the next query throws. SingleOrDefault also throws if
+            // there are duplicates.
+            var cachedBusObInfo = SqlDbBase.Instance.DatabaseConnection.Table<Summary>().SingleOrDefault(x => x.Name == Name);
             var busObDetails = SqlDbBase.Instance.DatabaseConnection.Table<SchemaResponse>().SingleOrDefault(x => x.BusObId == cachedBusObInfo.BusObId);
             // With no cached schema or no Status field, FieldId stays null while the filter is
             // still returned.
