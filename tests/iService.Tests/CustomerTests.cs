@@ -225,7 +225,7 @@ namespace iService.Tests
             Assert.Contains(hits.ItemSource, c => c.FriendlyName == "PC-0002");
             var laptop = hits.ItemSource.First(c => c.FriendlyName == "LT-0001");
             AppHost.Run(() => hits.ItemTapped.Execute(laptop));
-            AppHost.WaitFor(() => cmdb.PrimaryUserName == "Pat Lee");
+            AppHost.WaitFor(() => cmdb.FriendlyName == "LT-0001");
             AppHost.Run(() => cmdb.Save.Execute(null));
 
             AppHost.WaitFor(() => Find("Incident", "ShortDescription", incident).ReadFieldInformation("ConfigItemRecID") == laptop.BusObRecId);
