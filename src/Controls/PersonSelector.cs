@@ -16,10 +16,10 @@ namespace iService.Controls
     public class PersonSelector : ContentView
     {
         public static readonly BindableProperty AvatarProperty = BindableProperty.Create(propertyName: "Avatar", returnType: typeof(ImageSource), declaringType: typeof(PersonSelector), defaultValue: null, defaultBindingMode: BindingMode.TwoWay);
-        public static readonly BindableProperty FullNameProperty = BindableProperty.Create(propertyName: "FullName", returnType: typeof(string), declaringType: typeof(PersonSelector), defaultValue: null, defaultBindingMode: BindingMode.TwoWay);
+        public static readonly BindableProperty FullNameProperty = BindableProperty.Create(propertyName: "FullName", returnType: typeof(string), declaringType: typeof(PersonSelector), defaultValue: null, defaultBindingMode: BindingMode.OneWay);
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(propertyName: "Title", returnType: typeof(string), declaringType: typeof(PersonSelector), defaultValue: null, defaultBindingMode: BindingMode.TwoWay);
         public static readonly BindableProperty EmailProperty = BindableProperty.Create(propertyName: "Email", returnType: typeof(string), declaringType: typeof(PersonSelector), defaultValue: null, defaultBindingMode: BindingMode.TwoWay);
-        public static readonly BindableProperty VIPProperty = BindableProperty.Create(propertyName: "VIP", returnType: typeof(string), declaringType: typeof(PersonSelector), defaultValue: null, defaultBindingMode: BindingMode.TwoWay);
+        public static readonly BindableProperty VIPProperty = BindableProperty.Create(propertyName: "VIP", returnType: typeof(string), declaringType: typeof(PersonSelector), defaultValue: null, defaultBindingMode: BindingMode.OneWay);
         public static readonly BindableProperty StatusProperty = BindableProperty.Create(propertyName: "Status", returnType: typeof(string), declaringType: typeof(PersonSelector), defaultValue: null, defaultBindingMode: BindingMode.TwoWay);
         public static readonly BindableProperty IsCustomerProperty = BindableProperty.Create(propertyName: "IsCustomer", returnType: typeof(string), declaringType: typeof(PersonSelector), defaultValue: null, defaultBindingMode: BindingMode.TwoWay);
         public static readonly BindableProperty CustomerTappedCommandProperty = BindableProperty.Create(propertyName: "CustomerTappedCommand", returnType: typeof(System.Windows.Input.ICommand), declaringType: typeof(PersonSelector), defaultValue: null, defaultBindingMode: BindingMode.TwoWay);

@@ -156,13 +156,15 @@ namespace iService.Models.ViewModels
         }
 
         /// <summary>
-        /// A new collection is built on each read, and _user must not be null by this point.
+        /// A new collection is built on each read, and _user must not be null by this point. A user
+        /// read from SQLite has no Teams; they are its UserTeamMemberShipModel rows.
         /// </summary>
-        public ObservableCollection<Team> ItemsListView => new ObservableCollection<Team>(_user.Teams);
+        public ObservableCollection<Team> ItemsListView => new ObservableCollection<Team>(_user.Teams ?? SqlDbBase.Instance.DatabaseConnection.Table<UserTeamMemberShipModel>()
+            .Where(x => x.RecordId == _user.BusObRecId).ToList().Select(x => new Team { TeamId = x.TeamId, TeamName = x.TeamName }));
 
         public ICommand Save => new Command(async () =>
         {
-            if (!await new DialogService().ShowConfirmationDialogAsync(AppResources.Attention, AppResources.AreYouSureYouWantToChangeTheCustomer, AppResources.YES, AppResources.NO)) return;
+            if (!await new DialogService().ShowConfirmationDialogAsync(AppResources.Attention, AppResources.AreYouSureYouWantToChangeTheOwner, AppResources.YES, AppResources.NO)) return;
 
             MessagingCenter.Send(_user, "UserSelected");
         });

@@ -83,7 +83,7 @@ namespace iService.Views.WorkOrder
             };
             _complete.OnItemTapped += (e, p) =>
             {
-                // Completion is staged as "PreResolve". Only "Resolved" later locks every item.
+                // Completion is staged as "PreResolve". Only "Work Complete" later locks every item.
                 _incidentViewModel.Status = "PreResolve";
             };
 
@@ -155,7 +155,7 @@ namespace iService.Views.WorkOrder
                 case "PrePend":
                     PrePend();
                     break;
-                case "Resolved":
+                case "Work Complete":
                     Resolve();
                     break;
                 case "PreResolve":
