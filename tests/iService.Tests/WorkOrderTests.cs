@@ -28,8 +28,9 @@ namespace iService.Tests
         private readonly Dictionary<string, (string RecId, string Fields)> _seeded = new Dictionary<string, (string, string)>();
 
         /// <summary>
-        /// Popups are one stack for every app started in this process: each test starts and
-        /// leaves it empty, once the app has finished what it was storing.
+        /// Popups and messages are shared by every app started in this process: each test starts
+        /// and leaves with no popup and no subscriber (the view models of an earlier app would
+        /// answer this app's messages), once the app has finished what it was storing.
         /// </summary>
         public WorkOrderTests() => Dispose();
 
@@ -38,12 +39,13 @@ namespace iService.Tests
             Host.HostPlatform.Init();
             AppHost.WaitFor(() => !PopupNavigation.Instance.PopupStack.Any(p => p is Views.Popup.ActivityPopup));
             AppHost.Run(() => PopupNavigation.Instance.PopAllAsync());
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
         }
 
         [Fact]
         public void TechnicianLogsNewWorkOrder()
         {
-            var app = Login();
+            var (app, _) = Login();
             var vm = NewWorkOrder(app);
             var title = "Boiler " + Guid.NewGuid().ToString("N");
             AppHost.Run(() =>
@@ -73,7 +75,7 @@ namespace iService.Tests
         [Fact]
         public void NewWorkOrderListsTheMissingFieldsAndIsNotSaved()
         {
-            var app = Login();
+            var (app, _) = Login();
             var vm = NewWorkOrder(app);
             var title = "Unsaved " + Guid.NewGuid().ToString("N");
             AppHost.Run(() => vm.Title = title);
@@ -83,7 +85,7 @@ namespace iService.Tests
             AppHost.Tap("OK");
 
             Assert.Same(vm, AppHost.Run(() => Page().BindingContext));
-            Assert.DoesNotContain(AppHost.Run(() => Models.StaticData.Instance.UserSelectLanneviaObjects.GetObjectList(false)), i => i.Description == title);
+            Assert.DoesNotContain(AppHost.Run(() => StaticData.Instance.UserSelectLanneviaObjects.GetObjectList(false)), i => i.Description == title);
         }
 
         [Fact]
@@ -279,24 +281,12 @@ namespace iService.Tests
             AppHost.WaitFor(() => AppHost.Screen().Contains("No config items found"));
         }
 
-        /// <summary>
-        /// A technician logged in on a new device, with the database imported and the work items
-        /// downloaded.
-        /// </summary>
-        private static App Login()
-        {
-            var app = AppHost.LoginTechnician();
-            AppHost.Tap("YES");
-            AppHost.Tap("YES");
-            AppHost.WaitFor(() => !PopupNavigation.Instance.PopupStack.Any(), 120);
-            return app;
-        }
-
         private (App, string[]) Login(params string[] statuses) => Login(statuses, "Facilities Management");
 
         /// <summary>
-        /// As Login, with work orders of mine in these statuses saved on the server (through the
-        /// app's connector) before the first download fetches them.
+        /// A technician logged in on a new device, with work orders of mine in these statuses saved
+        /// on the server (through the app's connector) before the database import and the first
+        /// download fetch them.
         /// </summary>
         private (App, string[]) Login(string[] statuses, string service)
         {
