@@ -42,6 +42,8 @@ namespace iService.Tests
             HostPlatform.Init();
             // The work that an earlier test left running (its busy popup still up) ends first.
             WaitFor(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any(p => p is Views.Popup.ActivityPopup), 120);
+            // The view models of an earlier app would answer this app's messages.
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
             App app = null;
             Run(() =>
             {

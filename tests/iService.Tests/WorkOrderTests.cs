@@ -17,7 +17,7 @@ namespace iService.Tests
     /// Work orders: log, start, pend, complete, classify, reassign, change the customer, link a
     /// configuration item.
     /// </summary>
-    public class WorkOrderTests : IDisposable
+    public class WorkOrderTests
     {
         private const string WorkOrderBusObId = "4e3cd717bdcb85057800b17e25473c41b33524caf0";
 
@@ -26,21 +26,6 @@ namespace iService.Tests
         /// local copy the download stored.
         /// </summary>
         private readonly Dictionary<string, (string RecId, string Fields)> _seeded = new Dictionary<string, (string, string)>();
-
-        /// <summary>
-        /// Popups and messages are shared by every app started in this process: each test starts
-        /// and leaves with no popup and no subscriber (the view models of an earlier app would
-        /// answer this app's messages), once the app has finished what it was storing.
-        /// </summary>
-        public WorkOrderTests() => Dispose();
-
-        public void Dispose()
-        {
-            Host.HostPlatform.Init();
-            AppHost.WaitFor(() => !PopupNavigation.Instance.PopupStack.Any(p => p is Views.Popup.ActivityPopup));
-            AppHost.Run(() => PopupNavigation.Instance.PopAllAsync());
-            typeof(MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
-        }
 
         [Fact]
         public void TechnicianLogsNewWorkOrder()

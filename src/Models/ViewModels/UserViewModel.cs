@@ -156,11 +156,9 @@ namespace iService.Models.ViewModels
         }
 
         /// <summary>
-        /// A new collection is built on each read, and _user must not be null by this point. A user
-        /// read from SQLite has no Teams; they are its UserTeamMemberShipModel rows.
+        /// A new collection is built on each read, and _user must not be null by this point.
         /// </summary>
-        public ObservableCollection<Team> ItemsListView => new ObservableCollection<Team>(_user.Teams ?? SqlDbBase.Instance.DatabaseConnection.Table<UserTeamMemberShipModel>()
-            .Where(x => x.RecordId == _user.BusObRecId).ToList().Select(x => new Team { TeamId = x.TeamId, TeamName = x.TeamName }));
+        public ObservableCollection<Team> ItemsListView => new ObservableCollection<Team>(_user.Teams);
 
         public ICommand Save => new Command(async () =>
         {
