@@ -9,6 +9,7 @@ namespace LanneviaServer
         public string Name { get; set; }
         public string DisplayName { get; set; }
         public string Value { get; set; }
+        public string Html { get; set; }
         public bool? Dirty { get; set; }
     }
 

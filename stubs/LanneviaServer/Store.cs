@@ -145,6 +145,7 @@ namespace LanneviaServer
                 }
 
                 target.Value = field.Value ?? string.Empty;
+                target.Html = field.Html;
             }
 
             Set(record, "RecID", record.BusObRecId);

@@ -156,6 +156,8 @@ namespace iService.Models.ViewModels
                 // the summary's BusObId.
                 _relatedBusinessObjectUploadModel = new RelatedBusinessObjectUploadModel
                 {
+                    BusObRecId = Guid.NewGuid().ToString(),
+                    UploadType = Enum.UploadType.New.ToString(),
                     BusObId = journalSummary?.BusObId,
                     Fields = journalType?.Fields
                 };

@@ -156,9 +156,10 @@ namespace iService.Models.ViewModels
         }
 
         /// <summary>
-        /// A new collection is built on each read, and _user must not be null by this point.
+        /// A new collection is built on each read; no user, or a user without teams, gives an
+        /// empty list.
         /// </summary>
-        public ObservableCollection<Team> ItemsListView => new ObservableCollection<Team>(_user.Teams);
+        public ObservableCollection<Team> ItemsListView => new ObservableCollection<Team>(_user?.Teams ?? new List<Team>());
 
         public ICommand Save => new Command(async () =>
         {

@@ -7,7 +7,7 @@ namespace iService.Views.Journals
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class JournalRemoteSupportHistory : ContentView
     {
-        public JournalRemoteSupportHistory(JournalRemoteSupportHistory journalViewModel)
+        public JournalRemoteSupportHistory(ViewModelBase journalViewModel)
         {
             InitializeComponent();
             // Both editors bind their headings and text to this context's ChatConversation and
