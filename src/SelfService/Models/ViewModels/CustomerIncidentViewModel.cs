@@ -38,9 +38,8 @@ namespace iService.SelfService.Models.ViewModels
         {
             get
             {
-                // Falls back to the bundled placeholder when there is no user or the avatar is
-                // zero bytes; AvatarBytes itself being null is not guarded here.
-                if (_userInfo == null || _userInfo.AvatarBytes.Length == 0)
+                // Falls back to the bundled placeholder when there is no user or no avatar bytes.
+                if (_userInfo == null || _userInfo.AvatarBytes == null || _userInfo.AvatarBytes.Length == 0)
                     return new ImageResourceExtension { Source = "Resources.Images.General.no_image.jpg" }.ProvideValue();
                 return _userInfo.AvatarImage;
             }
