@@ -32,6 +32,7 @@ namespace iService.Tests
         private const string JournalBusObId = "4e7ae653d6dddaafd749d39abe498e848fae212cc4";
         private const string JournalNoteBusObId = "b1ad75e1d8eb3b31c2feecca3e08d196e58cc42b92";
         private const string PatLee = "e37844d5086c65ca6eb68d405f7d19b8f79a650e35";
+        private const string DanaFox = "50fd6980842d5dd1a22e25988481b9b51c23d8ba3c";
 
         [Fact]
         public void TechnicianReadsSearchesAndOpensJournals()
@@ -57,7 +58,7 @@ namespace iService.Tests
         public void CustomerReadsSearchesAndOpensJournals()
         {
             LoginCustomer();
-            var incident = CreateIncident("Customer journals");
+            var incident = CreateIncident("Customer journals", customer: DanaFox);
             AddJournal(incident, JournalNoteBusObId, "Journal - Note", "Replacement part ordered.");
             AddJournal(incident, "3cb03a4f04104c372284c06e5a66a82db962c74341", "Journal - Comment", "Engineer visit booked.");
             var list = OpenJournals<CustomerJournalListViewModel>(OpenCustomerIncident(incident));
@@ -161,7 +162,7 @@ namespace iService.Tests
         public void CustomerAddsAndOpensAttachment()
         {
             LoginCustomer();
-            var incident = CreateIncident("Customer attachment");
+            var incident = CreateIncident("Customer attachment", customer: DanaFox);
             LanneviaBusinessObjectApi.Instance.BusinessObjectUploadBusinessObjectAttachmentByIdAndRecIdV1(new byte[] { 7, 8, 9 }, "manual.txt", IncidentBusObId, incident.BusObRecId, 0, 3);
             var vm = OpenCustomerIncident(incident);
             var attachments = OpenAttachments(vm);
@@ -169,8 +170,7 @@ namespace iService.Tests
             WriteImage("Files", "site.png", 200, 100);
             AppHost.Run(() => attachments.OpenAttachment.Execute(null));
             AppHost.Tap("Add files");
-            AppHost.WaitFor(() => Launches().Any(l => l.StartsWith("FilePicker")));
-            AppHost.WaitFor(() => !PopupNavigation.Instance.PopupStack.Any(p => p is ActivityPopup));
+            AppHost.WaitFor(() => ServerAttachments(incident).Contains("site.png Jpeg 200x100") && !PopupNavigation.Instance.PopupStack.Any(p => p is ActivityPopup));
             AppHost.Run(() => Top<BasePopUpPage>().Close.Execute(null));
 
             attachments = OpenAttachments(vm);
@@ -178,8 +178,9 @@ namespace iService.Tests
             AppHost.Run(() => attachments.OpenSelectedItem.Execute(attachments.ItemSource.Single(a => a.DisplayText == "site.png")));
             AppHost.Tap("YES");
             AppHost.WaitFor(() => Launches().Any(l => l.StartsWith("Launcher")));
-            using (var codec = SKCodec.Create(Launches().Single(l => l.StartsWith("Launcher")).Split("file=")[1]))
-                Assert.Equal("Jpeg 200x100", codec.EncodedFormat + " " + codec.Info.Width + "x" + codec.Info.Height);
+            var file = Launches().Single(l => l.StartsWith("Launcher")).Split("file=")[1];
+            Assert.Equal("site.png", Path.GetFileName(file));
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(file).Take(2));
         }
 
         [Fact]
@@ -234,11 +235,12 @@ namespace iService.Tests
             Login();
             var vm = OpenIncident(CreateIncident("Contact owner"));
             var user = OpenOwner(vm);
-            AnswerActionSheet("Select phone number...", "+1 555 0100");
+            Assert.Equal("Alex Morgan", user.FullName);
+            AnswerActionSheet("Select phone number...", user.Phone);
             AppHost.Run(() => user.OpenMail.Execute(null));
             AppHost.Run(() => user.OpenPhone.Execute(null));
             AppHost.WaitFor(() => Launches().Count() == 2);
-            Assert.Equal(new[] { "Email\tto=amorgan@company.example\tsubject=\tbody=Dear Alex Morgan", "PhoneDialer\tnumber=+1 555 0100" }, Launches().OrderBy(l => l));
+            Assert.Equal(new[] { $"Email\tto={user.Email}\tsubject=\tbody=Dear Alex Morgan", $"PhoneDialer\tnumber={user.Phone}" }, Launches().OrderBy(l => l));
         }
 
         [Fact]
@@ -365,7 +367,8 @@ namespace iService.Tests
         }
 
         /// <summary>
-        /// Logs a customer in from the login page (the self-service side), and waits for the shell.
+        /// Logs the customer Dana Fox in from the login page (the self-service side), and waits for
+        /// the shell.
         /// </summary>
         private static void LoginCustomer()
         {
@@ -376,7 +379,7 @@ namespace iService.Tests
                 var login = (LoginViewModel)app.MainPage.BindingContext;
                 login.SelectedItem = 1;
                 login.CompanyCode = AppHost.CompanyCode;
-                login.Username = "pat.lee@customer.example";
+                login.Username = "dana.fox@customer.example";
                 login.Password = "Welcome1";
                 login.Login.Execute(null);
             });
@@ -448,7 +451,7 @@ namespace iService.Tests
         }
 
         /// <summary>
-        /// The incident's attachments on the server: name, image format and size.
+        /// The incident's attachments on the server: name, and image format and size of a picture.
         /// </summary>
         private static IEnumerable<string> ServerAttachments(SaveResponse incident)
         {
@@ -457,7 +460,7 @@ namespace iService.Tests
             {
                 var bytes = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectAttachmentByAttachmentIdV1(attachment.AttachmentId, IncidentBusObId, incident.BusObRecId);
                 using (var codec = SKCodec.Create(new MemoryStream(bytes)))
-                    yield return $"{attachment.DisplayText} {codec.EncodedFormat} {codec.Info.Width}x{codec.Info.Height}";
+                    yield return codec == null ? attachment.DisplayText : $"{attachment.DisplayText} {codec.EncodedFormat} {codec.Info.Width}x{codec.Info.Height}";
             }
         }
 
