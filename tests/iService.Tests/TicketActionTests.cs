@@ -201,7 +201,7 @@ namespace iService.Tests
                 signature.Save.Execute(null);
             });
             AppHost.WaitFor(() => AppHost.Screen().Contains("Attachment uploaded"), 60);
-            Assert.Null(AppHost.Run(Top<SignaturePopup>));
+            AppHost.WaitFor(() => Top<SignaturePopup>() == null);
             var name = ServerAttachments(incident).Single();
             Assert.StartsWith($"Signature_{incident.BusObPublicId}_Pat Lee_Manager_{DateTime.Now.Day}{DateTime.Now.Month}{DateTime.Now.Year}T", name);
             Assert.EndsWith(".jpg Png 360x640", name);
