@@ -356,13 +356,13 @@ namespace iService.Tests
         /// </summary>
         public static void TapTaskBar(object viewModel, string label)
         {
-            var count = AppHost.Run(() => PopupNavigation.Instance.PopupStack.Count);
+            var before = AppHost.Run(() => PopupNavigation.Instance.PopupStack.ToList());
             AppHost.Run(() =>
             {
                 var bar = (StackLayout)viewModel.GetType().GetProperty("TaskBarItems").GetValue(viewModel);
                 bar.Children.OfType<TaskBarItem>().First(i => i.Label == label).TapCommand.Execute(null);
             });
-            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.Count > count);
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.Except(before).Any());
         }
 
         /// <summary>
