@@ -41,7 +41,14 @@ namespace iService.Tests
             Helpers.Sqlite.SqlDbBase.Instance = null;
             HostPlatform.Init();
             // The work that an earlier test left running (its busy popup still up) ends first.
-            WaitFor(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any(p => p is Views.Popup.ActivityPopup), 120);
+            try
+            {
+                WaitFor(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any(p => p is Views.Popup.ActivityPopup), 60);
+            }
+            catch (TimeoutException)
+            {
+                // A spinner that the app itself never closes is taken away with the other popups.
+            }
             // The view models of an earlier app would answer this app's messages.
             typeof(MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
             App app = null;

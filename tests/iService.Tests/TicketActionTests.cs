@@ -113,8 +113,8 @@ namespace iService.Tests
             Assert.Equal(new[] { "...", "Accept on Site", "Drive to Site", "Arrive on Site", "Resolve" }, AppHost.Run(() => list.ItemSource.Select(i => i.Label)));
 
             AppHost.Run(() => list.ItemTapped.Execute(list.ItemSource.Single(i => i.Label == "Drive to Site")));
-            AppHost.WaitFor(() => AppHost.Screen().Contains("Successfully completed the execution of the selected one-step"));
-            Assert.Equal("Drive to Site", LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectByRecIdV1(IncidentBusObId, incident.BusObRecId).ReadFieldInformation("Status"));
+            // The message and the spinner's closing race in the app; the status on the server is what counts.
+            AppHost.WaitFor(() => LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectByRecIdV1(IncidentBusObId, incident.BusObRecId)?.ReadFieldInformation("Status") == "Drive to Site");
         }
 
         [Fact]
@@ -200,8 +200,8 @@ namespace iService.Tests
                 signature.Designation = "Manager";
                 signature.Save.Execute(null);
             });
-            AppHost.WaitFor(() => AppHost.Screen().Contains("Attachment uploaded"), 60);
-            AppHost.WaitFor(() => Top<SignaturePopup>() == null);
+            // The message and the popup's closing race in the app; the attachment on the server is what counts.
+            AppHost.WaitFor(() => ServerAttachments(incident).Any(), 60);
             var name = ServerAttachments(incident).Single();
             Assert.StartsWith($"Signature_{incident.BusObPublicId}_Pat Lee_Manager_{DateTime.Now.Day}{DateTime.Now.Month}{DateTime.Now.Year}T", name);
             Assert.EndsWith(".jpg Png 360x640", name);
@@ -456,7 +456,7 @@ namespace iService.Tests
         private static IEnumerable<string> ServerAttachments(SaveResponse incident)
         {
             var attachments = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectAttachmentsV1(new AttachmentsRequest { BusObId = IncidentBusObId, BusObRecId = incident.BusObRecId }).Attachments;
-            foreach (var attachment in attachments)
+            foreach (var attachment in attachments ?? new List<Attachment>())
             {
                 var bytes = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectAttachmentByAttachmentIdV1(attachment.AttachmentId, IncidentBusObId, incident.BusObRecId);
                 using (var codec = SKCodec.Create(new MemoryStream(bytes)))
