@@ -353,7 +353,6 @@ namespace iService.Tests
         /// </summary>
         private static void Login()
         {
-            ClosePopups();
             AppHost.LoginTechnician();
             AppHost.WaitFor(() => AppHost.Screen().Contains("New installation") || StaticData.Instance.ActiveAuthenticatedUser.DatabaseInitialized);
             if (AppHost.Run(AppHost.Screen).Contains("New installation"))
@@ -370,30 +369,7 @@ namespace iService.Tests
         /// Logs the customer Dana Fox in from the login page (the self-service side), and waits for
         /// the shell.
         /// </summary>
-        private static void LoginCustomer()
-        {
-            ClosePopups();
-            var app = AppHost.Start(folder => File.WriteAllText(Path.Combine(folder, "preferences.json"), "{\"SignUpCompleted\":true}"));
-            AppHost.Run(() =>
-            {
-                var login = (LoginViewModel)app.MainPage.BindingContext;
-                login.SelectedItem = 1;
-                login.CompanyCode = AppHost.CompanyCode;
-                login.Username = "dana.fox@customer.example";
-                login.Password = "Welcome1";
-                login.Login.Execute(null);
-            });
-            AppHost.WaitFor(() => app.MainPage is iService.Views.AppShell && !PopupNavigation.Instance.PopupStack.Any(), 120);
-        }
-
-        /// <summary>
-        /// Closes the popups an earlier app left open.
-        /// </summary>
-        private static void ClosePopups()
-        {
-            iService.Host.HostPlatform.Init();
-            AppHost.Run(() => { PopupNavigation.Instance.PopAllAsync(); });
-        }
+        private static void LoginCustomer() => AppHost.LoginCustomer("dana.fox@customer.example", "Welcome1");
 
         /// <summary>
         /// Creates an incident of the customer on the server, assigned to Alex Morgan (amorgan) of
