@@ -47,8 +47,10 @@ namespace iService
                 await Helpers.Permissions.CheckAndRequestPermissionAsync(new Permissions.LocationWhenInUse());
             });
 
-            // Fixes the light palette regardless of the device's theme setting.
-            Current.UserAppTheme = OSAppTheme.Light;
+            // Applies the stored theme choice; "Auto" takes the device's theme.
+            Current.UserAppTheme = Settings.SelectUserAppThem == "Auto"
+                ? Current.RequestedTheme
+                : (OSAppTheme) System.Enum.Parse(typeof(OSAppTheme), Settings.SelectUserAppThem);
         }
 
         protected override void OnStart() { }

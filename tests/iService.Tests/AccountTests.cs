@@ -356,6 +356,11 @@ namespace iService.Tests
             Tile(settings, "Dark Mode Auto");
             AppHost.Run(() => Assert.Equal((OSAppTheme.Light, "Light"), (Application.Current.UserAppTheme, Settings.SelectUserAppThem)));
             AppHost.Run(() => Assert.Contains((List<DatabaseMaintenanceModel>)settings.TablesList, tile => tile.Tables == "Dark Mode Off"));
+
+            // The choice outlasts a restart.
+            Tile(settings, "Dark Mode Off");
+            AppHost.Start(CopyOf(AppHost.DeviceFolder));
+            AppHost.Run(() => Assert.Equal(OSAppTheme.Dark, Application.Current.UserAppTheme));
         }
 
         /// <summary>

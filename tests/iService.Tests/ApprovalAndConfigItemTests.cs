@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using iService.Connector.Model;
 using iService.Controls;
 using iService.Helpers.Sqlite;
 using iService.Models;
@@ -25,9 +26,19 @@ namespace iService.Tests
         public void TechnicianDecidesApprovalsAndViewsTheirParent()
         {
             var app = Steps.Ready();
-            var (approve, approveId, parentId) = NewApproval();
-            var (deny, denyId, _) = NewApproval();
+            var (approve, approveId, parent) = NewApproval();
+            var (deny, denyId, _) = NewApproval(parent);
+            var parentId = parent.BusObPublicId;
             var me = AppHost.Run(() => StaticData.Instance.ActiveUser.RecordId);
+
+            var shell = AppHost.Run(() => (ShellViewModel)app.MainPage.BindingContext);
+            AppHost.Run(() => shell.ItemTapped.Execute(shell.ItemsListView.First(f => f.Label == "Approvals")));
+            AppHost.WaitFor(() => Shell.Current.CurrentPage?.BindingContext is MainScreenViewModel main && main.Heading != null);
+            var list = AppHost.Run(() => (MainScreenViewModel)Shell.Current.CurrentPage.BindingContext);
+            AppHost.Run(() => list.RefreshCommand.Execute(null));
+            AppHost.WaitFor(() => list.ItemsListView?.Any(i => i.Description == approve) == true, 60);
+            var row = AppHost.Run(() => list.ItemsListView.First(i => i.Description == approve));
+            Assert.Matches(@"^\d\d/\d\d/\d{4} \d\d:\d\d$", row.Date + " " + row.Time);
 
             var approval = Steps.Open<ApprovalViewModel>(app, "Approvals", approve);
             Steps.TapTaskBar(approval, "Information");
@@ -43,8 +54,12 @@ namespace iService.Tests
             Assert.Equal("Budget agreed", approved.ReadFieldInformation("ApproverComment"));
             Assert.NotEmpty(approved.ReadFieldInformation("WhenApprovedDenied"));
             AppHost.WaitFor(() => !Steps.Find<Button>(Shell.Current.CurrentPage, b => b.Text == "Deny").IsEnabled);
+            Assert.True(AppHost.Run(() => Steps.Find<CustomEditor>(Shell.Current.CurrentPage, e => e.HeaderText == "Comments").IsReadOnly));
 
             approval = Steps.Open<ApprovalViewModel>(app, "Approvals", deny);
+            Steps.TapTaskBar(approval, "Information");
+            Assert.True(Steps.Shows(AppHost.Run(() => PopupNavigation.Instance.PopupStack.Last()), "Parent ChangeRequest " + parentId));
+            AppHost.Run(() => approval.Close.Execute(null));
             Steps.TapButton("Deny");
             Steps.Server("Approval", denyId, r => r.ReadFieldInformation("Status") == "Denied");
         }
@@ -60,6 +75,7 @@ namespace iService.Tests
             Steps.TapStatus("Down");
             var saved = Steps.Server("ConfigurationItem", Laptop, r => r.ReadFieldInformation("LastModifiedDateTime") != before);
             Assert.Equal("Down", saved.ReadFieldInformation("AssetStatus"));
+            Assert.Equal("Down", Steps.Open<ConfigurationItemViewModel>(app, "Configuration items", "LT-0001").AssetStatus);
         }
 
         [Fact]
@@ -154,18 +170,18 @@ namespace iService.Tests
         /// An approval for amorgan, waiting, under a new change request of Sam Rivera's; its details
         /// are new.
         /// </summary>
-        private static (string Details, string RecId, string ParentPublicId) NewApproval()
+        private static (string Details, string RecId, SaveResponse Parent) NewApproval(SaveResponse parent = null)
         {
             var details = "Approve change " + Guid.NewGuid().ToString("N").Substring(0, 8);
             var me = AppHost.Run(() => StaticData.Instance.ActiveUser.RecordId);
-            var change = Steps.Save("ChangeRequest", ("Title", details), ("ShortDescription", "Parent of " + details), ("Description", "Swap the core switch"),
+            var change = parent ?? Steps.Save("ChangeRequest", ("Title", details), ("ShortDescription", "Parent of " + details), ("Description", "Swap the core switch"),
                 ("Status", "Waiting for approval"), ("OwnedBy", "Sam Rivera"), ("OwnedByID", SamRivera), ("OwnedByTeam", "Facilities Dispatch"),
                 ("OwnedByEmail", "srivera@company.example"));
             var approval = Steps.Save("Approval", ("Details", details), ("Status", "Waiting"), ("ApproverID", me), ("ApproverName", "Alex Morgan"),
                 ("Deadline", DateTime.Now.AddDays(2).ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US"))),
                 ("ParentRecID", change.BusObRecId), ("ParentTypeID", Steps.BusObId("ChangeRequest")), ("ParentTypeName", "ChangeRequest"),
                 ("ParentPublicID", change.BusObPublicId));
-            return (details, approval.BusObRecId, change.BusObPublicId);
+            return (details, approval.BusObRecId, change);
         }
 
         /// <summary>

@@ -226,6 +226,7 @@ namespace iService.Tests
             var laptop = hits.ItemSource.First(c => c.FriendlyName == "LT-0001");
             AppHost.Run(() => hits.ItemTapped.Execute(laptop));
             AppHost.WaitFor(() => cmdb.FriendlyName == "LT-0001");
+            Assert.Equal("YES", AppHost.Run(() => Under<PersonSelector>(Top()).First().VIP));
             AppHost.Run(() => cmdb.Save.Execute(null));
 
             AppHost.WaitFor(() => Find("Incident", "ShortDescription", incident).ReadFieldInformation("ConfigItemRecID") == laptop.BusObRecId);
@@ -241,7 +242,11 @@ namespace iService.Tests
             var details = Unique("Approve purchase");
             foreach (var outcome in new[] { "Approved", "Abstained", "Denied" })
                 Create("Approval", ("Details", details + " " + outcome), ("Status", "Waiting"), ("ApproverEmail", Pat),
-                    ("ParentRecID", parentRecord.BusObRecId), ("ParentTypeID", parentRecord.BusObId));
+                    ("ParentRecID", parentRecord.BusObRecId), ("ParentTypeID", parentRecord.BusObId),
+                    ("Deadline", DateTime.Today.AddHours(13).AddMinutes(1).ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US"))));
+            var approvals = Open(app, "Approvals");
+            var row = AppHost.Run(() => approvals.ItemsListView.Single(i => i.Description == details + " Approved"));
+            Assert.Equal((DateTime.Today.ToString("dd/MM/yyyy"), "13:01"), (row.Date, row.Time));
 
             foreach (var (outcome, button) in new[] { ("Approved", "Approve"), ("Abstained", "Abstain"), ("Denied", "Deny") })
             {

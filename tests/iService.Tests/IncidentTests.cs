@@ -28,7 +28,7 @@ namespace iService.Tests
         public void ListsOwnAndTeamItemsFromTheFlyoutAndOpensOne()
         {
             Ready();
-            var unowned = ServiceDeskIncident();
+            var unowned = ServiceDeskIncident(("CreatedDateTime", DateTime.Today.AddHours(13).AddMinutes(1).ToString(CultureInfo.GetCultureInfo("en-US"))));
             foreach (var (menu, mine, team) in new[]
             {
                 ("Approvals", "My approvals", "Teams approvals"),
@@ -47,6 +47,7 @@ namespace iService.Tests
             var incidents = List("Teams incidents");
             Refresh(incidents);
             AppHost.WaitFor(() => incidents.ItemsListView.Any(i => i.Description == unowned));
+            Assert.Equal("13:01", incidents.ItemsListView.Single(i => i.Description == unowned).Time);
             TapItem("My incidents");
             Assert.DoesNotContain(List("My incidents").ItemsListView, i => i.Description == unowned);
 
@@ -133,6 +134,10 @@ namespace iService.Tests
             StatusSelector(incident);
             TapItem("Pending");
             AppHost.WaitFor(() => incident.PendEnabled && !PopupNavigation.Instance.PopupStack.Any());
+            AppHost.Run(() => incident.Pend.Execute(null));
+            PickDate(DateTime.Today.AddDays(3));
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Pending reason missing"));
+            AppHost.Tap("OK");
             AppHost.Run(() => incident.OpenPendingReason.Execute(null));
             Pick<LookupTableListItem>(r => r.LookupTableItem == "Awaiting Parts");
             AppHost.Run(() => incident.PendingDescription = "Waiting for a new fuser");
@@ -156,6 +161,9 @@ namespace iService.Tests
             Ready();
             var text = Log();
             var incident = Resolving(InProgress(text));
+            AppHost.Run(() => incident.Resolve.Execute(null));
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Select cause / Select cause."));
+            AppHost.Tap("OK");
             AppHost.Run(() => incident.OpenResolutionCause.Execute(null));
             Pick<LookupTableListItem>(r => r.LookupTableItem == "Hardware Failure");
 
@@ -272,6 +280,7 @@ namespace iService.Tests
             Assert.Equal("Mailbox", stored.ReadFieldInformation("Category"));
             Assert.Equal("Incident", stored.ReadFieldInformation("IncidentType"));
             Assert.Equal("Email", stored.ReadFieldInformation("CallSource"));
+            Assert.Equal("174c4768052021262063733724d7a7099a84983af4", stored.ReadFieldInformation("SLAID"));
             Assert.NotEmpty(stored.ReadFieldInformation("Priority"));
         }
 

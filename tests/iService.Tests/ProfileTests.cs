@@ -215,6 +215,7 @@ namespace iService.Tests
             Assert.Equal("Approval future", Mine(vm.FutureListView));
             Assert.Equal("Incident overdue, Incident undated", Mine(vm.OverDueListView));
             Assert.Equal(today.AddDays(1).ToString("dd/MM/yyyy"), vm.TomorrowListView.Single(e => e.Description?.EndsWith(mark) == true).Date);
+            Assert.Equal("15:00", vm.TomorrowListView.Single(e => e.Description?.EndsWith(mark) == true).Time);
 
             AppHost.Run(() => vm.ItemTapped.Execute(vm.TomorrowListView.Single(e => e.Description?.EndsWith(mark) == true)));
             AppHost.WaitFor(() => Shell.Current.CurrentPage?.BindingContext is TaskViewModel);

@@ -215,6 +215,21 @@ namespace iService.Tests
             Assert.Equal("Sam Rivera", Rows<UserInfo>().Single(u => u.BusObRecId == rivera).FullName);
             Assert.Equal(new[] { "2nd Level Support", "Facilities Dispatch" }, Rows<UserTeamMemberShipModel>().Where(m => m.RecordId == rivera).Select(m => m.TeamName).OrderBy(n => n));
             Assert.Contains(Rows<Team>(), t => t.TeamName == "DEMO TEAM");
+
+            // A user changed on the server comes down at each update, the second change too.
+            const string kim = "86b28e682ebb0be74526284e2164293a713dcd75a4";
+            foreach (var email in new[] { "jo.kim@branch.example", "jkim@company.example" })
+            {
+                LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(new SaveRequest
+                {
+                    BusObId = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1("UserInfo").BusObId,
+                    BusObRecId = kim,
+                    Fields = new List<FieldTemplateItem> { new FieldTemplateItem { Name = "Email", Value = email, Dirty = true } },
+                    Persist = true
+                });
+                RunTile(app, "Update Users", "Updating user info completed");
+                Assert.Equal(email, Rows<UserInfo>().Single(u => u.BusObRecId == kim).Email);
+            }
         }
 
         [Fact]

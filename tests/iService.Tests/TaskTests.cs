@@ -114,6 +114,7 @@ namespace iService.Tests
             });
             var saved = Steps.Server("Task", recId, r => r.ReadFieldInformation("AssignedToID") == SamRivera);
             Assert.Equal("Facilities Dispatch", saved.ReadFieldInformation("AssignedTeam"));
+            Assert.DoesNotContain(AppHost.Run(() => PopupNavigation.Instance.PopupStack.ToList()), p => p is Views.User.UserList);
 
             AppHost.Run(() => task.OpenTaskMail.Execute(null));
             AppHost.WaitFor(() => Steps.Launches().Contains("Email\tto=srivera@company.example"));
@@ -127,8 +128,12 @@ namespace iService.Tests
         {
             var app = Steps.Ready();
             var me = AppHost.Run(() => StaticData.Instance.ActiveUser.RecordId);
-            var (title, _) = NewTask(me, "Alex Morgan");
-            NewTask(me, "Alex Morgan");
+            var (title, recId) = NewTask(me, "Alex Morgan");
+            // A second task of the same parent.
+            var first = Steps.Server("Task", recId, r => true);
+            var sibling = "Task " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Steps.Save("Task", new[] { "Status", "AssignedTeam", "AssignedTeamID", "AssignedToID", "AssignedTo", "ParentRecID", "ParentTypeID", "ParentTypeName", "ParentPublicID" }
+                .Select(n => (n, first.ReadFieldInformation(n))).Append(("Title", sibling)).ToArray());
             var task = Steps.Open<TaskViewModel>(app, "Tasks", title);
 
             Steps.TapTaskBar(task, "Parent");
@@ -141,6 +146,11 @@ namespace iService.Tests
             Steps.AnswerActionSheet("+1 555 0201");
             AppHost.Run(() => task.OpenParentPhone.Execute(null));
             AppHost.WaitFor(() => Steps.Launches().Contains("PhoneDialer\tnumber=+1 555 0201"));
+
+            AppHost.Run(() => PopupNavigation.Instance.PopAllAsync());
+            task = Steps.Open<TaskViewModel>(app, "Tasks", sibling);
+            Steps.TapTaskBar(task, "Parent");
+            Assert.True(Steps.Shows(AppHost.Run(() => PopupNavigation.Instance.PopupStack.Last()), "Parent of " + title));
         }
 
         [Fact]
@@ -247,9 +257,9 @@ namespace iService.Tests
             for (var i = 0; i < 100 && AppHost.Run(Uploading); i++) Task.Delay(100).Wait();
             AppHost.Run(() => PopupNavigation.Instance.PopAllAsync());
             var app = AppHost.LoginTechnician();
-            AppHost.WaitFor(() => AppHost.Screen().Contains("New installation text"));
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Do you want to set up the local database now?"));
             AppHost.Tap("YES");
-            AppHost.WaitFor(() => AppHost.Screen().Contains("Initial download value"), 120);
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Do you want to download your items now?"), 120);
             AppHost.Tap("NO");
             AppHost.WaitFor(() => !PopupNavigation.Instance.PopupStack.Any(), 60);
             return app;

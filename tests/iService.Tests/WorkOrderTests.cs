@@ -96,6 +96,10 @@ namespace iService.Tests
 
             TapStatus(wo, "Pending");
             AppHost.WaitFor(() => wo.PendEnabled && wo.SubPage is WorkOrderPend);
+            AppHost.Run(() => wo.Pend.Execute(null));
+            TapDay(review);
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Pending reason missing"));
+            AppHost.Tap("OK");
             AppHost.Run(() => wo.OpenPendingReason.Execute(null));
             Pick("Awaiting Parts");
             AppHost.Run(() => wo.Pend.Execute(null));
@@ -131,6 +135,9 @@ namespace iService.Tests
 
             TapStatus(wo, "Completed");
             AppHost.WaitFor(() => wo.ResolveEnabled && wo.SubPage is WorkOrderResolve);
+            AppHost.Run(() => wo.Resolve.Execute(null));
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Select cause / Select cause."));
+            AppHost.Tap("OK");
             AppHost.Run(() => wo.OpenResolutionCause.Execute(null));
             Pick("Malfunction");
             AppHost.Run(() =>
@@ -165,6 +172,17 @@ namespace iService.Tests
         {
             var (app, titles) = Login("In Progress");
             var wo = Open(app, titles[0]);
+
+            // A pick that is declined and closed leaves the work order as it was.
+            TapTaskBar(AppHost.Run(() => wo.TaskBarItems), "Classification");
+            var declined = Popup<WorkOrderClassificationViewModel>();
+            AppHost.Run(() => declined.OpenPriority.Execute(null));
+            Pick("High");
+            AppHost.Run(() => declined.Save.Execute(null));
+            AppHost.Tap("NO");
+            ClosePopup();
+            AppHost.WaitFor(() => !PopupNavigation.Instance.PopupStack.Any());
+            Assert.NotEqual("High", AppHost.Run(() => wo.Priority));
 
             Classify(AppHost.Run(() => wo.TaskBarItems), "Email", "Low", "Cleaning", "Spill", "CC-9");
 
@@ -208,6 +226,7 @@ namespace iService.Tests
             var stored = Stored(titles[0]);
             Assert.Equal(new[] { "Sam Rivera", "0250fd00aa0274b4a0f833d24d047318cb98dac364", "2nd Level Support", "76e3df9d14f0c4c9cdb276af2848a736f70cdd3349" },
                 new[] { "OwnedBy", "OwnedByID", "OwnedByTeam", "OwnedByTeamID" }.Select(stored.ReadFieldInformation));
+            Assert.Equal("2nd Level Support", AppHost.Run(() => Elements(Page()).OfType<PersonSelector>().Single(p => p.FullName == "Sam Rivera").Email));
         }
 
         [Fact]

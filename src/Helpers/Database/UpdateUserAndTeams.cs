@@ -71,7 +71,9 @@ namespace iService.Helpers.Database
             {
                 IncludeAllFields = false,
                 IncludeSchema = false,
-                Fields = new Customer().GetFields(summary),
+                // Customer's fields and the user's own last-modified field, which the next
+                // update compares against.
+                Fields = new Customer().GetFields(summary).Concat(requestedFields).ToList(),
                 BusObId = summary.BusObId,
                 Filters = new List<FilterInfo>()
             };

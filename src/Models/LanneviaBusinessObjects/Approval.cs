@@ -68,8 +68,8 @@ namespace iService.Models.LanneviaBusinessObjects
                     ? readResponse.ReadFieldInformation("ApproverName")
                     : readResponse.ReadFieldInformation("TeamName"),
                 BusObPublicId = readResponse.BusObPublicId,
-                Date = DateTime.TryParse(readResponse.ReadFieldInformation("DeadLine"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out var dateTime) ? dateTime.ToString("dd/MM/yyyy") : "N/A",
-                Time = DateTime.TryParse(readResponse.ReadFieldInformation("DeadLine"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out var time) ? time.ToString("HH:mm") : "N/A",
+                Date = DateTime.TryParse(readResponse.ReadFieldInformation("Deadline"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out var dateTime) ? dateTime.ToString("dd/MM/yyyy") : "N/A",
+                Time = DateTime.TryParse(readResponse.ReadFieldInformation("Deadline"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out var time) ? time.ToString("HH:mm") : "N/A",
                 Icon = BusinessObjects.Major.Approval.StatusImage(readResponse.ReadFieldInformation("Status"),
                     (Color)Application.Current.Resources["Secondary"],
                     (Color)Application.Current.Resources["Primary"]),

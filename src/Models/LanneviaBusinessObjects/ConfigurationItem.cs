@@ -30,8 +30,7 @@ namespace iService.Models.LanneviaBusinessObjects
         
         /// <summary>
         /// Date and Time both fall back to DateTime's default value when CreatedDateTime is null or
-        /// does not parse under the active CSM culture. "hh" is a 12-hour clock with no AM/PM, so
-        /// 14:30 shows as "02:30".
+        /// does not parse under the active CSM culture. The time is on the 24-hour clock.
         /// </summary>
         public override MainScreenItemModel CreateListItem(Models.BusinessObjects.Major.ConfigurationItem readResponse)
         {
@@ -48,8 +47,8 @@ namespace iService.Models.LanneviaBusinessObjects
                 Time = readResponse.CreatedDateTime == null || !DateTime.TryParse(readResponse.CreatedDateTime.ToString(),
                     CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture),
                     DateTimeStyles.RoundtripKind, out var texB)
-                    ? default(DateTime).ToString("hh:mm")
-                    : texB.ToString("hh:mm"),
+                    ? default(DateTime).ToString("HH:mm")
+                    : texB.ToString("HH:mm"),
                 Icon = Models.BusinessObjects.Major.ConfigurationItem.StatusImage(readResponse.Status,
                     (Color) Application.Current.Resources["Secondary"],
                     (Color) Application.Current.Resources["Primary"]),

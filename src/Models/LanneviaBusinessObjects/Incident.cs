@@ -65,7 +65,7 @@ namespace iService.Models.LanneviaBusinessObjects
 
         /// <summary>
         /// A missing or unparsable CreatedDateTime shows DateTime's default date and time, not an
-        /// empty field. Time uses "hh", a 12-hour clock without AM/PM.
+        /// empty field. Time uses "HH", the 24-hour clock.
         /// </summary>
         public override MainScreenItemModel CreateListItem(ReadResponse readResponse)
         {
@@ -82,8 +82,8 @@ namespace iService.Models.LanneviaBusinessObjects
                 Time = !DateTime.TryParse(readResponse.ReadFieldInformation("CreatedDateTime"),
                     CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture),
                     DateTimeStyles.RoundtripKind, out var texB)
-                    ? default(DateTime).ToString("hh:mm")
-                    : texB.ToString("hh:mm"),
+                    ? default(DateTime).ToString("HH:mm")
+                    : texB.ToString("HH:mm"),
                 Icon = Models.BusinessObjects.Major.Incident.StatusImage(readResponse.ReadFieldInformation(Status),
                     (Color) Application.Current.Resources["Secondary"],
                     (Color) Application.Current.Resources["Primary"]),

@@ -54,7 +54,7 @@ namespace iService.Models.LanneviaBusinessObjects
 
         /// <summary>
         /// Unlike the other types, this also copies BusObId into the list entry. A failed date
-        /// parse shows DateTime's default value, and "hh" gives a 12-hour time without AM/PM.
+        /// parse shows DateTime's default value; the time is on the 24-hour clock.
         /// </summary>
         public override MainScreenItemModel CreateListItem(ReadResponse readResponse)
         {
@@ -67,8 +67,8 @@ namespace iService.Models.LanneviaBusinessObjects
                     ? default(DateTime).ToString("dd/MM/yyyy")
                     : nameIdFieldCreatedDateTime.ToString("dd/MM/yyyy"),
                 Time = !DateTime.TryParse(readResponse.ReadFieldInformation("CreatedDateTime"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out var texB)
-                    ? default(DateTime).ToString("hh:mm")
-                    : texB.ToString("hh:mm"),
+                    ? default(DateTime).ToString("HH:mm")
+                    : texB.ToString("HH:mm"),
                 Icon = Models.BusinessObjects.Major.Task.StatusImage(readResponse.ReadFieldInformation("Status"),
                     (Color)Application.Current.Resources["Secondary"],
                     (Color)Application.Current.Resources["Primary"]),

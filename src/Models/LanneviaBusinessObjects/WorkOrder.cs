@@ -72,8 +72,8 @@ namespace iService.Models.LanneviaBusinessObjects
                     ? default(DateTime).ToString("dd/MM/yyyy")
                     : createdDateTime.ToString("dd/MM/yyyy"),
                 Time = !DateTime.TryParse(readResponse.ReadFieldInformation("CreatedDateTime"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out var createdDateFullDateTime)
-                    ? default(DateTime).ToString("hh:mm")
-                    : createdDateFullDateTime.ToString("hh:mm"),
+                    ? default(DateTime).ToString("HH:mm")
+                    : createdDateFullDateTime.ToString("HH:mm"),
                 Icon = Models.BusinessObjects.Major.WorkOrder.StatusImage(readResponse.ReadFieldInformation("Status"),
                     (Color)Application.Current.Resources["Secondary"],
                     (Color)Application.Current.Resources["Primary"]),

@@ -176,8 +176,8 @@ namespace iService.Models.ViewModels
             {
                 StoreAndUploadReadResponse.Execute(null);
             }
-            // ClosedValue is not raised here, so bindings to it keep their old value.
             OnPropertyChanged("Closed");
+            OnPropertyChanged("ClosedValue");
             OnPropertyChanged("ButtonApproval");
             OnPropertyChanged("ButtonAbstained");
             OnPropertyChanged("ButtonDenied");

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using iService.Connector.Model;
+using iService.Enum;
 using iService.Helpers;
 using iService.Helpers.Sqlite;
 using Rg.Plugins.Popup.Services;
@@ -78,12 +79,11 @@ namespace iService.Models.ViewModels
                     // raised together with AssetStatus itself.
                     OnPropertyChanged(nameof(IconStatus));
                     OnPropertyChanged(nameof(SubPage));
-                    // The record is saved and uploaded only when the command allows it at that
-                    // moment. Otherwise the change stays in the in-memory ReadResponse only.
-                    if (StoreAndUploadReadResponse.CanExecute(null))
-                    {
-                        StoreAndUploadReadResponse.Execute(null);
-                    }
+                    // The record is saved and uploaded with the local ConfigurationItem row, which
+                    // the page and the Edit popup read, kept in step.
+                    var configurationItem = SqlDbBase.Instance.DatabaseConnection.Table<BusinessObjects.Major.ConfigurationItem>().SingleOrDefault(x => x.BusObRecId == ReadResponse.BusObRecId);
+                    if (configurationItem != null) configurationItem.Status = value;
+                    await new LanneviaUpload().UploadBusinessObject(LanneviaUpload.CreateBusinessObjectUploadModel(ReadResponse, UploadType.Update), null, null, configurationItem);
                 });
             }
         }

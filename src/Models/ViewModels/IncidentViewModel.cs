@@ -504,9 +504,7 @@ namespace iService.Models.ViewModels
                             }
 
 
-                            // The PendingReason getter returns the SelectReason prompt when no
-                            // reason is set, so this check only catches a null ReadResponse.
-                            if (string.IsNullOrEmpty(PendingReason))
+                            if (string.IsNullOrEmpty(ReadResponse.ReadFieldInformation("PendingReason")))
                             {
                                 Helpers.Display.DisplayMessage(AppResources.PendingReasonMissing,
                                     $"{AppResources.SelectPendingReason}.",
@@ -549,9 +547,7 @@ namespace iService.Models.ViewModels
                         return;
                     }
 
-                    // Like PendingReason, Cause returns the prompt text when it is unset, so this
-                    // check only catches a null ReadResponse.
-                    if (string.IsNullOrEmpty(Cause))
+                    if (string.IsNullOrEmpty(ReadResponse.ReadFieldInformation("Cause")))
                     {
                         Helpers.Display.DisplayMessage(AppResources.SelectCause,
                             $"{AppResources.SelectCause}.", AppResources.OK);
@@ -744,6 +740,7 @@ namespace iService.Models.ViewModels
                                 ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("Impact"), "Impact");
                                 ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("Urgency"), "Urgency");
                                 ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("CallSource"), "CallSource");
+                                ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("SLAID"), "SLAID");
                                 Priority = messageSender.ReadFieldInformation("Priority");
                                 IncidentType = messageSender.ReadFieldInformation("IncidentType");
 

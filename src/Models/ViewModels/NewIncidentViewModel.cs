@@ -133,6 +133,7 @@ namespace iService.Models.ViewModels
                         ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("Impact"), "Impact", false);
                         ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("Urgency"), "Urgency", false);
                         ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("CallSource"), "CallSource", false);
+                        ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("SLAID"), "SLAID", false);
                         Priority = messageSender.ReadFieldInformation("Priority");
                         IncidentType = messageSender.ReadFieldInformation("IncidentType");
                     }

@@ -73,9 +73,9 @@ namespace iService.Models.ViewModels
         public ICommand ItemTapped => new Command<UserInfo>(OnItemTapped);
         private async void OnItemTapped(UserInfo customer)
 		{
-            // The tapped user goes back under the caller's key before the popup closes.
-            MessagingCenter.Send(customer, _id);
+            // The popup closes before the tapped user goes back under the caller's key.
             await PopupNavigation.Instance.PopAsync();
+            MessagingCenter.Send(customer, _id);
         }
 
         /// <summary>

@@ -204,9 +204,7 @@ namespace iService.Models.ViewModels
                         return;
                     }
 
-                    // PendingReason never returns empty, because the getter falls back to the
-                    // SelectReason text, so this check does not catch an unselected reason.
-                    if (string.IsNullOrEmpty(PendingReason))
+                    if (string.IsNullOrEmpty(ReadResponse.ReadFieldInformation("PendingReason")))
                     {
                         Display.DisplayMessage(AppResources.PendingReasonMissing, AppResources.SelectPendingReason + ".", AppResources.OK);
                         return;
@@ -225,9 +223,7 @@ namespace iService.Models.ViewModels
         /// </summary>
         public ICommand Resolve => new Command(() =>
         {
-            // CauseCode likewise falls back to the SelectReason text, so this only catches a null
-            // or empty value if that resource is empty.
-            if (string.IsNullOrEmpty(CauseCode))
+            if (string.IsNullOrEmpty(ReadResponse.ReadFieldInformation("CauseCode")))
             {
                 Display.DisplayMessage(AppResources.SelectCause, AppResources.SelectCause + ".", AppResources.OK);
                 return;
@@ -308,7 +304,11 @@ namespace iService.Models.ViewModels
         public string OwnedByTeam
         {
             get => ReadResponse?.ReadFieldInformation("OwnedByTeam");
-            set => ReadResponse?.SetFieldInformation(value, "OwnedByTeam", false);
+            set
+            {
+                ReadResponse?.SetFieldInformation(value, "OwnedByTeam", false);
+                OnPropertyChanged(nameof(OwnedByTeam));
+            }
         }
 
         public string OwnedByTeamID
@@ -420,11 +420,12 @@ namespace iService.Models.ViewModels
                                 ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("ServiceID"), "ServiceID", false);
                                 ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("Service"), "Service", false);
                                 ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("Category"), "Category", false);
-                                ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("Subcategory"), "Subcategory", false);
+                                ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("SubCategory"), "SubCategory", false);
                                 ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("SubcategoryID"), "SubcategoryID", false);
                                 ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("Impact"), "Impact", false);
                                 ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("Urgency"), "Urgency", false);
-                                ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("Source"), "Source", false);
+                                ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("CallSource"), "CallSource", false);
+                                ReadResponse.SetFieldInformation(messageSender.ReadFieldInformation("CostCenter"), "CostCenter", false);
                                 Priority = messageSender.ReadFieldInformation("Priority");
                                 WorkOrderType = messageSender.ReadFieldInformation("WorkOrderType");
                                 if (StoreAndUploadReadResponse.CanExecute(null)) StoreAndUploadReadResponse.Execute(null);

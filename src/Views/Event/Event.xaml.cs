@@ -401,7 +401,7 @@ namespace iService.Views.Event
 				Label3 = "Priority:",
 				Details = readResponse.Fields.SingleOrDefault(x => x.Name == "Priority")?.Value,
 				Date = DateTime.TryParse(readResponse.ReadFieldInformation("SLAResolveByDeadline"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out DateTime dateObj) ? dateObj.ToString("dd/MM/yyyy") : "N/A",
-				Time = DateTime.TryParse(readResponse.ReadFieldInformation("SLAResolveByDeadline"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out DateTime timeObj) ? timeObj.ToString("hh:mm") : "N/A",
+				Time = DateTime.TryParse(readResponse.ReadFieldInformation("SLAResolveByDeadline"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out DateTime timeObj) ? timeObj.ToString("HH:mm") : "N/A",
 				BusObRecId = readResponse.BusObRecId,
 				BusObId = readResponse.BusObId
 			};
@@ -422,7 +422,7 @@ namespace iService.Views.Event
 				Label3 = "Type",
 				Details = readResponse.Fields.SingleOrDefault(x => x.Name == "Type")?.Value,
 				Date = DateTime.TryParse(readResponse.ReadFieldInformation("DueDate"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out DateTime dateObj) ? dateObj.ToString("dd/MM/yyyy") : "N/A",
-				Time = DateTime.TryParse(readResponse.ReadFieldInformation("DueDate"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out DateTime timeObj) ? timeObj.ToString("hh:mm") : "N/A",
+				Time = DateTime.TryParse(readResponse.ReadFieldInformation("DueDate"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out DateTime timeObj) ? timeObj.ToString("HH:mm") : "N/A",
 				BusObRecId = readResponse.BusObRecId,
 				BusObId = readResponse.BusObId
 			};
@@ -443,7 +443,7 @@ namespace iService.Views.Event
                 Label3 = "Type:",
                 Details = readResponse.Fields.SingleOrDefault(x => x.Name == "ParentTypeName")?.Value,
                 Date = DateTime.TryParse(readResponse.ReadFieldInformation("Deadline"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out DateTime dateObj) ? dateObj.ToString("dd/MM/yyyy") : "N/A",
-                Time = DateTime.TryParse(readResponse.ReadFieldInformation("Deadline"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out DateTime timeObj) ? timeObj.ToString("hh:mm") : "N/A",
+                Time = DateTime.TryParse(readResponse.ReadFieldInformation("Deadline"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out DateTime timeObj) ? timeObj.ToString("HH:mm") : "N/A",
                 BusObRecId = readResponse.BusObRecId,
                 BusObId = readResponse.BusObId
             };
@@ -459,7 +459,7 @@ namespace iService.Views.Event
 			{
 				EventType = "No Records",
 				Date = DateTime.Now.ToString("dd/MM/yyyy"),
-				Time = DateTime.Now.ToString("hh:mm"),
+				Time = DateTime.Now.ToString("HH:mm"),
 			};
 		}
 	}

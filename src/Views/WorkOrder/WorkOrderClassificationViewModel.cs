@@ -20,8 +20,8 @@ using Xamarin.Forms;
 namespace iService.Views.WorkOrder
 {
     /// <summary>
-    /// Holds a copy of a read work-order record. Each pick writes to the record's fields straight
-    /// away, and the record is sent on only from Save.
+    /// Holds a copy of a read work-order record. Each pick writes to the copy's fields straight
+    /// away, and the copy is sent on only from Save.
     /// </summary>
     public class WorkOrderClassificationViewModel : ViewModelBase
     {
@@ -44,18 +44,16 @@ namespace iService.Views.WorkOrder
 
         public WorkOrderClassificationViewModel(ReadResponse readResponse)
         {
-            // The copy gets a new ReadResponse object but shares the caller's Fields collection,
-            // so the TeamDefault field added below and every setter here change the caller's
-            // fields as well.
+            // The copy gets its own fields, so the TeamDefault field added below and every setter
+            // here leave the caller's record as it is until Save.
             ReadResponse = new ReadResponse()
             {
                 BusObRecId = readResponse.BusObRecId,
                 BusObId = readResponse.BusObId,
                 BusObPublicId = readResponse.BusObPublicId,
-                Fields = readResponse.Fields
+                Fields = readResponse.Fields.Select(field => Helpers.ObjectClone.CreateNewClone(field)).ToList()
             };
-            // Adds a TeamDefault slot so the TeamDefault setter has a field to write into; each
-            // new view model over the same Fields adds one more entry.
+            // Adds a TeamDefault slot so the TeamDefault setter has a field to write into.
             ReadResponse.Fields.Add(new FieldTemplateItem() { DisplayName = "Team Default", Name = "TeamDefault" });
         }
 

@@ -51,7 +51,7 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
             // match only when the search returns a single record.
             var selector = searchResult.BusinessObjects.Count - 1;
 
-            var customer = SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>().SingleOrDefault(x => x.BusObRecId == searchResult.BusinessObjects[0].BusObRecId);
+            var customer = SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>().SingleOrDefault(x => x.ParentBusObRecId == readResponse.BusObRecId && x.BusObRecId == searchResult.BusinessObjects[0].BusObRecId);
 
             ReadResponse businessObjectResult = null;
 

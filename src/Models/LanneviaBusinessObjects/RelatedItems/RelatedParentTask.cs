@@ -49,7 +49,7 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
             int rid = searchResult.BusinessObjects.Count - 1;
             RelatedBusinessResponse saveBusinessResponse =
                 SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>()
-                    .SingleOrDefault(x => x.BusObRecId == searchResult.BusinessObjects[0].BusObRecId);
+                    .SingleOrDefault(x => x.ParentBusObRecId == readResponse.BusObRecId && x.BusObRecId == searchResult.BusinessObjects[0].BusObRecId);
             ReadResponse businessResponse = null;
             if (saveBusinessResponse == null)
             {

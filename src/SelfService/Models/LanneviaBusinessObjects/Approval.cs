@@ -96,8 +96,8 @@ namespace iService.SelfService.Models.LanneviaBusinessObjects
         {
             // Both date and time are read from the deadline, not the created date, despite the
             // variable names.
-            var isValidCreatedDate = DateTime.TryParse(readResponse.ReadFieldInformation("DeadLine"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out var createdDate);
-            var isValidCreatedTime = DateTime.TryParse(readResponse.ReadFieldInformation("DeadLine"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out var createdTime);
+            var isValidCreatedDate = DateTime.TryParse(readResponse.ReadFieldInformation("Deadline"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out var createdDate);
+            var isValidCreatedTime = DateTime.TryParse(readResponse.ReadFieldInformation("Deadline"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out var createdTime);
 
             return new MainScreenItemModel
             {
@@ -110,7 +110,7 @@ namespace iService.SelfService.Models.LanneviaBusinessObjects
                     ? $"{createdDate:dd/MM/yyyy}"
                     : "N/A",
                 Time = isValidCreatedTime
-                    ? $"{createdTime:hh:mm}"
+                    ? $"{createdTime:HH:mm}"
                     : "N/A",
                 Icon = iService.Models.BusinessObjects.Major.Approval.StatusImage(readResponse.ReadFieldInformation("Status"),
                         (Color)Application.Current.Resources["Secondary"],

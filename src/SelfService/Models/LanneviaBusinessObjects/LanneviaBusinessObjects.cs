@@ -269,8 +269,8 @@ namespace iService.SelfService.Models.LanneviaBusinessObjects
 					       CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture),
 					       DateTimeStyles.RoundtripKind,
 					       out var time1)
-					       ? time1.ToString("hh:mm")
-					       : new DateTime().ToString("hh:mm"),
+					       ? time1.ToString("HH:mm")
+					       : new DateTime().ToString("HH:mm"),
 				Icon = iService.Models.BusinessObjects.Major.Incident.StatusImage(
 					readResponse.ReadFieldInformation("Status"),
 					(Color)Application.Current.Resources["Secondary"],
@@ -462,8 +462,8 @@ namespace iService.SelfService.Models.LanneviaBusinessObjects
 					       CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture),
 					       DateTimeStyles.RoundtripKind,
 					       out var time1)
-					       ? time1.ToString("hh:mm")
-					       : new DateTime().ToString("hh:mm"),
+					       ? time1.ToString("HH:mm")
+					       : new DateTime().ToString("HH:mm"),
 				Icon = iService.Models.BusinessObjects.Major.WorkOrder.StatusImage(
 					readResponse.ReadFieldInformation("Status"),
 					(Color)Application.Current.Resources["Secondary"],

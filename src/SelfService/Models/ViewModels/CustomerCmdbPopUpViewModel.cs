@@ -411,7 +411,7 @@ namespace iService.SelfService.Models.ViewModels
             // flag ends up true.
             FriendlyName = _configurationItem.FriendlyName;
             AssetStatus = _configurationItem.Status;
-            OnPropertyChanged("PrimaryUserVIP");
+            OnPropertyChanged("PrimaryUserVIPString");
             OnPropertyChanged("PrimaryUserAvatarImage");
             OnPropertyChanged("UserAvatarImage");
             OnPropertyChanged("StatusImage");

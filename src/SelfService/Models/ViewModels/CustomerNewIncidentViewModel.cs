@@ -622,11 +622,10 @@ namespace iService.SelfService.Models.ViewModels
 
                                        finally
                                        {
-                                           // saveResponse is non-null even when the save reported
-                                           // an error, and then the completion message still
-                                           // appears. Hiding Save stops the same incident from
+                                           // Only a save without an error shows the completion
+                                           // message. Hiding Save stops the same incident from
                                            // being submitted twice.
-                                           if (saveResponse != null)
+                                           if (saveResponse != null && saveResponse.HasError != true)
                                            {
                                                Display.DisplayMessage(AppResources.Completed,
                                                                       $"{"Incident"} {saveResponse.BusObPublicId} {AppResources.SuccessfullyUploadedToLannevia}",

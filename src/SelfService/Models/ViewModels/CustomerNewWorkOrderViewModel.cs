@@ -279,9 +279,8 @@ namespace iService.SelfService.Models.ViewModels
             }
             finally
             {
-                // Any non-null response counts as completed here, including one that reported an
-                // error and skipped the attachments.
-                if (saveResponse != null)
+                // Only a response without an error counts as completed here.
+                if (saveResponse != null && saveResponse.HasError != true)
                 {
                     Display.DisplayMessage(AppResources.Completed, $"Workorder {saveResponse.BusObPublicId} {AppResources.SuccessfullyUploadedToLannevia}", AppResources.OK);
                     SaveVisible = false;
