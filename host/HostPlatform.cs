@@ -2,8 +2,10 @@
 // timers, named sizes and system resources that Xamarin.Forms asks its platform for, and the app's
 // platform interfaces of src/Interfaces, done as a device without a screen can.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -25,6 +27,12 @@ namespace iService.Host
         public static UiThread UiThread { get; private set; }
 
         /// <summary>
+        /// The buttons of the question (alert or action sheet) the app waits on, and its answer.
+        /// </summary>
+        private static string[] _buttons;
+        private static Action<string> _answer;
+
+        /// <summary>
         /// The device folder of the Xamarin.Essentials stand-in, where the databases are kept too.
         /// </summary>
         public static string DeviceFolder => Environment.GetEnvironmentVariable("ISERVICE_DEVICE_FOLDER") ?? Path.Combine(Path.GetTempPath(), "iService-device");
@@ -40,6 +48,39 @@ namespace iService.Host
             DependencyService.RegisterSingleton<IStatusBarPlatformSpecific>(new StatusBar());
             DependencyService.RegisterSingleton<IForceKeyboardDismissalService>(new Keyboard());
             DependencyService.RegisterSingleton<ICloseApplication>(new CloseApplication());
+        }
+
+        /// <summary>
+        /// Enables the platform of the page the host shows, as a phone's platform does, so that the
+        /// app's alerts and action sheets on it come to the host (once), which prints each question
+        /// with its buttons and keeps it for Answer.
+        /// </summary>
+        public static void Present(Page page)
+        {
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(UiThread, Page.ActionSheetSignalName);
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(UiThread, Page.AlertSignalName);
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(UiThread, Page.ActionSheetSignalName, (sender, sheet) => Ask(sheet.Title, sheet.Buttons.Append(sheet.Destruction).Append(sheet.Cancel), sheet.SetResult));
+            MessagingCenter.Subscribe<Page, AlertArguments>(UiThread, Page.AlertSignalName, (sender, alert) => Ask(alert.Title + ": " + alert.Message, new[] { alert.Accept, alert.Cancel }, button => alert.SetResult(button == alert.Accept)));
+            page.IsPlatformEnabled = true;
+        }
+
+        /// <summary>
+        /// Answers the question the app waits on with the button this line names, and says whether
+        /// it did; other lines are let be.
+        /// </summary>
+        public static bool Answer(string line)
+        {
+            if (_buttons == null || !_buttons.Contains(line)) return false;
+            _buttons = null;
+            _answer(line);
+            return true;
+        }
+
+        private static void Ask(string question, IEnumerable<string> buttons, Action<string> answer)
+        {
+            _buttons = buttons.Where(b => b != null).ToArray();
+            _answer = answer;
+            Console.WriteLine("Question: " + question + " [" + string.Join(" | ", _buttons) + "]");
         }
 
         private sealed class PlatformServices : IPlatformServices

@@ -7,7 +7,7 @@ namespace iService.Host
     /// <summary>
     /// Does a phone head's part: sets up the platform, creates and starts the App, registers the
     /// device for pushes, and hands each push it is given (a line "push" on standard input) to the
-    /// app, until it is stopped.
+    /// app, and each other line to the question the app asks, until it is stopped.
     /// </summary>
     public static class Program
     {
@@ -30,6 +30,7 @@ namespace iService.Host
             while ((line = Console.ReadLine()) != null)
             {
                 if (line.Trim() == "push") HostPlatform.UiThread.Invoke(() => new PushNotificationUpdate().ProcessPush()).Wait();
+                else HostPlatform.UiThread.Invoke(() => HostPlatform.Answer(line.Trim())).Wait();
             }
 
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
@@ -37,6 +38,7 @@ namespace iService.Host
 
         private static void ShowPage(Page page)
         {
+            HostPlatform.Present(page);
             page.SendAppearing();
             Console.WriteLine("Page: " + page.GetType().FullName);
         }

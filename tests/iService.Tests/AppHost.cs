@@ -56,6 +56,11 @@ namespace iService.Tests
             {
                 Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false).Wait();
                 app = new App();
+                app.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(Application.MainPage)) HostPlatform.Present(app.MainPage);
+                };
+                HostPlatform.Present(app.MainPage);
                 app.SendStart();
             });
             return app;

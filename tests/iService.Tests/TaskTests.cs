@@ -10,7 +10,6 @@ using iService.Models;
 using iService.Models.ViewModels;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace iService.Tests
@@ -117,8 +116,8 @@ namespace iService.Tests
 
             AppHost.Run(() => task.OpenTaskMail.Execute(null));
             AppHost.WaitFor(() => Steps.Launches().Contains("Email\tto=srivera@company.example"));
-            Steps.AnswerActionSheet("+1 555 0101");
             AppHost.Run(() => task.OpenTaskPhone.Execute(null));
+            AppHost.WaitFor(() => Host.HostPlatform.Answer("+1 555 0101"));
             AppHost.WaitFor(() => Steps.Launches().Contains("PhoneDialer\tnumber=+1 555 0101"));
         }
 
@@ -138,8 +137,8 @@ namespace iService.Tests
 
             AppHost.Run(() => task.OpenParentMail.Execute(null));
             AppHost.WaitFor(() => Steps.Launches().Contains("Email\tto=srivera@company.example\tsubject=" + task.ParentPublicID + " Parent of " + title));
-            Steps.AnswerActionSheet("+1 555 0201");
             AppHost.Run(() => task.OpenParentPhone.Execute(null));
+            AppHost.WaitFor(() => Host.HostPlatform.Answer("+1 555 0201"));
             AppHost.WaitFor(() => Steps.Launches().Contains("PhoneDialer\tnumber=+1 555 0201"));
         }
 
@@ -381,19 +380,6 @@ namespace iService.Tests
         }
 
         public static string Launches() => File.Exists(Path.Combine(AppHost.DeviceFolder, "launches.txt")) ? File.ReadAllText(Path.Combine(AppHost.DeviceFolder, "launches.txt")) : string.Empty;
-
-        /// <summary>
-        /// Answers the next action sheet the app shows (a chooser on the phone) with the button.
-        /// </summary>
-        public static void AnswerActionSheet(string button)
-        {
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(typeof(Steps), Page.ActionSheetSignalName, (page, sheet) =>
-            {
-                MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(typeof(Steps), Page.ActionSheetSignalName);
-                sheet.SetResult(button);
-            });
-            AppHost.Run(() => Application.Current.MainPage.IsPlatformEnabled = true);
-        }
 
         public static T Find<T>(Element element, Func<T, bool> match = null) where T : Element
         {

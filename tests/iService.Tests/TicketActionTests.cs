@@ -6,6 +6,7 @@ using System.Windows.Input;
 using iService.Connector.Model;
 using iService.Controls;
 using iService.Helpers.LanneviaConnector;
+using iService.Host;
 using iService.Models;
 using iService.Models.ViewCells;
 using iService.Models.ViewModels;
@@ -216,9 +217,9 @@ namespace iService.Tests
             AppHost.Run(() => TaskBar(vm, "Customer").Execute(null));
             AppHost.WaitFor(() => Top<BasePopUpPage>()?.SubPage?.BindingContext is CustomerViewModel);
             var customer = AppHost.Run(() => (CustomerViewModel)Top<BasePopUpPage>().SubPage.BindingContext);
-            AnswerActionSheet("Select phone number...", "+1 555 0300");
             AppHost.Run(() => customer.OpenMail.Execute(null));
             AppHost.Run(() => customer.OpenPhone.Execute(null));
+            AppHost.WaitFor(() => HostPlatform.Answer("+1 555 0300"));
             AppHost.Run(() => customer.OpenLocation.Execute(null));
             AppHost.WaitFor(() => Launches().Count() == 3);
             Assert.Equal(new[]
@@ -236,9 +237,9 @@ namespace iService.Tests
             var vm = OpenIncident(CreateIncident("Contact owner"));
             var user = OpenOwner(vm);
             Assert.Equal("Alex Morgan", user.FullName);
-            AnswerActionSheet("Select phone number...", user.Phone);
             AppHost.Run(() => user.OpenMail.Execute(null));
             AppHost.Run(() => user.OpenPhone.Execute(null));
+            AppHost.WaitFor(() => HostPlatform.Answer(user.Phone));
             AppHost.WaitFor(() => Launches().Count() == 2);
             Assert.Equal(new[] { $"Email\tto={user.Email}\tsubject=\tbody=Dear Alex Morgan", $"PhoneDialer\tnumber={user.Phone}" }, Launches().OrderBy(l => l));
         }
@@ -555,21 +556,6 @@ namespace iService.Tests
         }
 
         private static void TapGesture(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
-
-        /// <summary>
-        /// Answers the next action sheet with this title; the phone shows the action sheets of the
-        /// page its platform has enabled.
-        /// </summary>
-        private static void AnswerActionSheet(string title, string choice)
-        {
-            AppHost.Run(() => Application.Current.MainPage.IsPlatformEnabled = true);
-            var owner = new object();
-            MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(owner, Page.ActionSheetSignalName, (page, sheet) =>
-            {
-                MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(owner, Page.ActionSheetSignalName);
-                sheet.SetResult(sheet.Title == title ? choice : sheet.Cancel);
-            });
-        }
 
         private static T Top<T>() where T : PopupPage => PopupNavigation.Instance.PopupStack.OfType<T>().LastOrDefault();
 
