@@ -34,6 +34,12 @@ namespace iService.Tests
             var popup = AppHost.Run(() => PopupNavigation.Instance.PopupStack.Last());
             Assert.True(Steps.Shows(popup, "Parent ChangeRequest " + parentId) && Steps.Shows(popup, "Sam Rivera") && Steps.Shows(popup, "Facilities Dispatch"));
             Assert.True(Steps.Shows(popup, "Waiting for approval") && Steps.Shows(popup, "Parent of " + approve));
+            var mail = AppHost.Run(() => Steps.Find<CustomSvgImageButton>(popup));
+            AppHost.Run(() => mail.TappedCommand.Execute(null));
+            AppHost.WaitFor(() => Steps.Launches().Contains("Email\tto=srivera@company.example\tsubject=" + parentId + " Parent of " + approve));
+            Steps.AnswerActionSheet("+1 555 0201");
+            AppHost.Run(() => Steps.Find<CustomSvgImageButton>(popup, b => b != mail).TappedCommand.Execute(null));
+            AppHost.WaitFor(() => Steps.Launches().Contains("PhoneDialer\tnumber=+1 555 0201"));
             AppHost.Run(() => approval.Close.Execute(null));
 
             AppHost.Run(() => Steps.Find<CustomEditor>(Shell.Current.CurrentPage, e => e.HeaderText == "Comments").Text = "Budget agreed");
@@ -55,6 +61,8 @@ namespace iService.Tests
             var app = Steps.Ready();
             var before = Steps.Server("ConfigurationItem", Laptop, r => true).ReadFieldInformation("LastModifiedDateTime");
             var item = Steps.Open<ConfigurationItemViewModel>(app, "Configuration items", "LT-0001");
+            var header = AppHost.Run(() => Steps.Find<StackLayout>(Shell.Current.CurrentPage, s => s.Children.FirstOrDefault() is Label l && l.Text == "ConfigurationItem"));
+            Assert.True(Steps.Shows(header, "LT-0001"));
 
             AppHost.Run(() => item.StatusTapped.Execute(null));
             Steps.TapStatus("Down");
@@ -81,6 +89,8 @@ namespace iService.Tests
             {
                 var found = (CMDBPopUpListViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
                 Assert.Equal(new[] { "PC-0002", "PR-0003" }, found.ItemSource.Select(c => c.FriendlyName).OrderBy(n => n));
+                var rows = Steps.Find<ListView>(PopupNavigation.Instance.PopupStack.Last()).TemplatedItems;
+                Assert.All(found.ItemSource, c => Assert.NotNull(Steps.Find<FFImageLoading.Forms.CachedImage>(((ViewCell)rows[found.ItemSource.IndexOf(c)]).View).Source));
                 found.ItemTapped.Execute(found.ItemSource.First(c => c.FriendlyName == "PC-0002"));
             });
             AppHost.WaitFor(() => cmdb.FriendlyName == "PC-0002" && PopupNavigation.Instance.PopupStack.Last().BindingContext == cmdb);
@@ -101,6 +111,8 @@ namespace iService.Tests
                 var customers = (CustomerListViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
                 customers.ItemTapped.Execute(customers.ItemSource.First(c => c.FullName == "Chris Diaz"));
             });
+            var card = AppHost.Run(() => PopupNavigation.Instance.PopupStack.Single(p => p.BindingContext == cmdb));
+            Assert.True(Steps.Shows(card, "chris.diaz@customer.example") && Steps.Shows(card, "amorgan@company.example"));
             AppHost.Run(() => cmdb.StatusTapped.Execute(null));
             Steps.Pick<StatusListItem>(s => s.Status == "In Repair");
             var name = "Printer " + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -126,7 +138,7 @@ namespace iService.Tests
             var item = Steps.Open<ConfigurationItemViewModel>(app, "Configuration items", "LT-0001");
             Steps.TapTaskBar(item, "Information");
             var popup = AppHost.Run(() => PopupNavigation.Instance.PopupStack.Last());
-            foreach (var text in new[] { "Alex Morgan", "Computer", "LT-0001", "Laptop", "lt-0001", "Dell", "Active", "SN-LT-0001" })
+            foreach (var text in new[] { "Alex Morgan", "amorgan@company.example", "+1 555 0100", "Computer", "LT-0001", "Laptop", "lt-0001", "Dell", "Active", "SN-LT-0001" })
                 Assert.True(Steps.Shows(popup, text), text + " is not shown");
         }
 

@@ -226,6 +226,8 @@ namespace iService.Tests
             var laptop = hits.ItemSource.First(c => c.FriendlyName == "LT-0001");
             AppHost.Run(() => hits.ItemTapped.Execute(laptop));
             AppHost.WaitFor(() => cmdb.FriendlyName == "LT-0001");
+            var card = AppHost.Run(() => PopupNavigation.Instance.PopupStack.Single(p => p.BindingContext == cmdb));
+            AppHost.WaitFor(() => new[] { "pat.lee@customer.example", "amorgan@company.example" }.All(e => Steps.Find<Label>(card, l => l.Text == e) != null));
             AppHost.Run(() => cmdb.Save.Execute(null));
 
             AppHost.WaitFor(() => Find("Incident", "ShortDescription", incident).ReadFieldInformation("ConfigItemRecID") == laptop.BusObRecId);
@@ -236,7 +238,7 @@ namespace iService.Tests
         {
             var app = LoginCustomer();
             var parent = Unique("Buy laptop");
-            Create("Incident", ("ShortDescription", parent), ("Status", "New"), ("CustomerRecID", CustomerRecId()));
+            Create("Incident", ("ShortDescription", parent), ("Status", "New"), ("CustomerRecID", CustomerRecId()), ("OwnedByEmail", "srivera@company.example"));
             var parentRecord = Find("Incident", "ShortDescription", parent);
             var details = Unique("Approve purchase");
             foreach (var outcome in new[] { "Approved", "Abstained", "Denied" })
@@ -249,6 +251,8 @@ namespace iService.Tests
                 var approval = Wait<CustomerApprovalViewModel>(vm => true);
                 Bar("Information");
                 Assert.Contains(parent, Shown(Top()));
+                AppHost.Run(() => Under<CustomSvgImageButton>(Top()).First().TappedCommand.Execute(null));
+                AppHost.WaitFor(() => Steps.Launches().Contains("Email\tto=srivera@company.example\tsubject=" + parentRecord.BusObPublicId + " " + parent));
                 Close();
                 Assert.True(approval.Closed);
                 Press(button);

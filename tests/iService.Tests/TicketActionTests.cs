@@ -111,6 +111,12 @@ namespace iService.Tests
             AppHost.WaitFor(() => list.ItemSource?.Select(i => i.Label).SequenceEqual(new[] { "Status" }) == true && !PopupNavigation.Instance.PopupStack.Any(p => p is ActivityPopup));
             AppHost.Run(() => list.ItemTapped.Execute(list.ItemSource[0]));
             Assert.Equal(new[] { "...", "Accept on Site", "Drive to Site", "Arrive on Site", "Resolve" }, AppHost.Run(() => list.ItemSource.Select(i => i.Label)));
+            AppHost.Run(() =>
+            {
+                list.SearchText = "to site";
+                list.Search.Execute(null);
+            });
+            AppHost.WaitFor(() => list.ItemSource.Select(i => i.Label).SequenceEqual(new[] { "Drive to Site" }));
 
             AppHost.Run(() => list.ItemTapped.Execute(list.ItemSource.Single(i => i.Label == "Drive to Site")));
             // The message and the spinner's closing race in the app; the status on the server is what counts.

@@ -87,9 +87,9 @@ namespace iService.Models.ViewCells
             viewLayout.Children.Add(barcodeLabel, 1, 2);
             Grid.SetRowSpan(statusImage, 3);
 
-            // Binding paths are plain strings, so renaming StatusImage, FriendlyName, AssetTag or
+            // Binding paths are plain strings, so renaming IconStatus, FriendlyName, AssetTag or
             // Barcode on the bound item leaves that part of the row empty with no compile error.
-            statusImage.SetBinding(CachedImage.SourceProperty, "StatusImage");
+            statusImage.SetBinding(CachedImage.SourceProperty, "IconStatus");
             friendlyNameLabel.SetBinding(Label.TextProperty, "FriendlyName");
             assetTagLabel.SetBinding(Label.TextProperty, "AssetTag");
             barcodeLabel.SetBinding(Label.TextProperty, "Barcode");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using iService.Connector.Model;
@@ -9,6 +10,7 @@ using iService.Helpers.Sqlite;
 using iService.Models.BusinessObjects.Major;
 using iService.Resources;
 using iService.Views.Approvals;
+using iService.Views.Popup;
 using Xamarin.Forms;
 
 namespace iService.Models.ViewModels
@@ -248,6 +250,73 @@ namespace iService.Models.ViewModels
         public string ParentRecID => ReadResponse?.ReadFieldInformation("ParentRecID");
         public string ParentPublicID => ReadResponse?.ReadFieldInformation("ParentPublicID");
         public ImageSource ParentAvatar => _parentUser?.AvatarImage;
+
+        public ICommand ShowHtml => new Command(async () =>
+        {
+            var title = $"{ParentTypeName} {ParentPublicID} {AppResources.Description}";
+            var description = _parentItem?.Fields?.SingleOrDefault(x => x.Name == "Description")?.Html;
+
+            if (string.IsNullOrEmpty(description))
+            {
+                description = _parentItem?.Fields?.SingleOrDefault(x => x.Name == "Description")?.Value.Replace(Environment.NewLine, "<br>");
+            }
+
+            await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new HtmlView(title, new HtmlWebViewSource { Html = description }));
+        });
+
+        public ICommand OpenParentMail => new Command(() =>
+        {
+            if (_parentUser == null)
+            {
+                Display.DisplayMessage(AppResources.EmailFailed, AppResources.OwnerDetailsNotAvailable, AppResources.OK);
+                return;
+            }
+            if (ParentOwnedByEmail == "N/A")
+            {
+                Display.DisplayMessage(AppResources.Attention, AppResources.OwnerDetailsNotAvailable, AppResources.OK);
+                return;
+            }
+            var mailList = new List<string>
+            {
+                ParentOwnedByEmail
+            };
+            var subject = _parentItem.BusObPublicId + " " + ParentShortDescription;
+            var body = AppResources.Dear + " " + ParentOwnedBy;
+
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                new Mail().SendEmail(mailList, subject, body);
+            });
+        });
+
+        public ICommand OpenParentPhone => new Command(() =>
+        {
+            if (_parentUser == null)
+            {
+                Display.DisplayMessage(AppResources.CallingFailed, AppResources.OwnerDetailsNotAvailable, AppResources.OK);
+                return;
+            }
+
+            var phoneList = new List<string>();
+            if (!string.IsNullOrEmpty(_parentUser.CellPhone) && _parentUser.CellPhone != "N/A")
+            {
+                phoneList.Add(_parentUser.CellPhone);
+            }
+            if (!string.IsNullOrEmpty(_parentUser.Phone) && _parentUser.Phone.ToUpper() != "N/A")
+            {
+                phoneList.Add(_parentUser.Phone);
+            }
+            if (!phoneList.Any())
+            {
+                Display.DisplayMessage(AppResources.PhoneError, AppResources.OwnerDetailsNotAvailable, AppResources.OK);
+                return;
+            }
+
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                new Phone().MakeCall(phoneList);
+            });
+        });
         #endregion
     }
 }

@@ -124,6 +124,8 @@ namespace iService.Models.ViewModels
             set => _configurationItem.AssignedToID = value;
         }
 
+        public string OwnedByEmail => _user?.Email;
+
         public string OwnedByTeam
         {
             get => _configurationItem?.AssignedTeam;
@@ -181,6 +183,8 @@ namespace iService.Models.ViewModels
             get => _configurationItem?.PrimaryUserRecID;
             set => _configurationItem.PrimaryUserRecID = value;
         }
+
+        public string PrimaryUserEmail => _customer?.Email;
 
         public bool? PrimaryUserVIP
         {
@@ -472,6 +476,7 @@ namespace iService.Models.ViewModels
                     PrimaryUserName = _customer.FullName;
                     PrimaryUserVIP = _customer.VIP;
                     OnPropertyChanged("PrimaryUserAvatarImage");
+                    OnPropertyChanged("PrimaryUserEmail");
                     _configurationItemDataChanged = true;
                 }
 
@@ -500,6 +505,7 @@ namespace iService.Models.ViewModels
                     OwnedByTeamID = _user.DefaultTeamID;
                     OwnedByTeam = _user.DefaultTeamName;
                     OnPropertyChanged("UserAvatarImage");
+                    OnPropertyChanged("OwnedByEmail");
                     _configurationItemDataChanged = true;
                 }
 
@@ -539,6 +545,8 @@ namespace iService.Models.ViewModels
 
                 OnPropertyChanged("PrimaryUserAvatarImage");
                 OnPropertyChanged("UserAvatarImage");
+                OnPropertyChanged("PrimaryUserEmail");
+                OnPropertyChanged("OwnedByEmail");
                 OnPropertyChanged(AssetStatus);
             }
             catch (Exception ex)

@@ -52,6 +52,7 @@ namespace iService.Models.ViewModels
         /// sub-page from the current state.
         /// </summary>
         public ContentView SubPage => new Views.ConfigurationItem.Details(this);
+        public string BusObPublicId => ReadResponse?.BusObPublicId;
         public string AssetStatus
         {
             get => ReadResponse.ReadFieldInformation();

@@ -11,6 +11,8 @@ namespace iService.Models.ViewModels
 
 		private readonly ConfigurationItem _configurationItem;
 
+		private readonly UserInfo _user;
+
 		#endregion Fields
 
 	    public ConfigurationPopUpViewModel(string configurationItemRecId)
@@ -18,6 +20,7 @@ namespace iService.Models.ViewModels
 	        // A missing record falls back to an empty item, so the bindings show blank values
 	        // instead of failing.
 	        _configurationItem = SqlDbBase.Instance.DatabaseConnection.Table<ConfigurationItem>().SingleOrDefault(x => x.BusObRecId == configurationItemRecId) ?? new ConfigurationItem();
+	        _user = SqlDbBase.Instance.DatabaseConnection.Table<UserInfo>().FirstOrDefault(x => x.BusObRecId == _configurationItem.AssignedToID);
 	    }
         #region Properties
 
@@ -34,6 +37,10 @@ namespace iService.Models.ViewModels
 		/// The owner shown here comes from the stored AssignedTo column.
 		/// </summary>
 		public string OwnedBy => _configurationItem?.AssignedTo;
+
+		public string OwnedByEmail => _user?.Email;
+
+		public string Phone => _user?.Phone;
 
 		public string ConfigurationItemTypeName => _configurationItem?.ConfigurationItemTypeName;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -24,7 +25,10 @@ namespace iService.Models.ViewModels
         private readonly string _busObRecId;
         private readonly string _busObId;
         private List<OnestepViewCellModel> _itemSource;
+        // The rows of the folder shown, which every search filters and an empty search restores.
+        private List<OnestepViewCellModel> _folderItems = new List<OnestepViewCellModel>();
         private ManagerFolder _oneSteps;
+        private bool _searching;
 
         public OneStepListViewModel(string busObRecId, string busObId)
         {
@@ -77,7 +81,7 @@ namespace iService.Models.ViewModels
 
             // Assigning the property raises the change notification, so the list is swapped in as
             // a whole rather than edited in place.
-            ItemSource = managerFolder;
+            ItemSource = _folderItems = managerFolder;
         }
 
         public List<OnestepViewCellModel> ItemSource
@@ -89,6 +93,57 @@ namespace iService.Models.ViewModels
                 OnPropertyChanged(nameof(ItemSource));
             }
         }
+
+        public bool Searching
+        {
+            set
+            {
+                _searching = value;
+                OnPropertyChanged();
+            }
+            get
+            {
+                return _searching;
+            }
+        }
+
+        public string SearchText { get; set; }
+
+        public ICommand Search => new Command(async () =>
+        {
+            var result = new List<OnestepViewCellModel>();
+
+            try
+            {
+                Searching = true;
+                using (var tokenSource = new CancellationTokenSource())
+                {
+                    var task = Task.Run(() =>
+                    {
+                        // Empty or null text leaves result empty. The finally block then shows the
+                        // whole folder.
+                        if (string.IsNullOrEmpty(SearchText))
+                            return;
+                        result.AddRange(_folderItems.Where(oneStep => oneStep.Label?.ToLower().Contains(SearchText.ToLower()) == true));
+                    }, tokenSource.Token);
+                    if (await Task.WhenAny(task).ConfigureAwait(false) == task)
+                    {
+                        return;
+                    }
+                    tokenSource.Cancel();
+                    task.Wait(tokenSource.Token);
+                }
+            }
+            catch (Exception exception)
+            {
+                Display.DisplayMessage(AppResources.LoginError, exception.Message, AppResources.OK);
+            }
+            finally
+            {
+                Searching = false;
+                ItemSource = string.IsNullOrEmpty(SearchText) ? _folderItems : result;
+            }
+        });
 
         /// <summary>
         /// Each read of this property builds a new Command instance.
@@ -156,7 +211,7 @@ namespace iService.Models.ViewModels
                     managerFolder.Add(oneStepViewCellModel);
                 }
 
-                ItemSource = managerFolder;
+                ItemSource = _folderItems = managerFolder;
             }
             else if (onestepViewCellModel.Type == typeof(ManagerItem))
             {

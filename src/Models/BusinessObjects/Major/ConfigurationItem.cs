@@ -112,6 +112,15 @@ namespace iService.Models.BusinessObjects.Major
             }
         }
 
+        /// <summary>
+        /// The icon of this item's status, as a search result row shows it. It is no column, no
+        /// JSON property and no search criterion.
+        /// </summary>
+        [Ignore]
+        [JsonIgnore]
+        [SkipProperty]
+        public ImageSource IconStatus => StatusImage(Status, (Color)Application.Current.Resources["Secondary"], (Color)Application.Current.Resources["Primary"]);
+
         #endregion
 
         [MaxLength(25)]

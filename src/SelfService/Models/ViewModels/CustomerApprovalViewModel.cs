@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -216,6 +218,70 @@ namespace iService.SelfService.Models.ViewModels
         /// compared above, such as "Approved", "Denied" or "Abstained".
         /// </summary>
         public ICommand Process => new Command<string>(ProcessApproval);
+
+        public ICommand ShowHtml => new Command(async () =>
+        {
+            var title = $"{ParentTypeName} {ParentPublicID} {AppResources.Description}";
+            var description = _parentItem?.Fields?.SingleOrDefault(x => x.Name == "Description")?.Html;
+
+            if (string.IsNullOrEmpty(description))
+            {
+                description = _parentItem?.Fields?.SingleOrDefault(x => x.Name == "Description")?.Value.Replace(Environment.NewLine, "<br>");
+            }
+
+            await PopupNavigation.Instance.PushAsync(new HtmlView(title, new HtmlWebViewSource { Html = description }));
+        });
+
+        /// <summary>
+        /// Mails the parent's owner; there is no owner record here, so only the e-mail on the
+        /// parent is checked.
+        /// </summary>
+        public ICommand OpenParentMail => new Command(() =>
+        {
+            if (ParentOwnedByEmail == "N/A")
+            {
+                Display.DisplayMessage(AppResources.Attention, AppResources.OwnerDetailsNotAvailable, AppResources.OK);
+                return;
+            }
+            var mailList = new List<string>
+            {
+                ParentOwnedByEmail
+            };
+            var subject = _parentItem.BusObPublicId + " " + ParentShortDescription;
+            var body = AppResources.Dear + " " + ParentOwnedBy;
+
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                new Mail().SendEmail(mailList, subject, body);
+            });
+        });
+
+        /// <summary>
+        /// Calls the numbers of ParentCellPhone and ParentPhone, which are the active customer's
+        /// (see there).
+        /// </summary>
+        public ICommand OpenParentPhone => new Command(() =>
+        {
+            var phoneList = new List<string>();
+            if (ParentCellPhone != "N/A")
+            {
+                phoneList.Add(ParentCellPhone);
+            }
+            if (ParentPhone.ToUpper() != "N/A")
+            {
+                phoneList.Add(ParentPhone);
+            }
+            if (!phoneList.Any())
+            {
+                Display.DisplayMessage(AppResources.PhoneError, AppResources.OwnerDetailsNotAvailable, AppResources.OK);
+                return;
+            }
+
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                new Phone().MakeCall(phoneList);
+            });
+        });
 
         #endregion
 

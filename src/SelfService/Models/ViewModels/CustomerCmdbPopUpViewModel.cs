@@ -184,6 +184,8 @@ namespace iService.SelfService.Models.ViewModels
             set => _configurationItem.AssignedToID = value;
         }
 
+        public string OwnedByEmail => _user?.Email;
+
         public string OwnedByTeam
         {
             get => _configurationItem?.AssignedTeam;
@@ -231,6 +233,8 @@ namespace iService.SelfService.Models.ViewModels
             get => _configurationItem?.PrimaryUserRecID;
             set => _configurationItem.PrimaryUserRecID = value;
         }
+
+        public string PrimaryUserEmail => _customer?.Email;
 
         public bool? PrimaryUserVIP
         {
@@ -414,6 +418,8 @@ namespace iService.SelfService.Models.ViewModels
             OnPropertyChanged("PrimaryUserVIP");
             OnPropertyChanged("PrimaryUserAvatarImage");
             OnPropertyChanged("UserAvatarImage");
+            OnPropertyChanged("PrimaryUserEmail");
+            OnPropertyChanged("OwnedByEmail");
             OnPropertyChanged("StatusImage");
         }
 
@@ -448,6 +454,8 @@ namespace iService.SelfService.Models.ViewModels
                         _configurationItemChanged = true;
                         OnPropertyChanged("PrimaryUserAvatarImage");
                         OnPropertyChanged("UserAvatarImage");
+                        OnPropertyChanged("PrimaryUserEmail");
+                        OnPropertyChanged("OwnedByEmail");
                         // Raises a notification whose name is the cleared status value, not the
                         // property name "AssetStatus".
                         OnPropertyChanged(AssetStatus);
