@@ -48,8 +48,8 @@ namespace iService.Tests
             var mail = AppHost.Run(() => Steps.Find<CustomSvgImageButton>(popup));
             AppHost.Run(() => mail.TappedCommand.Execute(null));
             AppHost.WaitFor(() => Steps.Launches().Contains("Email\tto=srivera@company.example\tsubject=" + parentId + " Parent of " + approve));
-            Steps.AnswerActionSheet("+1 555 0201");
             AppHost.Run(() => Steps.Find<CustomSvgImageButton>(popup, b => b != mail).TappedCommand.Execute(null));
+            AppHost.WaitFor(() => Host.HostPlatform.Answer("+1 555 0201"));
             AppHost.WaitFor(() => Steps.Launches().Contains("PhoneDialer\tnumber=+1 555 0201"));
             AppHost.Run(() => approval.Close.Execute(null));
 

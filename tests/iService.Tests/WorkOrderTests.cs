@@ -135,9 +135,6 @@ namespace iService.Tests
 
             TapStatus(wo, "Completed");
             AppHost.WaitFor(() => wo.ResolveEnabled && wo.SubPage is WorkOrderResolve);
-            AppHost.Run(() => wo.Resolve.Execute(null));
-            AppHost.WaitFor(() => AppHost.Screen().Contains("Select cause / Select cause."));
-            AppHost.Tap("OK");
             AppHost.Run(() => wo.OpenResolutionCause.Execute(null));
             Pick("Malfunction");
             AppHost.Run(() =>
@@ -153,12 +150,17 @@ namespace iService.Tests
         }
 
         [Fact]
-        public void CompletingNeedsAClosureDescription()
+        public void CompletingNeedsACauseAndAClosureDescription()
         {
             var (app, titles) = Login("In Progress");
             var wo = Open(app, titles[0]);
 
             TapStatus(wo, "Completed");
+            AppHost.Run(() => wo.Resolve.Execute(null));
+            AppHost.WaitFor(() => AppHost.Screen().Contains("Select cause / Select cause."));
+            AppHost.Tap("OK");
+            AppHost.Run(() => wo.OpenResolutionCause.Execute(null));
+            Pick("Malfunction");
             AppHost.Run(() => wo.Resolve.Execute(null));
 
             AppHost.WaitFor(() => AppHost.Screen().Contains("Closure description missing"));
