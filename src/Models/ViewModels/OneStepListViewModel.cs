@@ -28,7 +28,6 @@ namespace iService.Models.ViewModels
         // The rows of the folder shown, which every search filters and an empty search restores.
         private List<OnestepViewCellModel> _folderItems = new List<OnestepViewCellModel>();
         private ManagerFolder _oneSteps;
-        private bool _searching;
 
         public OneStepListViewModel(string busObRecId, string busObId)
         {
@@ -94,56 +93,20 @@ namespace iService.Models.ViewModels
             }
         }
 
-        public bool Searching
-        {
-            set
-            {
-                _searching = value;
-                OnPropertyChanged();
-            }
-            get
-            {
-                return _searching;
-            }
-        }
+        /// <summary>
+        /// The list's refresh state; the search filters the folder at once, so nothing sets it.
+        /// </summary>
+        public bool Searching { get; set; }
 
         public string SearchText { get; set; }
 
-        public ICommand Search => new Command(async () =>
-        {
-            var result = new List<OnestepViewCellModel>();
-
-            try
-            {
-                Searching = true;
-                using (var tokenSource = new CancellationTokenSource())
-                {
-                    var task = Task.Run(() =>
-                    {
-                        // Empty or null text leaves result empty. The finally block then shows the
-                        // whole folder.
-                        if (string.IsNullOrEmpty(SearchText))
-                            return;
-                        result.AddRange(_folderItems.Where(oneStep => oneStep.Label?.ToLower().Contains(SearchText.ToLower()) == true));
-                    }, tokenSource.Token);
-                    if (await Task.WhenAny(task).ConfigureAwait(false) == task)
-                    {
-                        return;
-                    }
-                    tokenSource.Cancel();
-                    task.Wait(tokenSource.Token);
-                }
-            }
-            catch (Exception exception)
-            {
-                Display.DisplayMessage(AppResources.LoginError, exception.Message, AppResources.OK);
-            }
-            finally
-            {
-                Searching = false;
-                ItemSource = string.IsNullOrEmpty(SearchText) ? _folderItems : result;
-            }
-        });
+        /// <summary>
+        /// Shows the rows of the folder whose label holds the search text, or the whole folder for
+        /// an empty text.
+        /// </summary>
+        public ICommand Search => new Command(() => ItemSource = string.IsNullOrEmpty(SearchText)
+            ? _folderItems
+            : _folderItems.Where(oneStep => oneStep.Label?.ToLower().Contains(SearchText.ToLower()) == true).ToList());
 
         /// <summary>
         /// Each read of this property builds a new Command instance.
