@@ -95,7 +95,7 @@ namespace iService.Tests
             var added = Save("Incident", Mine("Badge reader broken", "Assigned"));
 
             AppHost.Run(() => MainScreen(app).RefreshCommand.Execute(null));
-            AppHost.WaitFor(() => List(app).Contains(added), 60);
+            AppHost.WaitFor(() => List(app).Contains(added) && AppHost.Screen() == "AppShell", 60);
 
             Assert.Equal("Drive to Site", Read("Incident", changed).ReadFieldInformation("Status"));
             Assert.Empty(Rows<BusinessObjectUploadModel>());

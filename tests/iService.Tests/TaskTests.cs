@@ -312,6 +312,8 @@ namespace iService.Tests
             }
 
             AppHost.Run(() => list.RefreshCommand.Execute(null));
+            // The refresh ends first: one still running would write into the next test's database.
+            AppHost.WaitFor(() => !StaticData.Instance.ManualUpdateInProgress && !PopupNavigation.Instance.PopupStack.Any(p => p is Views.Popup.ActivityPopup), 60);
             AppHost.WaitFor(() => list.ItemsListView?.Any(i => i.Description == description || i.BusObPublicId == description) == true, 60);
             AppHost.Run(() => list.ItemTapped.Execute(list.ItemsListView.First(i => i.Description == description || i.BusObPublicId == description)));
             AppHost.WaitFor(() => Shell.Current.CurrentPage?.BindingContext is T);
