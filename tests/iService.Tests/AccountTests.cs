@@ -351,8 +351,10 @@ namespace iService.Tests
             var settings = OpenSettings(app);
             Tile(settings, "Dark Mode Off");
             AppHost.Run(() => Assert.Equal((OSAppTheme.Dark, "Dark"), (Application.Current.UserAppTheme, Settings.SelectUserAppThem)));
+            AppHost.Run(() => Assert.Equal(Application.Current.Resources["ScreenBackgroundDark"], ((Shell)app.MainPage).CurrentPage.BackgroundColor));
+            // Auto hands the theme back to the device, which is in light mode.
             Tile(settings, "Dark Mode On");
-            AppHost.Run(() => Assert.Equal((Application.Current.RequestedTheme, "Auto"), (Application.Current.UserAppTheme, Settings.SelectUserAppThem)));
+            AppHost.Run(() => Assert.Equal((OSAppTheme.Unspecified, OSAppTheme.Light, "Auto"), (Application.Current.UserAppTheme, Application.Current.RequestedTheme, Settings.SelectUserAppThem)));
             Tile(settings, "Dark Mode Auto");
             AppHost.Run(() => Assert.Equal((OSAppTheme.Light, "Light"), (Application.Current.UserAppTheme, Settings.SelectUserAppThem)));
             AppHost.Run(() => Assert.Contains((List<DatabaseMaintenanceModel>)settings.TablesList, tile => tile.Tables == "Dark Mode Off"));

@@ -41,6 +41,7 @@ namespace iService.Tests
             Assert.Matches(@"^\d\d/\d\d/\d{4} \d\d:\d\d$", row.Date + " " + row.Time);
 
             var approval = Steps.Open<ApprovalViewModel>(app, "Approvals", approve);
+            Assert.Equal(Deadline.ToString("HH:mm  dd/MM/yyyy"), approval.Deadline);
             Steps.TapTaskBar(approval, "Information");
             var popup = AppHost.Run(() => PopupNavigation.Instance.PopupStack.Last());
             Assert.True(Steps.Shows(popup, "Parent ChangeRequest " + parentId) && Steps.Shows(popup, "Sam Rivera") && Steps.Shows(popup, "Facilities Dispatch"));
@@ -182,6 +183,8 @@ namespace iService.Tests
         /// An approval for amorgan, waiting, under a new change request of Sam Rivera's; its details
         /// are new.
         /// </summary>
+        private static readonly DateTime Deadline = DateTime.Today.AddDays(2).AddHours(15).AddMinutes(30);
+
         private static (string Details, string RecId, SaveResponse Parent) NewApproval(SaveResponse parent = null)
         {
             var details = "Approve change " + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -190,7 +193,7 @@ namespace iService.Tests
                 ("Status", "Waiting for approval"), ("OwnedBy", "Sam Rivera"), ("OwnedByID", SamRivera), ("OwnedByTeam", "Facilities Dispatch"),
                 ("OwnedByEmail", "srivera@company.example"));
             var approval = Steps.Save("Approval", ("Details", details), ("Status", "Waiting"), ("ApproverID", me), ("ApproverName", "Alex Morgan"),
-                ("Deadline", DateTime.Now.AddDays(2).ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US"))),
+                ("Deadline", Deadline.ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US"))),
                 ("ParentRecID", change.BusObRecId), ("ParentTypeID", Steps.BusObId("ChangeRequest")), ("ParentTypeName", "ChangeRequest"),
                 ("ParentPublicID", change.BusObPublicId));
             return (details, approval.BusObRecId, change);

@@ -254,6 +254,7 @@ namespace iService.Tests
             {
                 OpenRow(Open(app, "Approvals"), details + " " + outcome);
                 var approval = Wait<CustomerApprovalViewModel>(vm => true);
+                Assert.Equal(DateTime.Today.AddHours(13).AddMinutes(1).ToString("HH:mm  dd/MM/yyyy"), approval.Deadline);
                 Bar("Information");
                 Assert.Contains(parent, Shown(Top()));
                 AppHost.Run(() => Under<CustomSvgImageButton>(Top()).First().TappedCommand.Execute(null));
@@ -264,6 +265,7 @@ namespace iService.Tests
                 Assert.Contains($"Approval {approval.BusObPublicId} Successfully uploaded", Message());
                 AppHost.Tap("OK");
                 Assert.False(approval.Closed);
+                Assert.True(AppHost.Run(() => Under<CustomEditor>(Top()).Single(e => e.HeaderText == "Comments").IsReadOnly));
                 var saved = Find("Approval", "Details", details + " " + outcome);
                 Assert.Equal(outcome, saved.ReadFieldInformation("Status"));
                 Assert.Equal("Pat Lee", saved.ReadFieldInformation("ActualApprovedBy"));

@@ -266,8 +266,16 @@ namespace iService.Tests
         public void ChangesTheClassificationOfAnIncident()
         {
             Ready();
+            var declined = ServiceDeskIncident(("AssignedTo", "Alex Morgan"), ("AssignedToID", Morgan), ("CallSource", "Portal"));
             var text = ServiceDeskIncident(("AssignedTo", "Alex Morgan"), ("AssignedToID", Morgan), ("CallSource", "Portal"));
             Refresh(Page<MainScreenViewModel>());
+
+            // A classification closed without YES leaves its incident as it was, also when
+            // another incident is classified next.
+            Open(declined);
+            TapItem("Classification");
+            CloseTop();
+            Flyout("Incidents");
             Open(text);
 
             TapItem("Classification");
@@ -282,6 +290,7 @@ namespace iService.Tests
             Assert.Equal("Email", stored.ReadFieldInformation("CallSource"));
             Assert.Equal("174c4768052021262063733724d7a7099a84983af4", stored.ReadFieldInformation("SLAID"));
             Assert.NotEmpty(stored.ReadFieldInformation("Priority"));
+            Assert.NotEqual("Mailbox full", AppHost.Run(() => Server(declined)).ReadFieldInformation("Subcategory"));
         }
 
         [Fact]

@@ -212,7 +212,8 @@ namespace iService.Tests
 
             RunTile(app, "Update Users", "Updating user info completed");
 
-            Assert.Equal("Sam Rivera", Rows<UserInfo>().Single(u => u.BusObRecId == rivera).FullName);
+            var sam = Rows<UserInfo>().Single(u => u.BusObRecId == rivera);
+            Assert.Equal(("Sam Rivera", "+1 555 0201", "Facilities Dispatch", "fe6a735cf0172e6249bb447f0ce3396dddb7b63e59"), (sam.FullName, sam.CellPhone, sam.DefaultTeamName, sam.DefaultTeamID));
             Assert.Equal(new[] { "2nd Level Support", "Facilities Dispatch" }, Rows<UserTeamMemberShipModel>().Where(m => m.RecordId == rivera).Select(m => m.TeamName).OrderBy(n => n));
             Assert.Contains(Rows<Team>(), t => t.TeamName == "DEMO TEAM");
 

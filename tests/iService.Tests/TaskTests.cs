@@ -139,6 +139,11 @@ namespace iService.Tests
             var popup = AppHost.Run(() => PopupNavigation.Instance.PopupStack.Last());
             Assert.True(Steps.Shows(popup, "Sam Rivera") && Steps.Shows(popup, "Facilities Dispatch") && Steps.Shows(popup, "Parent of " + title));
             Assert.True(Steps.Shows(popup, "Parent Incident " + task.ParentPublicID));
+            // The parent's description has no HTML: its plain text is shown.
+            AppHost.Run(() => task.ShowHtml.Execute(null));
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.Last() is Views.Popup.HtmlView);
+            Assert.Equal("Printer jams on every page", AppHost.Run(() => ((HtmlWebViewSource)Steps.Find<WebView>(PopupNavigation.Instance.PopupStack.Last()).Source).Html));
+            AppHost.Run(() => PopupNavigation.Instance.PopAsync());
 
             AppHost.Run(() => task.OpenParentMail.Execute(null));
             AppHost.WaitFor(() => Steps.Launches().Contains("Email\tto=srivera@company.example\tsubject=" + task.ParentPublicID + " Parent of " + title));

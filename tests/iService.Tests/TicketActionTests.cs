@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Input;
@@ -44,6 +45,7 @@ namespace iService.Tests
             AddJournal(incident, "52b060ef0dc2ed2c18d2280da8ca59e69409af764e", "Journal - Remote Support History", "Remote session.", "Screen shared with the customer.");
             var list = OpenJournals<JournalListViewModel>(OpenIncident(incident));
             AppHost.WaitFor(() => list.ItemsListView?.Count == 2);
+            Assert.All(AppHost.Run(() => list.ItemsListView), journal => Assert.Equal("13:25", journal.Time));
 
             AppHost.Run(() => { list.SearchText = "VOICEMAIL"; list.Search.Execute(null); });
             AppHost.WaitFor(() => list.ItemsListView.Count == 1 && list.ItemsListView[0].JournalType == "Journal - Note");
@@ -64,6 +66,7 @@ namespace iService.Tests
             AddJournal(incident, "3cb03a4f04104c372284c06e5a66a82db962c74341", "Journal - Comment", "Engineer visit booked.");
             var list = OpenJournals<CustomerJournalListViewModel>(OpenCustomerIncident(incident));
             AppHost.WaitFor(() => list.ItemsListView?.Count == 2);
+            Assert.All(AppHost.Run(() => list.ItemsListView), journal => Assert.Equal("13:25", journal.Time));
 
             AppHost.Run(() => { list.SearchText = "PART"; list.Search.Execute(null); });
             AppHost.WaitFor(() => list.ItemsListView.Count == 1);
@@ -411,7 +414,8 @@ namespace iService.Tests
         /// </summary>
         private static void AddJournal(SaveResponse incident, string busObId, string type, string details, string chat = null)
         {
-            var values = new Dictionary<string, string> { ["JournalTypeName"] = type, ["Details"] = details, ["ChatConversation"] = chat, ["CreatedBy"] = "Pat Lee" };
+            var values = new Dictionary<string, string> { ["JournalTypeName"] = type, ["Details"] = details, ["ChatConversation"] = chat, ["CreatedBy"] = "Pat Lee",
+                ["CreatedDateTime"] = DateTime.Today.AddHours(13).AddMinutes(25).ToString(CultureInfo.GetCultureInfo("en-US")) };
             LanneviaBusinessObjectApi.Instance.BusinessObjectSaveRelatedBusinessObjectV1(new RelatedSaveRequest
             {
                 ParentBusObId = IncidentBusObId,

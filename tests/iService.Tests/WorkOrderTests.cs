@@ -172,11 +172,12 @@ namespace iService.Tests
         [Fact]
         public void TechnicianChangesWorkOrderClassification()
         {
-            var (app, titles) = Login("In Progress");
-            var wo = Open(app, titles[0]);
+            var (app, titles) = Login("In Progress", "In Progress");
+            var other = Open(app, titles[1]);
 
-            // A pick that is declined and closed leaves the work order as it was.
-            TapTaskBar(AppHost.Run(() => wo.TaskBarItems), "Classification");
+            // A pick that is declined and closed leaves the work order as it was, also when
+            // another work order is classified next.
+            TapTaskBar(AppHost.Run(() => other.TaskBarItems), "Classification");
             var declined = Popup<WorkOrderClassificationViewModel>();
             AppHost.Run(() => declined.OpenPriority.Execute(null));
             Pick("High");
@@ -184,13 +185,15 @@ namespace iService.Tests
             AppHost.Tap("NO");
             ClosePopup();
             AppHost.WaitFor(() => !PopupNavigation.Instance.PopupStack.Any());
-            Assert.NotEqual("High", AppHost.Run(() => wo.Priority));
+            Assert.NotEqual("High", AppHost.Run(() => other.Priority));
 
+            var wo = Open(app, titles[0]);
             Classify(AppHost.Run(() => wo.TaskBarItems), "Email", "Low", "Cleaning", "Spill", "CC-9");
 
             var stored = Stored(titles[0]);
             Assert.Equal(new[] { "Email", "Low", "Cleaning", "Spill", "CC-9" },
                 new[] { "CallSource", "Priority", "Category", "SubCategory", "CostCenter" }.Select(stored.ReadFieldInformation));
+            Assert.NotEqual("CC-9", Unchanged(titles[1]).ReadFieldInformation("CostCenter"));
         }
 
         [Fact]

@@ -71,9 +71,9 @@ namespace iService.Helpers.Database
             {
                 IncludeAllFields = false,
                 IncludeSchema = false,
-                // Customer's fields and the user's own last-modified field, which the next
-                // update compares against.
-                Fields = new Customer().GetFields(summary).Concat(requestedFields).ToList(),
+                // The fields that Customer's and UserInfo's models read; UserInfo's include the
+                // last-modified field, which the next update compares against.
+                Fields = new Customer().GetFields(summary).Union(new UserInfo().GetFields()).ToList(),
                 BusObId = summary.BusObId,
                 Filters = new List<FilterInfo>()
             };

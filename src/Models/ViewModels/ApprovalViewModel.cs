@@ -65,7 +65,7 @@ namespace iService.Models.ViewModels
         /// </summary>
         public string Deadline => !string.IsNullOrEmpty(ReadResponse?.ReadFieldInformation("Deadline")) ?
             (!DateTime.TryParse(ReadResponse.ReadFieldInformation("Deadline"), System.Globalization.CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture), System.Globalization.DateTimeStyles.RoundtripKind, out var timeConverted) ? "N/A" :
-                timeConverted.ToString("hh:mm  dd/MM/yyyy")) : "N/A";
+                timeConverted.ToString("HH:mm  dd/MM/yyyy")) : "N/A";
 
         public string CreatedDateTime
         {

@@ -727,7 +727,8 @@ namespace iService.Models.ViewModels
                     {
                         MessagingCenter.Subscribe<ReadResponse>(this, "ClassificationChanged", messageSender =>
                         {
-                            if (messageSender != null)
+                            // A popup closed without YES stays subscribed: only this record's copy is taken.
+                            if (messageSender != null && messageSender.BusObRecId == ReadResponse.BusObRecId)
                             {
                                 // The classification fields are copied one by one from the
                                 // picker's copy. Only Priority and IncidentType go through

@@ -157,7 +157,7 @@ namespace iService.Models.ViewModels
 
         /// <summary>
         /// CreatedDateTime is parsed twice with the service culture. An unparsable value shows
-        /// DateTime's default, "01/01/0001" and "12:00".
+        /// DateTime's default, "01/01/0001" and "00:00".
         /// </summary>
         private static JournalListModel CreateJournalModel(RelatedBusinessResponse relatedBusinessResponse)
         {
@@ -177,8 +177,8 @@ namespace iService.Models.ViewModels
                     CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture),
                     DateTimeStyles.RoundtripKind,
                     out var dateTime)
-                    ? dateTime.ToString("hh:mm")
-                    : new DateTime().ToString("hh:mm"),
+                    ? dateTime.ToString("HH:mm")
+                    : new DateTime().ToString("HH:mm"),
                 Details = relatedBusinessResponse.ReadFieldInformation("Details"),
                 CreatedBy = relatedBusinessResponse.ReadFieldInformation("CreatedBy"),
                 JournalType = relatedBusinessResponse.ReadFieldInformation("JournalTypeName"),

@@ -264,7 +264,7 @@ namespace iService.Models.ViewModels
 
         /// <summary>
         /// Cycles the stored theme Light to Dark to Auto and back to Light. Auto follows the
-        /// operating system theme through RequestedTheme. An unrecognised stored value changes
+        /// operating system theme (Unspecified). An unrecognised stored value changes
         /// nothing, but the captions and shell are still refreshed.
         /// </summary>
         private void SetDarkMode()
@@ -276,7 +276,7 @@ namespace iService.Models.ViewModels
                     Settings.SelectUserAppThem = OSAppTheme.Dark.ToString();
                     break;
                 case "Dark":
-                    Application.Current.UserAppTheme = Application.Current.RequestedTheme;
+                    Application.Current.UserAppTheme = OSAppTheme.Unspecified;
                     Settings.SelectUserAppThem = "Auto";
                     break;
                 case "Auto":

@@ -413,7 +413,8 @@ namespace iService.Models.ViewModels
                         // Priority raises its change notification.
                         MessagingCenter.Subscribe<ReadResponse>(this, "ClassificationChanged", messageSender =>
                         {
-                            if (messageSender != null)
+                            // A popup closed without YES stays subscribed: only this record's copy is taken.
+                            if (messageSender != null && messageSender.BusObRecId == ReadResponse.BusObRecId)
                             {
                                 // These lines dereference ReadResponse without a null check,
                                 // unlike the other setters.

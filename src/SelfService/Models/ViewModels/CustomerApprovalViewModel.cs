@@ -79,9 +79,8 @@ namespace iService.SelfService.Models.ViewModels
                 if (!DateTime.TryParse(ReadResponse.ReadFieldInformation("Deadline"), CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture),
                     DateTimeStyles.RoundtripKind, out DateTime dateTime))
                     return "N/A";
-                // "hh" is the 12-hour clock with no AM/PM marker, followed by two spaces and a
-                // day/month/year date.
-                return dateTime.ToString("hh:mm  dd/MM/yyyy");
+                // "HH" is the 24-hour clock, followed by two spaces and a day/month/year date.
+                return dateTime.ToString("HH:mm  dd/MM/yyyy");
             }
         }
 
@@ -329,6 +328,7 @@ namespace iService.SelfService.Models.ViewModels
                         return;
                     }
                     OnPropertyChanged("Closed");
+                    OnPropertyChanged("ClosedValue");
                     OnPropertyChanged("ButtonApproval");
                     OnPropertyChanged("ButtonAbstained");
                     OnPropertyChanged("ButtonDenied");

@@ -205,8 +205,8 @@ namespace iService.SelfService.Models.ViewModels
                     CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture),
                     DateTimeStyles.RoundtripKind,
                     out DateTime dateTimeTime)
-                    ? dateTimeTime.ToString("hh:mm")
-                    : default(DateTime).ToString("hh:mm"),
+                    ? dateTimeTime.ToString("HH:mm")
+                    : default(DateTime).ToString("HH:mm"),
                 Details = readResponse.ReadFieldInformation("Details"),
                 CreatedBy = readResponse.ReadFieldInformation("CreatedBy"),
                 JournalType = readResponse.ReadFieldInformation("JournalTypeName"),

@@ -130,9 +130,9 @@ namespace iService.SelfService.Models.ViewModels
                     Settings.SelectUserAppThem = OSAppTheme.Dark.ToString();
                     break;
                 case @"Dark":
-                    // Auto applies the theme the operating system currently requests and stores
-                    // the text "Auto" rather than an OSAppTheme name.
-                    Application.Current.UserAppTheme = Application.Current.RequestedTheme;
+                    // Auto hands the theme back to the operating system and stores the text
+                    // "Auto" rather than an OSAppTheme name.
+                    Application.Current.UserAppTheme = OSAppTheme.Unspecified;
                     Settings.SelectUserAppThem = "Auto";
                     break;
                 case @"Auto":
