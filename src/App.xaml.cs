@@ -47,9 +47,9 @@ namespace iService
                 await Helpers.Permissions.CheckAndRequestPermissionAsync(new Permissions.LocationWhenInUse());
             });
 
-            // Applies the stored theme choice; "Auto" takes the device's theme.
+            // Applies the stored theme choice; "Auto" hands the theme to the device.
             Current.UserAppTheme = Settings.SelectUserAppThem == "Auto"
-                ? Current.RequestedTheme
+                ? OSAppTheme.Unspecified
                 : (OSAppTheme) System.Enum.Parse(typeof(OSAppTheme), Settings.SelectUserAppThem);
         }
 

@@ -355,6 +355,8 @@ namespace iService.Tests
             // Auto hands the theme back to the device, which is in light mode.
             Tile(settings, "Dark Mode On");
             AppHost.Run(() => Assert.Equal((OSAppTheme.Unspecified, OSAppTheme.Light, "Auto"), (Application.Current.UserAppTheme, Application.Current.RequestedTheme, Settings.SelectUserAppThem)));
+            var autoPhone = Directory.CreateTempSubdirectory().FullName;
+            CopyOf(AppHost.DeviceFolder)(autoPhone);
             Tile(settings, "Dark Mode Auto");
             AppHost.Run(() => Assert.Equal((OSAppTheme.Light, "Light"), (Application.Current.UserAppTheme, Settings.SelectUserAppThem)));
             AppHost.Run(() => Assert.Contains((List<DatabaseMaintenanceModel>)settings.TablesList, tile => tile.Tables == "Dark Mode Off"));
@@ -363,6 +365,9 @@ namespace iService.Tests
             Tile(settings, "Dark Mode Off");
             AppHost.Start(CopyOf(AppHost.DeviceFolder));
             AppHost.Run(() => Assert.Equal(OSAppTheme.Dark, Application.Current.UserAppTheme));
+            // A stored Auto leaves the theme to the device after a restart too.
+            AppHost.Start(CopyOf(autoPhone));
+            AppHost.Run(() => Assert.Equal(OSAppTheme.Unspecified, Application.Current.UserAppTheme));
         }
 
         /// <summary>
