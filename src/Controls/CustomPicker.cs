@@ -227,13 +227,13 @@ namespace iService.Controls
             {
                 // Empty or null Text shows the placeholder instead.
                 _label.Text = !string.IsNullOrEmpty(Text) ? Text : PlaceHolder;
-                // Colour is chosen from UserAppTheme at the moment Text changes, placeholder
+                // Colour is chosen from RequestedTheme at the moment Text changes, placeholder
                 // colour for empty text; a later theme switch leaves it unchanged until Text
                 // changes again.
                 if (string.IsNullOrEmpty(Text))
-                    _label.TextColor = Application.Current.UserAppTheme == OSAppTheme.Dark ? (Color)Application.Current.Resources["CustomPickerTitleDark"] : (Color)Application.Current.Resources["CustomPickerTitleLight"];
+                    _label.TextColor = Application.Current.RequestedTheme == OSAppTheme.Dark ? (Color)Application.Current.Resources["CustomPickerTitleDark"] : (Color)Application.Current.Resources["CustomPickerTitleLight"];
                 else
-                    _label.TextColor = Application.Current.UserAppTheme == OSAppTheme.Dark ? (Color)Application.Current.Resources["CustomPickerTextDark"] : (Color)Application.Current.Resources["CustomPickerTextLight"];
+                    _label.TextColor = Application.Current.RequestedTheme == OSAppTheme.Dark ? (Color)Application.Current.Resources["CustomPickerTextDark"] : (Color)Application.Current.Resources["CustomPickerTextLight"];
             }
             else if (propertyName == PlaceHolderProperty.PropertyName)
                 _label.Text = !string.IsNullOrEmpty(Text) ? Text : PlaceHolder;
