@@ -31,6 +31,7 @@ namespace iService.Controls
         /// Created only when IsCustomer is "true"; before that it stays null.
         /// </summary>
         private CustomLabel _vip;
+        private TapGestureRecognizer _tap;
         private Grid _mainGrid;
         private Frame _frame;
         private readonly CustomLabel _title;
@@ -134,13 +135,13 @@ namespace iService.Controls
             else if (propertyName == VIPProperty.PropertyName)
             {
                 // _vip exists only after IsCustomer was set to "true", so a VIP value arriving
-                // earlier, or on a non-customer card, has no label to go into.
-                _vip.Text = VIP;
+                // earlier is applied when the label is created.
+                if (_vip != null) _vip.Text = VIP;
             }
             else if (propertyName == IsCustomerProperty.PropertyName)
             {
-                // Each change of IsCustomer rebuilds the grid, frame and stack and adds another
-                // tap recognizer to this view. The same avatar, name and email views are moved
+                // Each change of IsCustomer rebuilds the grid, frame and stack and replaces the
+                // tap recognizer on this view. The same avatar, name and email views are moved
                 // into the new grid.
                 _mainGrid = new Grid()
                 {
@@ -178,12 +179,13 @@ namespace iService.Controls
                 // The avatar spans both rows so it sits beside both the name and the email.
                 Grid.SetRowSpan(_avatar, 2);
 
-                // Only a case-insensitive "true" counts as a customer. A null IsCustomer throws
-                // here, since ToLower is called on it.
-                if (IsCustomer.ToLower() == "true")
+                // Only a case-insensitive "true" counts as a customer. A null IsCustomer counts
+                // as not a customer.
+                if (IsCustomer?.ToLower() == "true")
                 {
                     _vip = new CustomLabel()
                     {
+                        Text = VIP,
                         CustomFontSize = Enum.FontSize.Body,
                         HorizontalOptions = LayoutOptions.StartAndExpand,
                         VerticalOptions = LayoutOptions.CenterAndExpand
@@ -252,6 +254,8 @@ namespace iService.Controls
 
                 // The same recognizer goes on both this view and the frame, so a tap on the frame
                 // may reach the handler twice depending on how the platform delivers gestures.
+                GestureRecognizers.Remove(_tap);
+                _tap = tap;
                 GestureRecognizers.Add(tap);
                 _frame.GestureRecognizers.Add(tap);
 
