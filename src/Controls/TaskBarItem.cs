@@ -20,7 +20,7 @@ namespace iService.Controls
                                                                                          defaultBindingMode: BindingMode.TwoWay);
 
         public static readonly BindableProperty SourceProperty = BindableProperty.Create(propertyName: "Source",
-                                                                                          returnType: typeof(SvgImageSource),
+                                                                                          returnType: typeof(ImageSource),
                                                                                           declaringType: typeof(TaskBarItem),
                                                                                           defaultBindingMode: BindingMode.TwoWay);
 
