@@ -115,7 +115,7 @@ namespace iService.Helpers
                     }
 
                     // A cancelled pick returns null and leads to an empty attachment message.
-                    var file = await FilePicker.PickAsync();
+                    var file = await FilePicker.PickAsync(PickOptions.Images);
                     if (file != null)
                     {
 

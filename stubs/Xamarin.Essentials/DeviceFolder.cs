@@ -73,12 +73,14 @@ namespace Xamarin.Essentials
         }
 
         /// <summary>
-        /// The most recently written file in a folder of the device (created if missing), or null.
+        /// The most recently written file in a folder of the device (created if missing), of the given
+        /// extensions when they are given, or null.
         /// </summary>
-        public static string NewestFile(string folder)
+        public static string NewestFile(string folder, string[] extensions = null)
         {
             var dir = Directory.CreateDirectory(PathOf(folder));
-            return dir.GetFiles().OrderByDescending(f => f.LastWriteTimeUtc).FirstOrDefault()?.FullName;
+            return dir.GetFiles().Where(f => extensions == null || extensions.Contains(f.Extension.ToLowerInvariant()))
+                .OrderByDescending(f => f.LastWriteTimeUtc).FirstOrDefault()?.FullName;
         }
 
         private static string Escape(string value) =>

@@ -18,22 +18,35 @@ namespace Xamarin.Essentials
         /// </summary>
         public static Task<FileResult> CapturePhotoAsync() => Task.FromResult(Pick("MediaPicker", "Camera"));
 
-        internal static FileResult Pick(string launcher, string folder)
+        internal static FileResult Pick(string launcher, string folder, string[] extensions = null)
         {
-            var path = DeviceFolder.NewestFile(folder);
+            var path = DeviceFolder.NewestFile(folder, extensions);
             DeviceFolder.Launch(launcher, ("file", path));
             return path == null ? null : new FileResult(path);
         }
     }
 
     /// <summary>
-    /// The file picker: a pick returns the newest file in &lt;device&gt;/Files.
+    /// The file picker: a pick returns the newest file in &lt;device&gt;/Files that the options allow.
     /// </summary>
     public static class FilePicker
     {
         /// <summary>
-        /// The file picked, or null when none was (the Files folder is empty).
+        /// The file picked, or null when none was (no such file in the Files folder).
         /// </summary>
-        public static Task<FileResult> PickAsync() => Task.FromResult(MediaPicker.Pick("FilePicker", "Files"));
+        public static Task<FileResult> PickAsync(PickOptions options = null) => Task.FromResult(MediaPicker.Pick("FilePicker", "Files", options?.Extensions));
+    }
+
+    /// <summary>
+    /// Which files the picker offers.
+    /// </summary>
+    public class PickOptions
+    {
+        /// <summary>
+        /// Pictures only.
+        /// </summary>
+        public static PickOptions Images { get; } = new PickOptions { Extensions = new[] { ".png", ".jpg", ".jpeg", ".gif", ".bmp" } };
+
+        internal string[] Extensions { get; private set; }
     }
 }
