@@ -74,8 +74,8 @@ namespace iService.Helpers.Database
                 var singleCustomer = LanneviaConnector.LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(searchResultTime, false);
 
                 // Progress is counted only when the customer is found, so missed lookups leave the
-                // total below 100; a null response throws here.
-                if (singleCustomer.BusinessObjects.Any())
+                // total below 100; a null response is skipped.
+                if (singleCustomer?.BusinessObjects != null && singleCustomer.BusinessObjects.Any())
                 {
                     _progressValue += 100.0 / createNewSearch.Count;
                     ActivityPopupViewModel.Instance.SpinnerCounter = $"{_progressValue:0.00}%";
