@@ -253,14 +253,14 @@ namespace iService.Helpers
         /// <returns></returns>
         public async Task Synchronise(List<Models.LanneviaBusinessObjects.UserLanneviaObjects> selectLanneviaObjects)
         {
+            // Only one automatic update may wait at a time. A second caller returns at once
+            // while the first waits.
+            if (Models.StaticData.Instance.AutomaticUpdateWaiting)
+            {
+                return;
+            }
             try
             {
-                // Only one automatic update may wait at a time. A second caller returns at once
-                // while the first waits.
-                if (Models.StaticData.Instance.AutomaticUpdateWaiting)
-                {
-                    return;
-                }
                 // The loop polls every second until no manual or automatic update is running. The
                 // waiting flag is set so that other automatic calls back off.
                 while (Models.StaticData.Instance.ManualUpdateInProgress || Models.StaticData.Instance.AutomaticUpdateInProgress)
@@ -486,12 +486,12 @@ namespace iService.Helpers
                 // sent one by one.
                 Models.ViewModels.ActivityPopupViewModel.Instance.Progress = $"{Resources.AppResources.Uploading} {++counter} of {newModels.Count()} {Resources.AppResources.Items}...";
                 var uploadResult = UploadStoredNewUploads(model);
-                // The stored row is removed whether or not the upload succeeded, and before the
+                // The stored row is removed only when the upload succeeded, and before the
                 // ids are remapped, so the remap step never finds this row under its old id. A
-                // failed new upload is therefore not retried on a later pass.
-                Sqlite.SqlDbBase.Instance.DatabaseConnection.Delete(model);
+                // failed new upload stays stored for a later pass.
                 if (uploadResult != null)
                 {
+                    Sqlite.SqlDbBase.Instance.DatabaseConnection.Delete(model);
                     // Update any stored relations with the new BusObRecId and new BusObPublicId; delete models and replace with new ones
                     UpdateStoredBusinessObjects(model.BusObRecId, uploadResult.BusObRecId, uploadResult.BusObPublicId);
                     // Only the response for the record the caller asked about is returned. It
@@ -524,9 +524,9 @@ namespace iService.Helpers
             {
                 Models.ViewModels.ActivityPopupViewModel.Instance.Progress = $"{Resources.AppResources.Uploading} {++counter} of {newModels.Count()} {Resources.AppResources.Items}...";
                 var uploadResult = UploadStoredNewRelatedUploads(model);
-                Sqlite.SqlDbBase.Instance.DatabaseConnection.Delete(model);
                 if (uploadResult != null)
                 {
+                    Sqlite.SqlDbBase.Instance.DatabaseConnection.Delete(model);
                     // Update any stored relations with the new BusObRecId and new BusObPublicId; delete models and replace with new ones
                     UpdateStoredRelatedBusinessObjects(model.BusObRecId, uploadResult.BusObRecId, uploadResult.BusObPublicId);
                     // The result is matched to the caller's record in the same way as for business
@@ -599,8 +599,9 @@ namespace iService.Helpers
         {
             Models.ViewModels.ActivityPopupViewModel.Instance.Message = Resources.AppResources.Uploading + " " + Resources.AppResources.UpdatedItems + "... ";
             // This runs after ProcessNewUploads, so the rows read here have already been given
-            // server ids. Any row still in the table at this point is sent as an update.
-            var updates = Sqlite.SqlDbBase.Instance.GetTable<Models.BusinessObjectUploadModel>().ToList();
+            // server ids. Any row still in the table at this point, other than a new item that
+            // has not been uploaded yet, is sent as an update.
+            var updates = Sqlite.SqlDbBase.Instance.GetTable<Models.BusinessObjectUploadModel>().Where(x => x.UploadType != "New").ToList();
             int counter = 0;
             foreach (var update in updates)
             {
@@ -608,10 +609,13 @@ namespace iService.Helpers
                 var saveRequest = CreateSaveRequest(update);
                 if (saveRequest != null)
                 {
-                    BusinessObjectSaveBusinessObjectV1(saveRequest);
-                    // The stored update is removed only after the save call returns. An exception
-                    // from the call leaves it stored for the next pass.
-                    Sqlite.SqlDbBase.Instance.DatabaseConnection.Delete(update);
+                    var saveResult = BusinessObjectSaveBusinessObjectV1(saveRequest);
+                    // The stored update is removed only after the save call succeeds. An exception
+                    // or an error response leaves it stored for the next pass.
+                    if (saveResult != null && !(saveResult.HasError.HasValue && saveResult.HasError.Value))
+                    {
+                        Sqlite.SqlDbBase.Instance.DatabaseConnection.Delete(update);
+                    }
                 }
             }
             Models.ViewModels.ActivityPopupViewModel.Instance.Progress = string.Empty;
@@ -623,18 +627,21 @@ namespace iService.Helpers
         private static void UploadStoredRelatedUpdates()
         {
             Models.ViewModels.ActivityPopupViewModel.Instance.Message = Resources.AppResources.Uploading + " " + Resources.AppResources.UpdatedRelatedItems + "... ";
-            var relupdates = Sqlite.SqlDbBase.Instance.GetTable<Models.RelatedBusinessObjectUploadModel>().ToList();
+            var relupdates = Sqlite.SqlDbBase.Instance.GetTable<Models.RelatedBusinessObjectUploadModel>().Where(x => x.UploadType != "New").ToList();
             int counter = 0;
             foreach (var relupdate in relupdates)
             {
                 Models.ViewModels.ActivityPopupViewModel.Instance.Progress = $"{Resources.AppResources.Uploading} {++counter} of {relupdates.Count} {Resources.AppResources.Items}...";
-                // The row is removed before the upload, so once the loop reaches a related change
-                // it is gone locally whatever the server answers.
-                Sqlite.SqlDbBase.Instance.DatabaseConnection.Delete(relupdate);
+                // The row is removed only after a successful upload, so a related change that
+                // fails stays stored for the next pass.
                 var relsaveRequest = CreateRelatedSaveRequest(relupdate);
                 if (relsaveRequest != null)
                 {
-                    BusinessObjectSaveRelatedBusinessObjectV1(relsaveRequest);
+                    var relsaveResult = BusinessObjectSaveRelatedBusinessObjectV1(relsaveRequest);
+                    if (relsaveResult != null && !(relsaveResult.HasError.HasValue && relsaveResult.HasError.Value))
+                    {
+                        Sqlite.SqlDbBase.Instance.DatabaseConnection.Delete(relupdate);
+                    }
                 }
             }
             Models.ViewModels.ActivityPopupViewModel.Instance.Progress = string.Empty;
@@ -651,10 +658,10 @@ namespace iService.Helpers
             foreach (var attachment in attachments)
             {
                 Models.ViewModels.ActivityPopupViewModel.Instance.Progress = $"{Resources.AppResources.Uploading} {++counter} of {attachments.Count} {Resources.AppResources.Items}...";
-                // The attachment row is deleted before it is sent, so an upload that throws or
-                // fails is not retried.
-                Sqlite.SqlDbBase.Instance.DatabaseConnection.Delete(attachment);
-                BusinessObjectUploadBusinessObjectAttachmentByIdAndRecIdV1(attachment);
+                // The attachment row is deleted only after it is sent, so an upload that throws
+                // or fails is retried on a later pass.
+                if (BusinessObjectUploadBusinessObjectAttachmentByIdAndRecIdV1(attachment) != null)
+                    Sqlite.SqlDbBase.Instance.DatabaseConnection.Delete(attachment);
             }
             Models.ViewModels.ActivityPopupViewModel.Instance.Progress = string.Empty;
         }
@@ -862,7 +869,7 @@ namespace iService.Helpers
                 Fields = relatedBusinessObjectUploadModel.Fields,
                 ParentBusObRecId = relatedBusinessObjectUploadModel.ParentBusObRecId,
                 ParentBusObPublicId = relatedBusinessObjectUploadModel.ParentBusObPublicId,
-                ParentBusObId = relatedBusinessObjectUploadModel.ParentBusObPublicId
+                ParentBusObId = relatedBusinessObjectUploadModel.ParentBusObId
             };
         }
 
@@ -941,8 +948,10 @@ namespace iService.Helpers
         /// <param name="busObPublicId"></param>
         private static void UpdateAndStoreRelatedBusinessResponse(Connector.Model.RelatedBusinessResponse relatedBusinessResponse, string busObRecId, string busObPublicId)
         {
-            // The row is written back with InsertOrUpdate only, without deleting it first, so its
-            // Id key keeps the old record id.
+            // The row is removed before its id changes, and its Id key is rebuilt from the new
+            // record id before it is stored again.
+            Sqlite.SqlDbBase.Instance.DatabaseConnection.Delete(relatedBusinessResponse);
+            relatedBusinessResponse.Id = relatedBusinessResponse.ParentBusObRecId + busObRecId;
             relatedBusinessResponse.BusObRecId = busObRecId;
             relatedBusinessResponse.BusObPublicId = busObPublicId;
             Sqlite.SqlDbBase.Instance.InsertOrUpdate(relatedBusinessResponse);
@@ -956,8 +965,10 @@ namespace iService.Helpers
         /// <param name="busObPublicId"></param>
         private static void UpdateParentAndStoreRelatedBusinessResponse(Connector.Model.RelatedBusinessResponse relatedBusinessResponse, string busObRecId, string busObPublicId)
         {
-            // Only the parent references change here. The Id key built from the old parent id is
-            // kept.
+            // The row is removed before its parent id changes, and its Id key is rebuilt from the
+            // new parent id before it is stored again.
+            Sqlite.SqlDbBase.Instance.DatabaseConnection.Delete(relatedBusinessResponse);
+            relatedBusinessResponse.Id = busObRecId + relatedBusinessResponse.BusObRecId;
             relatedBusinessResponse.ParentBusObRecId = busObRecId;
             relatedBusinessResponse.ParentBusObPublicId = busObPublicId;
             Sqlite.SqlDbBase.Instance.InsertOrUpdate(relatedBusinessResponse);
