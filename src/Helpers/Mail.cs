@@ -26,24 +26,27 @@ namespace iService.Helpers
                 return;
             
             //Send email
-            try
+            Device.BeginInvokeOnMainThread(async () =>
             {
-                var message = new EmailMessage
+                try
                 {
-                    Subject = subject,
-                    Body = body,
-                    To = contacts
-                };
-                Device.BeginInvokeOnMainThread(async () => await Xamarin.Essentials.Email.ComposeAsync(message));
-            }
-            catch (FeatureNotSupportedException)
-            {
-                Display.DisplayMessage("Attention!", "E-mail not supported on this device.", "OK");
-            }
-            catch (System.Exception ex)
-            {
-                Display.DisplayMessage("Attention!", "E-mail not supported on this device.\nError:\n" + ex.Message + " ", "OK");
-            }
+                    var message = new EmailMessage
+                    {
+                        Subject = subject,
+                        Body = body,
+                        To = contacts
+                    };
+                    await Xamarin.Essentials.Email.ComposeAsync(message);
+                }
+                catch (FeatureNotSupportedException)
+                {
+                    Display.DisplayMessage("Attention!", "E-mail not supported on this device.", "OK");
+                }
+                catch (System.Exception ex)
+                {
+                    Display.DisplayMessage("Attention!", "E-mail not supported on this device.\nError:\n" + ex.Message + " ", "OK");
+                }
+            });
         }
 
         /// <summary>
