@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -40,7 +41,7 @@ namespace iService.Helpers
                 {
                     try
                     {
-                        var location = new Location(Convert.ToDouble(_latitude), Convert.ToDouble(_longitude));
+                        var location = new Location(Convert.ToDouble(_latitude, CultureInfo.InvariantCulture), Convert.ToDouble(_longitude, CultureInfo.InvariantCulture));
                         var options = new MapLaunchOptions
                         {
                             NavigationMode = NavigationMode.Driving,
@@ -81,7 +82,7 @@ namespace iService.Helpers
                 var options = new MapLaunchOptions { NavigationMode = NavigationMode.Driving, Name = _placeMark?.Thoroughfare };
 
                 if (Device.RuntimePlatform == Device.iOS)
-                    Device.BeginInvokeOnMainThread(async () => await Map.OpenAsync(placeMark, options));
+                    await Device.InvokeOnMainThreadAsync(() => Map.OpenAsync(placeMark, options));
                 else
                     await Map.OpenAsync(placeMark, options);
             }
