@@ -24,6 +24,8 @@ namespace iService.Helpers
 			foreach (PropertyInfo pi in properties)
 			{
 				// A property with no setter makes SetValue throw.
+				if (!pi.CanWrite || pi.GetIndexParameters().Length > 0)
+					continue;
 				pi.SetValue( returnObj, GetPropValue(originalObject, pi.Name) );
 			}
 
