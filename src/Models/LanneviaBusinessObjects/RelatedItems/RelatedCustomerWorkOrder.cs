@@ -63,7 +63,7 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
             {
                 var success =
                     DateTime.TryParse(
-                        searchResult.BusinessObjects[selector].ReadFieldInformation("LastModifiedDateTime"),
+                        searchResult.BusinessObjects[selector].ReadFieldInformation(LastModDate),
                         CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture),
                         DateTimeStyles.RoundtripKind, out var serverTime);
                 var success1 =
