@@ -105,8 +105,9 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
         {
             if (!searchResult.BusinessObjects.Any())
             {
-                SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>()
-                    .Delete(x => x.BusObId == summary.BusObId && x.ParentBusObRecId == readResponse.BusObRecId);
+                foreach (var groupSummary in summary.GroupSummaries)
+                    SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>()
+                        .Delete(x => x.BusObId == groupSummary.BusObId && x.ParentBusObRecId == readResponse.BusObRecId);
 
                 return;
             }
