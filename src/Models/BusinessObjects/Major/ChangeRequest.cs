@@ -1,7 +1,7 @@
 namespace iService.Models.BusinessObjects.Major
 {
     /// <summary>
-    /// No extra columns; the type name matches the Summary name that RelatedProblem looks up.
+    /// No extra columns; the type name matches the Summary name that RelatedChangeRequest looks up.
     /// </summary>
     public class ChangeRequest : LanneviaBusinessObject
     {

@@ -24,11 +24,11 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
             if (string.IsNullOrEmpty(problemId))
                 return;
 
-            // The schema used for the search belongs to the summary named "ChangeRequest", not to
-            // a problem type, so the LinkedProblem value is matched against that object's RecID.
+            // The schema used for the search belongs to the summary named "Problem", so the
+            // LinkedProblem value is matched against that object's RecID.
             Summary summary = SqlDbBase.Instance.DatabaseConnection.Table<Summary>()
-                .SingleOrDefault(x => x.Name == "ChangeRequest");
-            // Without a cached ChangeRequest summary, no search can be built and nothing is
+                .SingleOrDefault(x => x.Name == "Problem");
+            // Without a cached Problem summary, no search can be built and nothing is
             // stored.
             if (summary == null)
                 return;
