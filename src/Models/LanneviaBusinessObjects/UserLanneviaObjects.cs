@@ -156,7 +156,8 @@ namespace iService.Models.LanneviaBusinessObjects
                 .Where(p => p.BusObRecId != null)
                 .GroupBy(p => p.BusObRecId)
                 .Select(grp => grp.FirstOrDefault()).ToList();
-            foreach (var currentObject in localObjects.ToList())
+            var searchFailed = recordList == null || includingTeamItems && teamRecordList == null;
+            foreach (var currentObject in searchFailed ? new List<ReadResponse>() : localObjects.ToList())
             {
                 try
                 {
