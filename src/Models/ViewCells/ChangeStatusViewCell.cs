@@ -65,11 +65,6 @@ namespace iService.Models.ViewCells
             var imageStatusStackLayout = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
-                Children =
-                {
-                    frame,
-                    statusLabel
-                },
                 Spacing = 20,
                 Padding = new Thickness(20, 10, 20, 10)
             };
