@@ -151,7 +151,6 @@ namespace iService.Models.ViewCells
             grid.Children.Add(timeLabel, 0, 0);
             grid.Children.Add(separator, 1, 0);
             grid.Children.Add(dateLabel, 2, 0);
-            grid.Children.Add(typeLabel, 2, 1);
 
             // The frame has no padding, so the inner grid touches the rounded 3-unit border.
             var border = new Frame
