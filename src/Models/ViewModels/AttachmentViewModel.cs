@@ -54,7 +54,7 @@ namespace iService.Models.ViewModels
 
         /// <summary>
         /// Downloads one attachment after the user confirms, saves it to app-local storage and
-        /// opens it; requires internet access and a granted Camera permission.
+        /// opens it; requires internet access and a granted storage write permission.
         /// </summary>
         private static async void GetSelectedItem(Attachment attachment)
         {
@@ -77,7 +77,7 @@ namespace iService.Models.ViewModels
                 return;
             }
 
-            if (await Permissions.CheckStatusAsync<Permissions.Camera>() != PermissionStatus.Granted)
+            if (await Permissions.CheckStatusAsync<Permissions.StorageWrite>() != PermissionStatus.Granted)
             {
                 Display.DisplayMessage(AppResources.Permissions, AppResources.Writeaccessngranted + ".", AppResources.OK);
                 return;
@@ -152,7 +152,7 @@ namespace iService.Models.ViewModels
             }
 
             // Starts empty so a failure or cancellation still assigns an empty list rather than
-            // null, unless the server response itself is null.
+            // null.
             List<Attachment> attachments = new List<Attachment>();
             ActivityPopup activityPopup = new ActivityPopup();
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(activityPopup, true);
@@ -185,15 +185,16 @@ namespace iService.Models.ViewModels
                                         }
                         };
 
-                        // A null response leaves attachments null, which is then assigned to
-                        // ItemSource and causes another load on the next read.
-                        attachments = iService.Helpers.LanneviaConnector.LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectAttachmentsV1(attachmentsRequest, true)?.Attachments;
+                        // A null response yields an empty list so ItemSource does not trigger
+                        // another load on the next read.
+                        attachments = iService.Helpers.LanneviaConnector.LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectAttachmentsV1(attachmentsRequest, true)?.Attachments ?? new List<Attachment>();
                         iService.Helpers.LanneviaConnector.LanneviaServiceApi.Instance.ServiceLogoutUserV1(false);
                     }, tokenSource.Token);
 
-                    if (await Task.WhenAny(task).ConfigureAwait(false) == task)
+                    if (await Task.WhenAny(task) == task)
                     {
-                        //task ran to completion
+                        //task finished; rethrow any failure
+                        await task;
                     }
                     else
                     {
