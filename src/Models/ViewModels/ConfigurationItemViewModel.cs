@@ -70,11 +70,11 @@ namespace iService.Models.ViewModels
                     // before the view refreshes.
                     if (PopupNavigation.Instance.PopupStack.Any())
                     {
-                        await PopupNavigation.Instance.PopAsync().ConfigureAwait(false);
+                        await PopupNavigation.Instance.PopAsync();
                     }
                     // The short delay lets the pop animation finish before the bindings refresh
                     // and the upload starts.
-                    await Task.Delay(200).ConfigureAwait(false);
+                    await Task.Delay(200);
                     OnPropertyChanged();
                     // The icon and the details sub-page both come from the status, so they are
                     // raised together with AssetStatus itself.
