@@ -151,7 +151,7 @@ namespace iService.Models.ViewModels
                 // WhenAny over a single task completes only when that task completes, so this
                 // branch always returns once the search has ended, and the finally block publishes
                 // the results.
-                if (await System.Threading.Tasks.Task.WhenAny(task).ConfigureAwait(false) == task)
+                if (await System.Threading.Tasks.Task.WhenAny(task) == task)
                 {
                     return;
                 }
