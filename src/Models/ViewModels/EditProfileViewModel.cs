@@ -177,7 +177,7 @@ namespace iService.Models.ViewModels
                     , tokenSource.Token);
                 // With a single task WhenAny ends only when it does, so the cancel branch is never
                 // reached and the wait below only rethrows a failure from the save.
-                if (await System.Threading.Tasks.Task.WhenAny(task).ConfigureAwait(false) != task)
+                if (await System.Threading.Tasks.Task.WhenAny(task) != task)
                 {
                     tokenSource.Cancel();
                 }
