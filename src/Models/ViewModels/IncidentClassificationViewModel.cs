@@ -254,6 +254,10 @@ namespace iService.Models.ViewModels
                         SubcategoryID = string.Empty;
                         // A new category moves the slider to the last matrix position, which also
                         // rewrites priority, urgency and impact from that row.
+                        if (_priorityList == null)
+                        {
+                            LoadPriority();
+                        }
                         PrioritySliderValue = _priorityList.Count - 1;
                     }
                     // The subscription is dropped after the first reply so later messages on the
@@ -366,6 +370,8 @@ namespace iService.Models.ViewModels
                 LookupTableItem = item.Source
             }).OrderBy(x => x.LookupTableItem).ToList();
 
+            var page = new BasePopUpPage("Source", new ListViewPage(new LookupTableViewCell(), items, id, "LookupTableItem"));
+
             MessagingCenter.Subscribe<object>(this, id, (messageSender) =>
             {
                 if (messageSender != null)
@@ -373,9 +379,10 @@ namespace iService.Models.ViewModels
                     Source = ((LookupTableListItem)messageSender).LookupTableItem;
                 }
                 MessagingCenter.Unsubscribe<object>(this, id);
+                PopupNavigation.Instance.RemovePageAsync(page);
             });
 
-            await PopupNavigation.Instance.PushAsync(new BasePopUpPage("Source", new ListViewPage(new LookupTableViewCell(), items, id, "LookupTableItem")));
+            await PopupNavigation.Instance.PushAsync(page);
         });
 
         #endregion
