@@ -439,6 +439,8 @@ namespace iService.Models.ViewModels
                             tokenSource.Cancel();
                             task.Wait(tokenSource.Token);
                         }
+
+                        await task.ConfigureAwait(false);
                     }
                 }
                 catch (Exception exc)
