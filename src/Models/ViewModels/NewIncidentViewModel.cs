@@ -398,14 +398,13 @@ namespace iService.Models.ViewModels
             if (string.IsNullOrEmpty(Priority))
                 errors.Add("Priority");
 
-            // Read directly from ReadResponse, so a null ReadResponse throws here instead of
-            // returning null.
-            if (string.IsNullOrEmpty(ReadResponse.ReadFieldInformation("Service")))
+            // Read directly from ReadResponse; a null ReadResponse reads as a missing value.
+            if (string.IsNullOrEmpty(ReadResponse?.ReadFieldInformation("Service")))
                 errors.Add("Service");
 
             // Subcategory is required only when a category is set and the local cache holds
             // subcategories for it; a category with none cached passes.
-            if (!string.IsNullOrEmpty(ReadResponse.ReadFieldInformation("Category")))
+            if (!string.IsNullOrEmpty(ReadResponse?.ReadFieldInformation("Category")))
             {
                 var category = ReadResponse.ReadFieldInformation("Category");
                 if (string.IsNullOrEmpty(ReadResponse.ReadFieldInformation("Subcategory")))
