@@ -26,6 +26,9 @@ namespace iService.Models.ViewModels
         {
             SetJournal();
 
+            if (_relatedBusinessObjectUploadModel == null)
+                return;
+
             _relatedBusinessObjectUploadModel.RelationshipId = relationshipId;
             _relatedBusinessObjectUploadModel.ParentBusObRecId = parentBusObRecId;
             _relatedBusinessObjectUploadModel.ParentBusObId = parentBusObId;
