@@ -54,9 +54,9 @@ namespace iService.Models.ViewModels
 
             try
             {
-                // ConfigureAwait(false) lets the rest of this method, including the finally block
-                // that sets SubPage and removes the popup, resume off the main thread.
-                await PopupNavigation.Instance.PushAsync(page, true).ConfigureAwait(false);
+                // The rest of this method, including the finally block that sets SubPage and
+                // removes the popup, resumes on the main thread.
+                await PopupNavigation.Instance.PushAsync(page, true);
 
                 ActivityPopupViewModel.Instance.Message = AppResources.SettingUpNewWorkOrder + "...";
 
@@ -118,11 +118,13 @@ namespace iService.Models.ViewModels
 
                     // WhenAny over a single task always completes with that same task, so this
                     // block only runs if that rule does not hold.
-                    if (await Task.WhenAny(workTask).ConfigureAwait(false) != workTask)
+                    if (await Task.WhenAny(workTask) != workTask)
                     {
                         tokenSource.Cancel();
                         workTask.Wait(tokenSource.Token);
                     }
+
+                    await workTask;
                 }
             }
             catch (Exception ex)
