@@ -38,15 +38,25 @@ namespace iService.Models.ViewModels
             // until the fetch returns and SetManagerFolder assigns ItemSource.
             Device.BeginInvokeOnMainThread(async () =>
             {
-                await PopupNavigation.Instance.PushAsync(new ActivityPopup()).ConfigureAwait(false);
+                await PopupNavigation.Instance.PushAsync(new ActivityPopup());
                 ActivityPopupViewModel.Instance.Message = AppResources.LoadingOneSteps + "...";
-                await Task.Delay(200).ConfigureAwait(false);
-                // The API call is synchronous and runs after ConfigureAwait(false), so it may not
-                // run on the main thread; the popup is popped after it whether or not folders were
-                // found.
-                _oneSteps = LanneviaOneStepActionsApi.Instance.OneStepActionsGetOneStepActionsByAssociationV1(_busObId, false).Root;
-                SetManagerFolder();
-                await PopupNavigation.Instance.PopAsync();
+                try
+                {
+                    await Task.Delay(200);
+                    // The API call is synchronous, so it runs on a background task and the list is
+                    // built back on the main thread; the popup is popped after it whether or not
+                    // folders were found.
+                    _oneSteps = await Task.Run(() => LanneviaOneStepActionsApi.Instance.OneStepActionsGetOneStepActionsByAssociationV1(_busObId, false).Root);
+                    SetManagerFolder();
+                }
+                catch (Exception e)
+                {
+                    Display.DisplayMessage("OneStep error", e.Message, "OK");
+                }
+                finally
+                {
+                    await PopupNavigation.Instance.PopAsync();
+                }
             });
         }
 
