@@ -182,6 +182,8 @@ namespace iService.Models.ViewModels
                             cancellationTokenSource.Cancel();
                             await task.ConfigureAwait(false);
                         }
+
+                        await task.ConfigureAwait(false);
                     }
                 }
             }
