@@ -169,6 +169,7 @@ namespace iService.Models.ViewModels
                             tokenSource.Cancel();
                             task.Wait(tokenSource.Token);
                         }
+                        await task;
                     }
                 }
                 catch (Exception e)
@@ -248,7 +249,7 @@ namespace iService.Models.ViewModels
             // When the field has no HTML, its plain value is shown with newlines turned into line
             // breaks. SingleOrDefault throws if two fields share the same name.
             if (string.IsNullOrEmpty(html))
-                html = ReadResponse?.Fields?.SingleOrDefault(x => x.Name == fieldName)?.Value.Replace(Environment.NewLine, "<br>");
+                html = ReadResponse?.Fields?.SingleOrDefault(x => x.Name == fieldName)?.Value?.Replace(Environment.NewLine, "<br>");
 
             await PopupNavigation.Instance.PushAsync(new HtmlView(tabName, new HtmlWebViewSource { Html = html }));
         }
