@@ -39,11 +39,15 @@ namespace iService.SelfService.Helpers
                     var loginTask = Task.Run(() =>
                                              {
                                                  loginResult = GetData();
-                                                 SaveData();
+                                                 if (loginResult)
+                                                 {
+                                                     SaveData();
+                                                 }
                                              }, tokenSource.Token);
 
                     if (await Task.WhenAny(loginTask).ConfigureAwait(false) == loginTask)
                     {
+                        await loginTask.ConfigureAwait(false);
                         return loginResult;
                     }
 
