@@ -57,6 +57,7 @@ namespace iService.SelfService.Models.ViewModels
         /// </summary>
         private void GetUser()
         {
+            _user = null;
             if (string.IsNullOrEmpty(OwnedByID))
                 return;
             var groupSummary = new LanneviaBusinessObjectApi().BusinessObjectGetBusinessObjectSummaryByNameV1("UserInfo", false);
@@ -79,6 +80,7 @@ namespace iService.SelfService.Models.ViewModels
         /// </summary>
         private void GetGetCustomer()
         {
+            _customer = null;
             if (string.IsNullOrEmpty(PrimaryUserRecID))
                 return;
             var groupSummary = new LanneviaBusinessObjectApi().BusinessObjectGetBusinessObjectSummaryByNameV1("Customer", false);
@@ -324,6 +326,7 @@ namespace iService.SelfService.Models.ViewModels
                     return;
                 }
                 await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(page);
+                await task.ConfigureAwait(false);
             }
             catch (Exception exception)
             {
@@ -371,7 +374,7 @@ namespace iService.SelfService.Models.ViewModels
             if (configurationItemResults.Count == 1)
             {
                 _configurationItem = configurationItemResults[0];
-                SetUserCustomer();
+                Device.InvokeOnMainThreadAsync(SetUserCustomer).GetAwaiter().GetResult();
                 return;
             }
             // With several matches a picker list is shown. The handler runs once, unsubscribes
@@ -388,7 +391,7 @@ namespace iService.SelfService.Models.ViewModels
                 MessagingCenter.Unsubscribe<ConfigurationItem>(this, "ConfigurationSelected");
                 Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(page);
             });
-            Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new CMDBPopUpList(configurationItemResults));
+            Device.BeginInvokeOnMainThread(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new CMDBPopUpList(configurationItemResults)));
         }
 
         /// <summary>
@@ -403,13 +406,19 @@ namespace iService.SelfService.Models.ViewModels
             StatusImageVisible = true;
             _configurationItemDataChanged = false;
             _configurationItemChanged = true;
-            PrimaryUserRecID = _customer.BusObRecId;
-            PrimaryUserName = _customer.FullName;
-            PrimaryUserVIP = _customer.VIP;
-            OwnedBy = _user.FullName;
-            OwnedByID = _user.BusObRecId;
-            OwnedByTeamID = _user.DefaultTeamID;
-            OwnedByTeam = _user.DefaultTeamName;
+            if (_customer != null)
+            {
+                PrimaryUserRecID = _customer.BusObRecId;
+                PrimaryUserName = _customer.FullName;
+                PrimaryUserVIP = _customer.VIP;
+            }
+            if (_user != null)
+            {
+                OwnedBy = _user.FullName;
+                OwnedByID = _user.BusObRecId;
+                OwnedByTeamID = _user.DefaultTeamID;
+                OwnedByTeam = _user.DefaultTeamName;
+            }
             // Assigning the item's own values through the setters raises their change
             // notifications. The FriendlyName setter sets _configurationItemDataChanged, so that
             // flag ends up true.
