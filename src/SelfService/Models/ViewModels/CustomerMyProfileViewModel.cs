@@ -180,7 +180,7 @@ namespace iService.SelfService.Models.ViewModels
                         saveResponse = LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(saveObject, true);
                     }), tokenSource.Token);
 
-                    if (await Task.WhenAny(work).ConfigureAwait(false) == work) return;
+                    if (await Task.WhenAny(work).ConfigureAwait(false) == work) { await work.ConfigureAwait(false); return; }
 
                     tokenSource.Cancel();
                     work.Wait(tokenSource.Token);
@@ -197,7 +197,7 @@ namespace iService.SelfService.Models.ViewModels
                     Display.DisplayMessage(AppResources.Change_Successful, AppResources.Change_Successful_value,
                         AppResources.OK);
                     StaticData.Instance.ActiveCustomer.SetFieldInformation(ConfirmPassword, "MobilePassword", false);
-                    Shell.Current.CurrentItem = new CustomerMyProfile();
+                    Device.BeginInvokeOnMainThread(() => Shell.Current.CurrentItem = new CustomerMyProfile());
                     Settings.CustomerPassword = ConfirmPassword;
                 }
                 await PopupNavigation.Instance.RemovePageAsync(page);
