@@ -96,7 +96,7 @@ namespace iService.Views.ConfigurationItem
                     }, tokenSource.Token);
                     // With a single task, WhenAny completes when the search completes, and the
                     // return still runs the finally block.
-                    if (await Task.WhenAny(task).ConfigureAwait(false) == task)
+                    if (await Task.WhenAny(task) == task)
                     {
                         return;
                     }
