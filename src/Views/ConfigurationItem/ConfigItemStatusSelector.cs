@@ -278,6 +278,8 @@ namespace iService.Views.ConfigurationItem
             _stolen.BackgroundColor = (Color)Application.Current.Resources["LineColor"];
             _testing.IsEnabled = false;
             _testing.BackgroundColor = (Color)Application.Current.Resources["LineColor"];
+            _retired.IsEnabled = false;
+            _retired.BackgroundColor = (Color)Application.Current.Resources["LineColor"];
         }
 
         /// <summary>
