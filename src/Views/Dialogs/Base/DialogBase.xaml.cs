@@ -88,9 +88,10 @@ namespace iService.Views.Dialogs.Base
 
         private async void TapGestureRecognizer_OnTapped(object sender, EventArgs e)
         {
-            // Closing with the cross never completes Process, so an awaiting caller keeps waiting
-            // unless a subclass sets a result.
+            // Closing with the cross completes Process with false, the answer No, unless a
+            // subclass has already set a result.
             await _popupNavigation.PopAsync();
+            Process?.TrySetResult(false);
         }
     }
 }

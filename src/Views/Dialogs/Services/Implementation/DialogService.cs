@@ -24,7 +24,9 @@ namespace iService.Views.Dialogs.Services.Implementation
             // Blocks until Yes or No is tapped; the dialog is removed only afterwards, so it stays
             // visible while the user decides.
             var result = await dialog.GetResult();
-            await _popupNavigation.RemovePageAsync(dialog);
+            // A dialog closed with the cross has already removed itself.
+            if (_popupNavigation.PopupStack.Contains(dialog))
+                await _popupNavigation.RemovePageAsync(dialog);
             // The confirmation buttons only ever set true or false, so the cast holds for them.
             return (bool)result;
         }
