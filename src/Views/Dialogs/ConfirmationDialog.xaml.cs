@@ -27,8 +27,8 @@ namespace iService.Views.Dialogs
 
             // Whichever button is tapped first completes the result the service awaits; this
             // dialog does not remove itself.
-            BtnNo.Clicked += (sender, args) => { Process.SetResult(false); };
-            BtnYes.Clicked += (sender, args) => { Process.SetResult(true); };
+            BtnNo.Clicked += (sender, args) => { Process.TrySetResult(false); };
+            BtnYes.Clicked += (sender, args) => { Process.TrySetResult(true); };
         }
     }
 }
