@@ -18,7 +18,8 @@ namespace iService.Views.Dialogs
             // service does not await or remove this dialog.
             BtnOk.Clicked += (e, p) =>
             {
-                Process.SetResult(true);
+                if (!Process.TrySetResult(true))
+                    return;
                 _popupNavigation.RemovePageAsync(this);
             };
         }
