@@ -134,21 +134,26 @@ namespace iService.Views.Popup
         }
 
         /// <summary>
-        /// Handlers are async void because they are event callbacks; an exception during popup
-        /// removal is not observed by a caller.
+        /// The result is handled in an async callback on the main thread; an exception during
+        /// popup removal is not observed by a caller.
         /// </summary>
-        async void _zXing_OnScanResult(Result result)
+        void _zXing_OnScanResult(Result result)
         {
-            // Scanning stops first so that further reads don't send more messages before the popup
-            // is gone.
-            _zXing.IsScanning = false;
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                if (!_zXing.IsScanning)
+                    return;
 
-            // Listeners treat an empty string as a cancel, so both paths send the same message
-            // name and type.
-            MessagingCenter.Send(_zXing.Result.ToString(), "ScanConfigurationItem");
-            
+                // Scanning stops first so that further reads don't send more messages before the popup
+                // is gone.
+                _zXing.IsScanning = false;
 
-            await PopupNavigation.Instance.RemovePageAsync(this, true);
+                // Listeners treat an empty string as a cancel, so both paths send the same message
+                // name and type.
+                MessagingCenter.Send(result.ToString(), "ScanConfigurationItem");
+
+                await PopupNavigation.Instance.RemovePageAsync(this, true);
+            });
         }
 
         async void Cancel_Clicked(object sender, EventArgs e)
