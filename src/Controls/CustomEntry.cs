@@ -177,6 +177,8 @@ namespace iService.Controls
             var tapPassword = new TapGestureRecognizer();
             tapPassword.Tapped += async (s, e) =>
             {
+                if (Type != EntryType.Password)
+                    return;
                 // The IsPassword flag and the icon are switched together, so the icon always shows
                 // the opposite of the current visibility.
                 Device.BeginInvokeOnMainThread(() =>
@@ -326,12 +328,9 @@ namespace iService.Controls
                 // handler attached at most once however often Mask changes.
                 _entry.TextChanged -= OnTextChangedEvent;
 
-                // With an empty Mask the handler stays detached, so typing no longer updates Text
-                // or raises OnContentViewTextChangedEvent.
-                if (!string.IsNullOrEmpty(Mask))
-                {
-                    _entry.TextChanged += OnTextChangedEvent;
-                }
+                // The handler is attached again whatever the Mask, so typing keeps updating Text
+                // and raising OnContentViewTextChangedEvent.
+                _entry.TextChanged += OnTextChangedEvent;
                 return;
             }
             if (propertyName == IsReadOnlyProperty.PropertyName)
