@@ -32,7 +32,7 @@ namespace iService.Controls
             // With no command bound, a tap only clears the selection.
             if (ItemClickCommand != null)
             {
-                if (ItemClickCommand.CanExecute(e))
+                if (ItemClickCommand.CanExecute(e.Item))
                 {
                     // The command receives the tapped item itself, not the event arguments.
                     ItemClickCommand.Execute(e.Item);
