@@ -153,7 +153,7 @@ namespace iService.Models.ViewModels
             {
                 if (await new Xamarin.Essentials.Permissions.LocationWhenInUse().CheckStatusAsync() == Xamarin.Essentials.PermissionStatus.Granted)
                 {
-                    var location = await GeoLocations.GetGeoLocation().ConfigureAwait(false);
+                    var location = await GeoLocations.GetGeoLocation();
 
                     //Update UI to screen shot
                     DateTimeStamp = $@"{Resources.AppResources.DateTime}: {location?.Timestamp.ToLocalTime()} Accuracy: {location?.Accuracy}";
@@ -168,7 +168,7 @@ namespace iService.Models.ViewModels
                     DependencyService.Get<IForceKeyboardDismissalService>().DismissKeyboard();
 
                     //Placed temporary delay to allow UI chanages
-                    await Task.Delay(500).ConfigureAwait(false);
+                    await Task.Delay(500);
 
                     var hiResImage = await Xamarin.Essentials.Screenshot.CaptureAsync();
 
