@@ -81,7 +81,7 @@ namespace iService.SelfService.Models.ViewModels
                         var type = Type.GetType(Assembly.GetExecutingAssembly().GetName().Name + ".SelfService.Views.Journals.JournalCustomerRequest");
                         if (type != null)
                         {
-                            SubPage = (ContentView)Activator.CreateInstance(type, this);
+                            Device.BeginInvokeOnMainThread(() => SubPage = (ContentView)Activator.CreateInstance(type, this));
                         }
 
                         // A null RelationshipId results when no relationship has this display
@@ -115,6 +115,7 @@ namespace iService.SelfService.Models.ViewModels
 
                         task.Wait(tokenSource.Token);
                     }
+                    await task.ConfigureAwait(false);
                 }
             }
             catch (Exception e)
@@ -218,7 +219,7 @@ namespace iService.SelfService.Models.ViewModels
 
             set
             {
-                _relatedSaveRequest.SetFieldInformation(value, "RequestType", false);
+                _relatedSaveRequest?.SetFieldInformation(value, "RequestType", false);
                 OnPropertyChanged(nameof(RequestType));
             }
         }
@@ -311,6 +312,7 @@ namespace iService.SelfService.Models.ViewModels
 
                         task.Wait(tokenSource.Token);
                     }
+                    await task.ConfigureAwait(false);
                 }
             }
             catch (Exception e)
