@@ -119,7 +119,7 @@ namespace iService.Models.ViewModels
 
                                 await PopupNavigation.Instance.PushAsync(
                                     new BasePopUpPage("Select team to reassign task",
-                                        new ListViewPage(new LookupTableViewCell(), teamResults, messageId)));
+                                        new ListViewPage(new LookupTableViewCell(), teamResults, messageId, nameof(LookupTableListItem.LookupTableItem))));
                                 return;
                             }
                             else
@@ -441,7 +441,7 @@ namespace iService.Models.ViewModels
                 });
 
             await PopupNavigation.Instance.PushAsync(new BasePopUpPage("Hold Reason",
-                new ListViewPage(new LookupTableViewCell(), holdReasons, _id)));
+                new ListViewPage(new LookupTableViewCell(), holdReasons, _id, nameof(LookupTableListItem.LookupTableItem))));
         });
 
         public ICommand OpenCloseCode => new Command(async () =>
@@ -460,7 +460,7 @@ namespace iService.Models.ViewModels
                 });
 
             await PopupNavigation.Instance.PushAsync(new BasePopUpPage("Hold Reason",
-                new ListViewPage(new LookupTableViewCell(), closeReasons, _id)));
+                new ListViewPage(new LookupTableViewCell(), closeReasons, _id, nameof(LookupTableListItem.LookupTableItem))));
         });
 
         public ICommand OpenParentMail => new Command(() =>
@@ -675,7 +675,7 @@ namespace iService.Models.ViewModels
 
                 await PopupNavigation.Instance.PushAsync(
                     new BasePopUpPage("Select team to reassign task",
-                        new ListViewPage(new LookupTableViewCell(), teamResults, messageId)));
+                        new ListViewPage(new LookupTableViewCell(), teamResults, messageId, nameof(LookupTableListItem.LookupTableItem))));
             }
             else
             {
