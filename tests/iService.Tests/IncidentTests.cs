@@ -336,6 +336,17 @@ namespace iService.Tests
             File.Delete(offline);
             Assert.Equal("New", AppHost.Run(() => Server(text)).ReadFieldInformation("Status"));
 
+            // Back online while the server can't be reached: the change stays queued.
+            var endPoint = LanneviaServiceApi.Instance.EndPoint;
+            LanneviaServiceApi.Instance.EndPoint = endPoint + "missing/";
+            var list = List("My incidents");
+            AppHost.Run(() => list.RefreshCommand.Execute(null));
+            AppHost.WaitFor(() => AppHost.Screen().Contains("general error"));
+            AppHost.Tap("OK");
+            AppHost.WaitFor(() => !StaticData.Instance.ManualUpdateInProgress && !PopupNavigation.Instance.PopupStack.Any());
+            LanneviaServiceApi.Instance.EndPoint = endPoint;
+            Assert.Single(AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<BusinessObjectUploadModel>().ToList()));
+
             Refresh(List("My incidents"));
             Stored(text, "Status", "Accept Remote");
             Assert.Empty(AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<BusinessObjectUploadModel>().ToList()));
