@@ -54,6 +54,11 @@ namespace iService.Tests
             Steps.TapStatus("On hold");
             AppHost.WaitFor(() => task.HoldEnabled);
             AppHost.Run(() => task.OpenHoldReason.Execute(null));
+            // Typing part of a reason narrows the list to it.
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.Any() && Steps.Find<CustomSearch>(PopupNavigation.Instance.PopupStack.Last()) != null);
+            AppHost.Run(() => Steps.Find<CustomSearch>(PopupNavigation.Instance.PopupStack.Last()).Text = "parts");
+            AppHost.WaitFor(() => Steps.Find<ListView>(PopupNavigation.Instance.PopupStack.Last()).ItemsSource.Cast<LookupTableListItem>()
+                .Select(reason => reason.LookupTableItem).SequenceEqual(new[] { "Waiting for Parts" }));
             Steps.Pick<LookupTableListItem>(reason => reason.LookupTableItem == "Waiting for Parts");
             AppHost.Run(() => task.Hold.Execute(null));
 
