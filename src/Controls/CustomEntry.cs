@@ -224,14 +224,14 @@ namespace iService.Controls
             _password.GestureRecognizers.Add(tapPassword);
             GestureRecognizers.Add(tapPassword);
 
-            var satck = new StackLayout
+            var stack = new StackLayout
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Spacing = 5,
                 Children = { _headerLabel, _frame }
             };
 
-            Content = satck;
+            Content = stack;
         }
 
         protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
