@@ -35,8 +35,8 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
             if (schema == null)
                 return;
 
-            var serchRequest = CreateSearchResultsRequest(readResponse, schema);
-            var searchResult = LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(serchRequest, true);
+            var searchRequest = CreateSearchResultsRequest(readResponse, schema);
+            var searchResult = LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(searchRequest, true);
 
             // No match on the server leaves the local customer untouched. Nothing is deleted here.
             if (!searchResult.BusinessObjects.Any())

@@ -31,8 +31,8 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
             if (schema == null)
                 return;
 
-            var serchRequest = CreateSearchResultsRequest(readResponse, schema);
-            var searchResult = LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(serchRequest);
+            var searchRequest = CreateSearchResultsRequest(readResponse, schema);
+            var searchResult = LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(searchRequest);
 
             if (searchResult == null)
                 return;
