@@ -50,7 +50,7 @@ namespace iService.Models.ViewModels
             if (!string.IsNullOrEmpty(OwnedByID))
                 GetUser();
             if (!string.IsNullOrEmpty(PrimaryUserRecID))
-                GetGetCustomer();
+                GetCustomer();
         }
 
         /// <summary>
@@ -623,7 +623,7 @@ namespace iService.Models.ViewModels
                 x.BusObRecId == OwnedByID);
         }
 
-        private void GetGetCustomer()
+        private void GetCustomer()
         {
             // SingleOrDefault throws if the cache holds duplicate customers with this record ID.
             _customer = SqlDbBase.Instance.DatabaseConnection.Table<Customer>()

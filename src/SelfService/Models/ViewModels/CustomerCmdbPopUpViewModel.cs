@@ -78,7 +78,7 @@ namespace iService.SelfService.Models.ViewModels
         /// Loads the primary user as a Customer record; PrimaryUserRecID also comes from
         /// _configurationItem.
         /// </summary>
-        private void GetGetCustomer()
+        private void GetCustomer()
         {
             _customer = null;
             if (string.IsNullOrEmpty(PrimaryUserRecID))
@@ -143,7 +143,7 @@ namespace iService.SelfService.Models.ViewModels
             if (!string.IsNullOrEmpty(OwnedByID))
                 GetUser();
             if (!string.IsNullOrEmpty(PrimaryUserRecID))
-                GetGetCustomer();
+                GetCustomer();
             // Runs both lookups again and dereferences _customer and _user, so it expects the item
             // to have both an owner and a primary user that can be loaded.
             SetUserCustomer();
@@ -401,7 +401,7 @@ namespace iService.SelfService.Models.ViewModels
         /// </summary>
         private void SetUserCustomer()
         {
-            GetGetCustomer();
+            GetCustomer();
             GetUser();
             StatusImageVisible = true;
             _configurationItemDataChanged = false;
