@@ -16,7 +16,7 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
     {
         private readonly string _lastModDate = "LastModDateTime";
         private readonly string _changeId = "ChangeID";
-        private readonly string _redId = "RecID";
+        private readonly string _recId = "RecID";
 
         /// <summary>
         /// This method will get the related Change requests of the parent BusOb unless there is no Change request, then it will do nothing
@@ -99,7 +99,7 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
             {
                 Value = readResponse.ReadFieldInformation(_changeId),
                 Operator = "eq",
-                FieldId = schema.FieldDefinitions.SingleOrDefault(x => x.Name == _redId)?.FieldId
+                FieldId = schema.FieldDefinitions.SingleOrDefault(x => x.Name == _recId)?.FieldId
             };
 
             var fields = new System.Collections.Generic.List<string>

@@ -18,7 +18,7 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
         const string ParentTypeId = "ParentTypeID";
 
         private string _lastModDate = "LastModifiedDateTime";
-        private readonly string _redId = "RecID";
+        private readonly string _recId = "RecID";
 
         public override void GetRelatedItems(ReadResponse readResponse)
         {
@@ -107,7 +107,7 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
                 Operator = "eq",
 
                 FieldId = schema.FieldDefinitions
-                    .SingleOrDefault(x => x.Name == _redId)?
+                    .SingleOrDefault(x => x.Name == _recId)?
                     .FieldId
             };
 

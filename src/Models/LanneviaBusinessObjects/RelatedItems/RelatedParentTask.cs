@@ -17,7 +17,7 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
         private const string ParentRecId = "ParentRecID";
         private const string ParentTypeId = "ParentTypeID";
         private const string LastModDate = "LastModifiedDateTime";
-        private readonly string _redId = "RecID";
+        private readonly string _recId = "RecID";
 
         public override void GetRelatedItems(ReadResponse readResponse)
         {
@@ -106,7 +106,7 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
             {
                 Value = readResponse.ReadFieldInformation(ParentRecId),
                 Operator = "eq",
-                FieldId = schema.FieldDefinitions.SingleOrDefault(x => x.Name == _redId)?.FieldId
+                FieldId = schema.FieldDefinitions.SingleOrDefault(x => x.Name == _recId)?.FieldId
             };
 
             // Set fields that should be returned by the searchResult request

@@ -16,7 +16,7 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
     {
         private readonly string _lastModDate = "LastModifiedDateTime";
         private readonly string _linkedProblem = "LinkedProblem";
-        private readonly string _redId = "RecID";
+        private readonly string _recId = "RecID";
 
         public override void GetRelatedItems(ReadResponse readResponse)
         {
@@ -108,7 +108,7 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
             {
                 Value = readResponse.ReadFieldInformation(_linkedProblem),
                 Operator = "eq",
-                FieldId = schema.FieldDefinitions.SingleOrDefault(x => x.Name == _redId)?.FieldId
+                FieldId = schema.FieldDefinitions.SingleOrDefault(x => x.Name == _recId)?.FieldId
             };
 
             // Set fields that should be returned by the searchResult request
