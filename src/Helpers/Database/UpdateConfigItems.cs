@@ -25,11 +25,11 @@ namespace iService.Helpers.Database
         {
             ActivityPopupViewModel.Instance.Progress = $"{Resources.AppResources.SearchingForUpdates}...";
 
-            var budObSummary = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1(nameof(ConfigurationItem), true);
-            if (budObSummary == null)
+            var busObSummary = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1(nameof(ConfigurationItem), true);
+            if (busObSummary == null)
                 return;
 
-            var returnSchema = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSchemaV1(budObSummary.BusObId, false, true);
+            var returnSchema = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSchemaV1(busObSummary.BusObId, false, true);
             if (returnSchema == null)
                 return;
 
@@ -42,7 +42,7 @@ namespace iService.Helpers.Database
                 returnSchema.FieldDefinitions.SingleOrDefault(x=> x.Name == LastMod)?.FieldId
             };
 
-            var searchResultsRequest = LanneviaSearchesApi.CreateNewDataRequest(budObSummary.BusObId, new List<FilterInfo>(), fieldIds,
+            var searchResultsRequest = LanneviaSearchesApi.CreateNewDataRequest(busObSummary.BusObId, new List<FilterInfo>(), fieldIds,
                 false, false, 50000);
 
             var returnSearchResult = LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(searchResultsRequest, true);
