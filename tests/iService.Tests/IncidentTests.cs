@@ -18,7 +18,7 @@ using Xunit;
 namespace iService.Tests
 {
     /// <summary>
-    /// The technician's work lists and incidents: J23, J25–J32 and a change made offline.
+    /// The technician's work lists and incidents, and a change made offline.
     /// </summary>
     public class IncidentTests
     {
