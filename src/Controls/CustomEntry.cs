@@ -177,6 +177,8 @@ namespace iService.Controls
             var tapPassword = new TapGestureRecognizer();
             tapPassword.Tapped += async (s, e) =>
             {
+                if (Type != EntryType.Password)
+                    return;
                 // The IsPassword flag and the icon are switched together, so the icon always shows
                 // the opposite of the current visibility.
                 Device.BeginInvokeOnMainThread(() =>
@@ -222,14 +224,14 @@ namespace iService.Controls
             _password.GestureRecognizers.Add(tapPassword);
             GestureRecognizers.Add(tapPassword);
 
-            var satck = new StackLayout
+            var stack = new StackLayout
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Spacing = 5,
                 Children = { _headerLabel, _frame }
             };
 
-            Content = satck;
+            Content = stack;
         }
 
         protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
@@ -326,12 +328,9 @@ namespace iService.Controls
                 // handler attached at most once however often Mask changes.
                 _entry.TextChanged -= OnTextChangedEvent;
 
-                // With an empty Mask the handler stays detached, so typing no longer updates Text
-                // or raises OnContentViewTextChangedEvent.
-                if (!string.IsNullOrEmpty(Mask))
-                {
-                    _entry.TextChanged += OnTextChangedEvent;
-                }
+                // The handler is attached again whatever the Mask, so typing keeps updating Text
+                // and raising OnContentViewTextChangedEvent.
+                _entry.TextChanged += OnTextChangedEvent;
                 return;
             }
             if (propertyName == IsReadOnlyProperty.PropertyName)

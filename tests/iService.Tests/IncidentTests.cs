@@ -18,7 +18,7 @@ using Xunit;
 namespace iService.Tests
 {
     /// <summary>
-    /// The technician's work lists and incidents: J23, J25–J32 and a change made offline.
+    /// The technician's work lists and incidents, and a change made offline.
     /// </summary>
     public class IncidentTests
     {
@@ -335,6 +335,17 @@ namespace iService.Tests
             Assert.Single(AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<BusinessObjectUploadModel>().ToList()));
             File.Delete(offline);
             Assert.Equal("New", AppHost.Run(() => Server(text)).ReadFieldInformation("Status"));
+
+            // Back online while the server can't be reached: the change stays queued.
+            var endPoint = LanneviaServiceApi.Instance.EndPoint;
+            LanneviaServiceApi.Instance.EndPoint = endPoint + "missing/";
+            var list = List("My incidents");
+            AppHost.Run(() => list.RefreshCommand.Execute(null));
+            AppHost.WaitFor(() => AppHost.Screen().Contains("general error"));
+            AppHost.Tap("OK");
+            AppHost.WaitFor(() => !StaticData.Instance.ManualUpdateInProgress && !PopupNavigation.Instance.PopupStack.Any());
+            LanneviaServiceApi.Instance.EndPoint = endPoint;
+            Assert.Single(AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<BusinessObjectUploadModel>().ToList()));
 
             Refresh(List("My incidents"));
             Stored(text, "Status", "Accept Remote");

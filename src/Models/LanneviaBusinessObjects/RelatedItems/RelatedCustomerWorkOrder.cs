@@ -34,8 +34,8 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
             if (schema == null)
                 return;
 
-            var serchRequest = CreateSearchResultsRequest(readResponse, schema);
-            var searchResult = LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(serchRequest);
+            var searchRequest = CreateSearchResultsRequest(readResponse, schema);
+            var searchResult = LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(searchRequest);
 
             if (searchResult == null)
                 return;
@@ -63,7 +63,7 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
             {
                 var success =
                     DateTime.TryParse(
-                        searchResult.BusinessObjects[selector].ReadFieldInformation("LastModifiedDateTime"),
+                        searchResult.BusinessObjects[selector].ReadFieldInformation(LastModDate),
                         CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture),
                         DateTimeStyles.RoundtripKind, out var serverTime);
                 var success1 =

@@ -31,8 +31,8 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
             if (schema == null)
                 return;
 
-            var serchRequest = CreateSearchResultsRequest(readResponse, schema);
-            var searchResult = LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(serchRequest);
+            var searchRequest = CreateSearchResultsRequest(readResponse, schema);
+            var searchResult = LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(searchRequest);
 
             if (searchResult == null)
                 return;
@@ -105,8 +105,9 @@ namespace iService.Models.LanneviaBusinessObjects.RelatedItems
         {
             if (!searchResult.BusinessObjects.Any())
             {
-                SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>()
-                    .Delete(x => x.BusObId == summary.BusObId && x.ParentBusObRecId == readResponse.BusObRecId);
+                foreach (var groupSummary in summary.GroupSummaries)
+                    SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>()
+                        .Delete(x => x.BusObId == groupSummary.BusObId && x.ParentBusObRecId == readResponse.BusObRecId);
 
                 return;
             }
