@@ -229,6 +229,22 @@ namespace iService.Tests
             Assert.Equal("YES", AppHost.Run(() => Under<PersonSelector>(Top()).First().VIP));
             var card = AppHost.Run(() => PopupNavigation.Instance.PopupStack.Single(p => p.BindingContext == cmdb));
             AppHost.WaitFor(() => new[] { "pat.lee@customer.example", "amorgan@company.example" }.All(e => Steps.Find<Label>(card, l => l.Text == e) != null));
+
+            // An item found next that has no owner and no primary user keeps none; the laptop is
+            // then found again.
+            var spare = Unique("SP");
+            Create("ConfigComputer", ("FriendlyName", spare), ("Status", "Active"));
+            foreach (var search in new[] { spare, "LT-0001" })
+            {
+                AppHost.Run(() =>
+                {
+                    cmdb.SearchText = search;
+                    cmdb.Search.Execute(null);
+                });
+                AppHost.WaitFor(() => cmdb.FriendlyName == search);
+                if (search == spare)
+                    Assert.Equal(("N/A", "N/A"), AppHost.Run(() => (cmdb.OwnedBy, cmdb.PrimaryUserName)));
+            }
             AppHost.Run(() => cmdb.Save.Execute(null));
 
             AppHost.WaitFor(() => Find("Incident", "ShortDescription", incident).ReadFieldInformation("ConfigItemRecID") == laptop.BusObRecId);
