@@ -266,14 +266,19 @@ namespace iService.Tests
         public void ChangesTheClassificationOfAnIncident()
         {
             Ready();
-            var declined = ServiceDeskIncident(("AssignedTo", "Alex Morgan"), ("AssignedToID", Morgan), ("CallSource", "Portal"));
+            var declined = ServiceDeskIncident(("AssignedTo", "Alex Morgan"), ("AssignedToID", Morgan), ("CallSource", "Portal"),
+                ("Service", "Email"), ("ServiceID", "868703025a88d53398fc15ca068e6d2b1082cce653"), ("IncidentType", "Incident"));
             var text = ServiceDeskIncident(("AssignedTo", "Alex Morgan"), ("AssignedToID", Morgan), ("CallSource", "Portal"));
             Refresh(Page<MainScreenViewModel>());
 
             // A classification closed without YES leaves its incident as it was, also when
-            // another incident is classified next.
+            // another incident is classified next. A category can be picked for a service that
+            // has no priority yet.
             Open(declined);
             TapItem("Classification");
+            AppHost.Run(() => Popup<IncidentClassificationViewModel>().OpenCategory.Execute(null));
+            Pick<LookupTableListItem>(i => i.LookupTableItem == "Mailbox");
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 1 && Popup<IncidentClassificationViewModel>()?.Category == "Mailbox");
             CloseTop();
             Flyout("Incidents");
             Open(text);
