@@ -258,7 +258,7 @@ namespace iService.Models.ViewModels
 
             if (string.IsNullOrEmpty(description))
             {
-                description = _parentItem?.Fields?.SingleOrDefault(x => x.Name == "Description")?.Value.Replace(Environment.NewLine, "<br>");
+                description = _parentItem?.Fields?.SingleOrDefault(x => x.Name == "Description")?.Value?.Replace(Environment.NewLine, "<br>");
             }
 
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new HtmlView(title, new HtmlWebViewSource { Html = description }));

@@ -370,7 +370,7 @@ namespace iService.Models.ViewModels
             if (string.IsNullOrEmpty(description))
             {
                 description = _parentItem?
-                    .Fields?.SingleOrDefault(x => x.Name == "Description")?.Value.Replace(Environment.NewLine, "<br>");
+                    .Fields?.SingleOrDefault(x => x.Name == "Description")?.Value?.Replace(Environment.NewLine, "<br>");
             }
 
             await PopupNavigation.Instance.PushAsync(new HtmlView(title, new HtmlWebViewSource { Html = description }));

@@ -225,7 +225,7 @@ namespace iService.SelfService.Models.ViewModels
 
             if (string.IsNullOrEmpty(description))
             {
-                description = _parentItem?.Fields?.SingleOrDefault(x => x.Name == "Description")?.Value.Replace(Environment.NewLine, "<br>");
+                description = _parentItem?.Fields?.SingleOrDefault(x => x.Name == "Description")?.Value?.Replace(Environment.NewLine, "<br>");
             }
 
             await PopupNavigation.Instance.PushAsync(new HtmlView(title, new HtmlWebViewSource { Html = description }));
