@@ -230,8 +230,8 @@ namespace iService.Tests
             var card = AppHost.Run(() => PopupNavigation.Instance.PopupStack.Single(p => p.BindingContext == cmdb));
             AppHost.WaitFor(() => new[] { "pat.lee@customer.example", "amorgan@company.example" }.All(e => Steps.Find<Label>(card, l => l.Text == e) != null));
 
-            // An item found next that has no owner and no primary user keeps none; the laptop is
-            // then found again.
+            // The person cards of an item found next that has no owner and no primary user show
+            // none; the laptop is then found again and they show its people.
             var spare = Unique("SP");
             Create("ConfigComputer", ("FriendlyName", spare), ("Status", "Active"));
             foreach (var search in new[] { spare, "LT-0001" })
@@ -242,8 +242,8 @@ namespace iService.Tests
                     cmdb.Search.Execute(null);
                 });
                 AppHost.WaitFor(() => cmdb.FriendlyName == search);
-                if (search == spare)
-                    Assert.Equal(("N/A", "N/A"), AppHost.Run(() => (cmdb.OwnedBy, cmdb.PrimaryUserName)));
+                Assert.Equal(search == spare ? new[] { "N/A", "N/A" } : new[] { "Pat Lee", "Alex Morgan" },
+                    AppHost.Run(() => Under<PersonSelector>(card).Select(p => p.FullName).ToArray()));
             }
             AppHost.Run(() => cmdb.Save.Execute(null));
 

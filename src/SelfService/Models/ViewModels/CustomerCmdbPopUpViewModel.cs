@@ -428,6 +428,9 @@ namespace iService.SelfService.Models.ViewModels
             OnPropertyChanged("PrimaryUserAvatarImage");
             OnPropertyChanged("UserAvatarImage");
             OnPropertyChanged("PrimaryUserEmail");
+            OnPropertyChanged("PrimaryUserName");
+            OnPropertyChanged("OwnedBy");
+            OnPropertyChanged("OwnedByTeam");
             OnPropertyChanged("OwnedByEmail");
             OnPropertyChanged("StatusImage");
         }
