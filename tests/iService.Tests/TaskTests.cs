@@ -220,6 +220,8 @@ namespace iService.Tests
             Steps.TapStatus("Closed");
             AppHost.WaitFor(() => task.CloseEnabled);
             AppHost.Run(() => task.OpenCloseCode.Execute(null));
+            AppHost.WaitFor(() => PopupNavigation.Instance.PopupStack.Any());
+            Assert.True(Steps.Shows(AppHost.Run(() => PopupNavigation.Instance.PopupStack.Last()), "Close code"));
             Steps.Pick<LookupTableListItem>(item => item.LookupTableItem == code);
             AppHost.Run(() =>
             {

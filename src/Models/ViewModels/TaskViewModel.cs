@@ -459,7 +459,7 @@ namespace iService.Models.ViewModels
                     MessagingCenter.Unsubscribe<LookupTableListItem>(this, _id);
                 });
 
-            await PopupNavigation.Instance.PushAsync(new BasePopUpPage("Hold Reason",
+            await PopupNavigation.Instance.PushAsync(new BasePopUpPage(AppResources.CloseCode,
                 new ListViewPage(new LookupTableViewCell(), closeReasons, _id, nameof(LookupTableListItem.LookupTableItem))));
         });
 
