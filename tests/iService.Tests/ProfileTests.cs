@@ -146,7 +146,7 @@ namespace iService.Tests
             var app = Customer("chris.diaz@customer.example");
             Assert.Equal("Attention / New password empty", ChangePassword<CustomerMyProfileViewModel>(app, "", "Welcome2", true));
             Assert.Equal("Attention / Confirm password empty", ChangePassword<CustomerMyProfileViewModel>(app, "Welcome2", "", true));
-            Assert.Equal("Attention / ConfirmPassword", ChangePassword<CustomerMyProfileViewModel>(app, "Welcome2", "Welcome3", true));
+            Assert.Equal("Attention / Password mismatch", ChangePassword<CustomerMyProfileViewModel>(app, "Welcome2", "Welcome3", true));
             Assert.Equal("Welcome1", MobilePassword());
         }
 

@@ -148,7 +148,7 @@ namespace iService.SelfService.Models.ViewModels
 
             if (NewPassword != ConfirmPassword)
             {
-                Display.DisplayMessage(AppResources.Attention, "ConfirmPassword", AppResources.OK);
+                Display.DisplayMessage(AppResources.Attention, AppResources.Password_Missmatch, AppResources.OK);
                 return;
             }
 
