@@ -16,13 +16,13 @@ namespace iService.Helpers
         /// <param name="emailList">List of email addresses to send too</param>
         /// <param name="subject">Subject of the email</param>
         /// <param name="body">Body of the email</param>
-        public void SendEmail(List<string> emailList, string subject, string body)
+        public async void SendEmail(List<string> emailList, string subject, string body)
         {
             //Check to see if we need to get more contact details from the list provided
-            var contacts = emailList.Count == 1 ? emailList :  GetEmailAddress(emailList);
+            var contacts = emailList.Count == 1 ? emailList : await GetEmailAddress(emailList);
 
             //Check we have atleast one email adddress
-            if (!contacts.Any())
+            if (contacts == null || !contacts.Any())
                 return;
             
             //Send email
@@ -54,12 +54,12 @@ namespace iService.Helpers
         /// </summary>
         /// <param name="emailsAddresses">List of available email addresses</param>
         /// <returns>New list of email addresses to send an email too</returns>
-        private static List<string> GetEmailAddress(List<string> emailsAddresses)
+        private static async System.Threading.Tasks.Task<List<string>> GetEmailAddress(List<string> emailsAddresses)
         {
             var action = string.Empty;
             
             emailsAddresses.Add("Add All");
-            Device.BeginInvokeOnMainThread(async () => action = await Application.Current.MainPage.DisplayActionSheet("Select Email Address...", "Cancel", null, emailsAddresses.ToArray()));
+            action = await Device.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayActionSheet("Select Email Address...", "Cancel", null, emailsAddresses.ToArray()));
             switch (action)
             {
                 case "Add All":

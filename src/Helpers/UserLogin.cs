@@ -60,6 +60,20 @@ namespace iService.Helpers
             return loginResult;
         }
 
+        /// <summary>
+        /// The password as the device keeps it: a PBKDF2 hash salted with the authenticated user's
+        /// own random DbKey, so the local databases never hold the password itself.
+        /// </summary>
+        private string PasswordHash
+        {
+            get
+            {
+                using (var hash = new System.Security.Cryptography.Rfc2898DeriveBytes(Password,
+                    System.Text.Encoding.UTF8.GetBytes(StaticData.Instance.ActiveAuthenticatedUser.DbKey), 10000))
+                    return Convert.ToBase64String(hash.GetBytes(32));
+            }
+        }
+
         private static SaveRequest CreateUserSaveRequest(IEnumerable<FieldTemplateItem> fields)
         {
             var busObject = LanneviaConnector.LanneviaBusinessObjectApi.Instance
@@ -102,7 +116,7 @@ namespace iService.Helpers
                 StaticData.Instance.ActiveUser.Teams = teamResponse.Teams;
                 StaticData.Instance.ActiveUser.CompanyCode = CompanyCode;
                 StaticData.Instance.ActiveUser.UserName = Username;
-                StaticData.Instance.ActiveUser.Password = Password;
+                StaticData.Instance.ActiveUser.Password = PasswordHash;
 
                 //Check if Mobile User is set for the user
                 if (StaticData.Instance.ActiveUser.ReadFieldInformation("MobileUser") != bool.TrueString)
@@ -154,7 +168,7 @@ namespace iService.Helpers
 
                 if (StaticData.Instance.ActiveAuthenticatedUser.DatabaseInitialized & (StaticData.Instance.ActiveUser != null))
                 {
-                    if (Password == StaticData.Instance.ActiveUser.Password) // Password matches 
+                    if (PasswordHash == StaticData.Instance.ActiveUser.Password) // Password matches 
                     {
                         StaticData.Instance.ActiveServiceInfo = StaticData.Instance.ActiveAuthenticatedUser.ServiceInfo;
                         return true;
@@ -207,11 +221,11 @@ namespace iService.Helpers
             sd.ActiveAuthenticatedUser = authenticatedUser;
 
             //old authenticated user // 
-            if (StaticData.Instance.ActiveAuthenticatedUser.Password == Password &&
+            if (StaticData.Instance.ActiveAuthenticatedUser.Password == PasswordHash &&
                 !string.IsNullOrEmpty(StaticData.Instance.ActiveAuthenticatedUser.Password))
                 return StaticData.Instance.ActiveAuthenticatedUser != null;
 
-            StaticData.Instance.ActiveAuthenticatedUser.Password = Password;
+            StaticData.Instance.ActiveAuthenticatedUser.Password = PasswordHash;
             sqlCon.StoreOrUpdateAuthenticatedUser(StaticData.Instance.ActiveAuthenticatedUser);
             return StaticData.Instance.ActiveAuthenticatedUser != null;
         }

@@ -122,6 +122,9 @@ namespace iService.Tests
                 Assert.Equal(new[] { Settings.MobileDeviceRegistrationId, Settings.DeviceId },
                     new[] { "MobileDeviceRegistrationID", "MobileDeviceID" }.Select(user.ReadFieldInformation));
                 Assert.Equal("srivera", Helpers.Sqlite.SqlDbBase.Instance.DatabaseConnection.Table<UserV2>().Single().UserName);
+                // The device keeps no password in plain text.
+                Assert.DoesNotContain(Password, new[] { Helpers.Sqlite.SqlDbBase.Instance.DatabaseConnection.Table<UserV2>().Single().Password,
+                    new Helpers.Sqlite.SqlPreSetup().GetAuthenticatedUserByUserName("srivera", AppHost.CompanyCode).Password });
                 Assert.Equal(user.RecordId, Helpers.Sqlite.SqlDbBase.Instance.DatabaseConnection.Table<UserInfo>().Single().BusObRecId);
                 Assert.Equal(new[] { "2nd Level Support", "Facilities Dispatch" }, StaticData.Instance.ActiveUser.Teams.Select(t => t.TeamName).OrderBy(n => n));
             });
@@ -318,6 +321,8 @@ namespace iService.Tests
             var database = Path.Combine(AppHost.DeviceFolder, "srivera_" + AppHost.CompanyCode + ".db3");
             Assert.True(File.Exists(database));
             var settings = OpenSettings(app);
+            Tile(settings, "Dark Mode Off");
+            AppHost.Run(() => Assert.Equal((OSAppTheme.Dark, "Dark"), (Application.Current.UserAppTheme, Settings.SelectUserAppThem)));
             Tile(settings, "System Reset");
             AppHost.Tap("NO");
             Assert.IsType<AppShell>(AppHost.Run(() => app.MainPage));

@@ -76,6 +76,24 @@ namespace iService.Tests
         }
 
         /// <summary>
+        /// Takes the step and waits for the view model to raise this change, which must come on
+        /// the UI thread.
+        /// </summary>
+        public static void RaisesOnUiThread(System.ComponentModel.INotifyPropertyChanged viewModel, string propertyName, Action step)
+        {
+            bool? onUiThread = null;
+            System.ComponentModel.PropertyChangedEventHandler raised = (sender, e) =>
+            {
+                if (e.PropertyName == propertyName) onUiThread = HostPlatform.UiThread.IsCurrent;
+            };
+            Run(() => viewModel.PropertyChanged += raised);
+            step();
+            WaitFor(() => onUiThread != null);
+            Run(() => viewModel.PropertyChanged -= raised);
+            Assert.True(onUiThread, propertyName + " was raised off the UI thread");
+        }
+
+        /// <summary>
         /// Waits until the condition, read on the UI thread, holds.
         /// </summary>
         public static void WaitFor(Func<bool> condition, int seconds = 30)

@@ -132,7 +132,7 @@ namespace iService.Tests
             var text = Log();
             var incident = InProgress(text);
             StatusSelector(incident);
-            TapItem("Pending");
+            AppHost.RaisesOnUiThread(incident, nameof(incident.SubPage), () => TapItem("Pending"));
             AppHost.WaitFor(() => incident.PendEnabled && !PopupNavigation.Instance.PopupStack.Any());
             AppHost.Run(() => incident.Pend.Execute(null));
             PickDate(DateTime.Today.AddDays(3));

@@ -37,7 +37,7 @@ namespace iService.Tests
             Assert.Equal("DEMO TEAM", saved.ReadFieldInformation("AssignedTeam"));
 
             AppHost.Run(() => task.StatusTapped.Execute(null));
-            Steps.TapStatus("In progress");
+            AppHost.RaisesOnUiThread(task, nameof(task.SubPage), () => Steps.TapStatus("In progress"));
             Steps.Server("Task", recId, r => r.ReadFieldInformation("Status") == "In Progress");
         }
 

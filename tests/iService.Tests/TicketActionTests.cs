@@ -303,6 +303,7 @@ namespace iService.Tests
 
             File.Delete(Path.Combine(AppHost.DeviceFolder, "offline"));
             AppHost.Run(() => { PopupNavigation.Instance.PopAllAsync(); });
+            AppHost.WaitFor(() => !PopupNavigation.Instance.PopupStack.Any());
             OpenIncident(incident);
             Assert.Equal("Parts ordered while offline.", ServerJournals(incident).Single().ReadFieldInformation("Details"));
             Assert.Equal(new[] { "meter.png Jpeg 100x100" }, ServerAttachments(incident));
@@ -320,6 +321,7 @@ namespace iService.Tests
             AppHost.Run(() => note.Save.Execute(null));
             AppHost.WaitFor(() => AppHost.Screen().Contains("Attention / Please complete details."));
             AppHost.Run(() => { PopupNavigation.Instance.PopAllAsync(); });
+            AppHost.WaitFor(() => !PopupNavigation.Instance.PopupStack.Any());
 
             var signature = OpenSignature(vm);
             AppHost.Run(() => Find<SignaturePad.Forms.SignaturePadView>(Top<SignaturePopup>()).Single().StrokeCompletedCommand.Execute(null));

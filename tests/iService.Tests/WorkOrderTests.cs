@@ -81,7 +81,7 @@ namespace iService.Tests
 
             Assert.Equal(new[] { "In progress" }, Offered(wo));
             ClosePopup();
-            TapStatus(wo, "In progress");
+            AppHost.RaisesOnUiThread(wo, nameof(wo.SubPage), () => TapStatus(wo, "In progress"));
 
             Assert.Equal("In Progress", Stored(titles[1]).ReadFieldInformation("Status"));
             Assert.Equal("New", Unchanged(titles[0]).ReadFieldInformation("Status"));

@@ -200,8 +200,8 @@ namespace iService.Helpers.Database
 
         /// <summary>
         /// For each lookup object, first fetches the matching record ids, then fetches their fields
-        /// in batches, then replaces the local table. A missing summary or schema ends the whole
-        /// step, and the objects already done keep their new data.
+        /// in batches, then replaces the local table. A missing summary, schema or batch ends the
+        /// whole step, and the objects already done keep their new data.
         /// </summary>
         private void GetLookupTables()
         {
@@ -241,9 +241,9 @@ namespace iService.Helpers.Database
                     int count = 0;
                     var fields = cbo.GetFields();
                     var filters = new List<FilterInfo>();
-                    // This replaces the id request for the rest of the loop, so the next object
-                    // starts from this request and has its fields set again above.
-                    request = new SearchResultsRequest
+                    // The batch request is kept apart, so the next object's id request still
+                    // asks for PageSize 50000.
+                    var batchRequest = new SearchResultsRequest
                     {
                         IncludeAllFields = false,
                         Fields = fields,
@@ -268,7 +268,8 @@ namespace iService.Helpers.Database
                         // final part batch is still fetched.
                         if (filters.Count >= Interval || count == idResponse.BusinessObjects.Count)
                         {
-                            SearchResultsResponse search = LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(request, false);
+                            SearchResultsResponse search = LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(batchRequest, false);
+                            if (search == null) return;
                             // Filters are cleared only when the batch returned records. An empty
                             // result keeps those filters, and they go out again with the next ids.
                             if (search.BusinessObjects.Any())

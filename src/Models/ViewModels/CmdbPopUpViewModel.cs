@@ -434,13 +434,12 @@ namespace iService.Models.ViewModels
                 // to the text.
                 for (var i = 0; i < filteredProperties.Length; i++)
                 {
-                    // Skipping "Name" can leave the first clause at i == 1. The separator test
-                    // uses i > 0, so it still puts " OR " before every clause after the first one
-                    // emitted.
+                    // Skipping "Name" can leave the first clause at i == 1, so the separator test
+                    // looks at what is already emitted and puts " OR " only between clauses.
                     if (filteredProperties[i].Name == "Name")
                         continue;
 
-                    if (i > 0)
+                    if (find.Length > 0)
                         find += " OR ";
                     find += filteredProperties[i].Name + "=?";
                     args.Add(searchText);
@@ -538,8 +537,8 @@ namespace iService.Models.ViewModels
                 StatusImageVisible = false;
 
                 _configurationItem = null;
-                // Marking the item as changed makes the next Save broadcast the cleared (null)
-                // selection.
+                // Marking the item as changed lets the next Save run past its first check; the
+                // cleared (null) selection itself is not broadcast.
                 _configurationItemChanged = true;
 
 
@@ -600,9 +599,9 @@ namespace iService.Models.ViewModels
 
             if (_configurationItemChanged)
             {
-                // The item may be null here after Clear, so listeners must accept a null
-                // selection.
-                MessagingCenter.Send(_configurationItem, "ConfigurationItemSelected");
+                // The item may be null here after Clear; the messaging center takes no null
+                // sender, so a cleared selection is not sent and the listeners keep their item.
+                if (_configurationItem != null) MessagingCenter.Send(_configurationItem, "ConfigurationItemSelected");
                 _configurationItemChanged = false;
             }
         });

@@ -335,9 +335,9 @@ namespace iService.Models.ViewModels
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     if (PopupNavigation.Instance.PopupStack.Any())
-                        await PopupNavigation.Instance.PopAsync().ConfigureAwait(false);
+                        await PopupNavigation.Instance.PopAsync();
 
-                    await Task.Delay(200).ConfigureAwait(false);
+                    await Task.Delay(200);
 
                     OnPropertyChanged("Status");
                     OnPropertyChanged("IconStatus");

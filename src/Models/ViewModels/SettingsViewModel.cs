@@ -69,7 +69,7 @@ namespace iService.Models.ViewModels
         public List<DatabaseMaintenanceModel> TablesList =>
             new()
             {
-                LookUpTable, Users, Customers, ConfigItems, ClearUploadDatabase, ClearWorkItems, Reset, About
+                LookUpTable, Users, Customers, ConfigItems, DarkMode, ClearUploadDatabase, ClearWorkItems, Reset, About
             };
 
         private DatabaseMaintenanceModel LookUpTable

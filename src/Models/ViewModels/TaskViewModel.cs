@@ -391,10 +391,10 @@ namespace iService.Models.ViewModels
                     // Closes the status selector or reason picker that raised this change before
                     // refreshing the bound views.
                     if (PopupNavigation.Instance.PopupStack.Any())
-                        await PopupNavigation.Instance.PopAsync().ConfigureAwait(false);
+                        await PopupNavigation.Instance.PopAsync();
                     // The short pause lets the popup close before SubPage is rebuilt for the new
                     // status.
-                    await System.Threading.Tasks.Task.Delay(200).ConfigureAwait(false);
+                    await System.Threading.Tasks.Task.Delay(200);
                     OnPropertyChanged(nameof(Status));
                     OnPropertyChanged(nameof(IconStatus));
                     OnPropertyChanged(nameof(SubPage));

@@ -72,12 +72,12 @@ namespace iService.Models.ViewModels
                 {
                     if (PopupNavigation.Instance.PopupStack.Any())
                     {
-                        await PopupNavigation.Instance.PopAsync().ConfigureAwait(false);
+                        await PopupNavigation.Instance.PopAsync();
                     }
 
                     // Short pause after closing the popup before the view refreshes, so the
                     // popup's closing animation is out of the way of the new sub page.
-                    await Task.Delay(200).ConfigureAwait(false);
+                    await Task.Delay(200);
                     OnPropertyChanged(nameof(Status));
                     OnPropertyChanged(nameof(IconStatus));
                     OnPropertyChanged(nameof(SubPage));

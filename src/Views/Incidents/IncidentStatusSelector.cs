@@ -191,9 +191,9 @@ namespace iService.Views.Incidents
                 case "PreResolve":
                     PreResolve();
                     break;
-                // A closed ticket leaves every item as it was constructed; no item gets a colour
-                // or an enabled state from this method.
+                // A closed ticket locks every item, as a resolved one does.
                 case "Closed":
+                    Resolve();
                     break;
                 // Any status not listed, including null or an empty string, is treated as a new
                 // ticket, so only the two accept options are offered.

@@ -83,7 +83,7 @@ namespace iService.Views.WorkOrder
             };
             _complete.OnItemTapped += (e, p) =>
             {
-                // Completion is staged as "PreResolve". Only "Work Complete" later locks every item.
+                // Completion is staged as "PreResolve". Only "Work Complete" and "Closed" lock every item.
                 _incidentViewModel.Status = "PreResolve";
             };
 
@@ -142,8 +142,8 @@ namespace iService.Views.WorkOrder
         private void SetStatus()
         {
             // Status strings must match these cases exactly. Any value not listed, including null
-            // or empty, falls to the default and is shown as "New". "Closed" changes no item, so
-            // every item keeps its initial state.
+            // or empty, falls to the default and is shown as "New". "Closed" locks every item, as
+            // "Work Complete" does.
             switch (_incidentViewModel.Status)
             {
                 case "In Progress":
@@ -162,6 +162,7 @@ namespace iService.Views.WorkOrder
                     PreResolve();
                     break;
                 case "Closed":
+                    Resolve();
                     break;
                 default:
                     New();

@@ -335,9 +335,13 @@ namespace iService.SelfService.Models.ViewModels
 
                 }, tokenSource.Token);
                 // WhenAny over a single task always completes with that task, so this returns once
-                // the save work has finished. finally still runs on that return.
+                // the save work has finished; awaiting the task hands its exception to the catch.
+                // finally still runs on that return.
                 if (await Task.WhenAny(task).ConfigureAwait(false) == task)
+                {
+                    await task.ConfigureAwait(false);
                     return;
+                }
                 tokenSource.Cancel();
                 task.Wait(tokenSource.Token);
             }

@@ -230,10 +230,11 @@ namespace iService.SelfService.Models.ViewModels
 
                     // Task.WhenAny over a single task completes when that task finishes, whether
                     // it ran to completion, faulted or was cancelled, and it does not rethrow the
-                    // task's exception, so control returns here once the template work has ended.
+                    // task's exception, so the task is awaited to hand that to the catch.
                     if (await Task.WhenAny(task)
                                   .ConfigureAwait(false) == task)
                     {
+                        await task.ConfigureAwait(false);
                         return;
                     }
 
@@ -604,10 +605,11 @@ namespace iService.SelfService.Models.ViewModels
                                                                     }, tokenSource.Token);
 
                                                // As in setup, this completes once the save and
-                                               // upload work has finished.
+                                               // upload work has finished, and rethrows its error.
                                                if (await Task.WhenAny(task)
                                                              .ConfigureAwait(false) == task)
                                                {
+                                                   await task.ConfigureAwait(false);
                                                    return;
                                                }
 
