@@ -44,7 +44,7 @@ namespace iService.Helpers
             {
                 if (!string.IsNullOrEmpty(password))
                 {
-                    userV2.Password = password;
+                    userV2.Password = UserLogin.PasswordHash(password);
                     Settings.UserPassword = password;
                 }
 

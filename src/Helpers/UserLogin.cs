@@ -43,7 +43,10 @@ namespace iService.Helpers
                         loginResult = Connectivity.NetworkAccess != NetworkAccess.Internet ? Offline() : Online();
                     }, tokenSource.Token);
                     if (await Task.WhenAny(task).ConfigureAwait(false) == task)
+                    {
+                        await task.ConfigureAwait(false);
                         return loginResult;
+                    }
                     tokenSource.Cancel();
                     task.Wait(tokenSource.Token);
                 }
@@ -64,14 +67,11 @@ namespace iService.Helpers
         /// The password as the device keeps it: a PBKDF2 hash salted with the authenticated user's
         /// own random DbKey, so the local databases never hold the password itself.
         /// </summary>
-        private string PasswordHash
+        public static string PasswordHash(string password)
         {
-            get
-            {
-                using (var hash = new System.Security.Cryptography.Rfc2898DeriveBytes(Password,
-                    System.Text.Encoding.UTF8.GetBytes(StaticData.Instance.ActiveAuthenticatedUser.DbKey), 10000))
-                    return Convert.ToBase64String(hash.GetBytes(32));
-            }
+            using (var hash = new System.Security.Cryptography.Rfc2898DeriveBytes(password,
+                System.Text.Encoding.UTF8.GetBytes(StaticData.Instance.ActiveAuthenticatedUser.DbKey), 10000))
+                return Convert.ToBase64String(hash.GetBytes(32));
         }
 
         private static SaveRequest CreateUserSaveRequest(IEnumerable<FieldTemplateItem> fields)
@@ -116,7 +116,7 @@ namespace iService.Helpers
                 StaticData.Instance.ActiveUser.Teams = teamResponse.Teams;
                 StaticData.Instance.ActiveUser.CompanyCode = CompanyCode;
                 StaticData.Instance.ActiveUser.UserName = Username;
-                StaticData.Instance.ActiveUser.Password = PasswordHash;
+                StaticData.Instance.ActiveUser.Password = PasswordHash(Password);
 
                 //Check if Mobile User is set for the user
                 if (StaticData.Instance.ActiveUser.ReadFieldInformation("MobileUser") != bool.TrueString)
@@ -168,7 +168,7 @@ namespace iService.Helpers
 
                 if (StaticData.Instance.ActiveAuthenticatedUser.DatabaseInitialized & (StaticData.Instance.ActiveUser != null))
                 {
-                    if (PasswordHash == StaticData.Instance.ActiveUser.Password) // Password matches 
+                    if (PasswordHash(Password) == StaticData.Instance.ActiveUser.Password) // Password matches 
                     {
                         StaticData.Instance.ActiveServiceInfo = StaticData.Instance.ActiveAuthenticatedUser.ServiceInfo;
                         return true;
@@ -221,11 +221,11 @@ namespace iService.Helpers
             sd.ActiveAuthenticatedUser = authenticatedUser;
 
             //old authenticated user // 
-            if (StaticData.Instance.ActiveAuthenticatedUser.Password == PasswordHash &&
+            if (StaticData.Instance.ActiveAuthenticatedUser.Password == PasswordHash(Password) &&
                 !string.IsNullOrEmpty(StaticData.Instance.ActiveAuthenticatedUser.Password))
                 return StaticData.Instance.ActiveAuthenticatedUser != null;
 
-            StaticData.Instance.ActiveAuthenticatedUser.Password = PasswordHash;
+            StaticData.Instance.ActiveAuthenticatedUser.Password = PasswordHash(Password);
             sqlCon.StoreOrUpdateAuthenticatedUser(StaticData.Instance.ActiveAuthenticatedUser);
             return StaticData.Instance.ActiveAuthenticatedUser != null;
         }

@@ -76,6 +76,23 @@ namespace iService.Tests
         {
             var app = Steps.Ready();
             var before = Steps.Server("ConfigurationItem", Laptop, r => true).ReadFieldInformation("LastModifiedDateTime");
+            // The list shows when the item was created, on a phone in another language too.
+            var created = DateTime.Parse(Steps.Server("ConfigurationItem", Laptop, r => true).ReadFieldInformation("CreatedDateTime"), System.Globalization.CultureInfo.GetCultureInfo("en-US"));
+            var culture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("en-GB");
+            try
+            {
+                var shell = AppHost.Run(() => (ShellViewModel)app.MainPage.BindingContext);
+                AppHost.Run(() => shell.ItemTapped.Execute(shell.ItemsListView.First(f => f.Label == "Configuration items")));
+                AppHost.WaitFor(() => (Shell.Current.CurrentPage?.BindingContext as MainScreenViewModel)?.ItemsListView?.Any(i => i.BusObPublicId == "LT-0001") == true);
+                var row = AppHost.Run(() => ((MainScreenViewModel)Shell.Current.CurrentPage.BindingContext).ItemsListView.First(i => i.BusObPublicId == "LT-0001"));
+                Assert.Equal(created.ToString("dd/MM/yyyy HH:mm"), row.Date + " " + row.Time);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
+            }
+
             var item = Steps.Open<ConfigurationItemViewModel>(app, "Configuration items", "LT-0001");
             var header = AppHost.Run(() => Steps.Find<StackLayout>(Shell.Current.CurrentPage, s => s.Children.FirstOrDefault() is Label l && l.Text == "ConfigurationItem"));
             Assert.True(Steps.Shows(header, "LT-0001"));

@@ -74,12 +74,28 @@ namespace iService.Tests
             AppHost.WaitFor(() => AppHost.Screen().Contains("Missing fields") && AppHost.Screen().Contains("Requestor"));
             AppHost.Tap("OK");
 
+            // Pictures added one after another in one visit to the attachments all go up with the incident.
+            TapItem("Attachments");
+            AppHost.WaitFor(() => Popup<AttachmentNewItemsViewModel>() != null);
+            foreach (var (name, width) in new[] { ("gauge.png", 120), ("valve.png", 80) })
+            {
+                Directory.CreateDirectory(Path.Combine(AppHost.DeviceFolder, "Camera"));
+                using (var picture = new SkiaSharp.SKBitmap(width, 60))
+                    File.WriteAllBytes(Path.Combine(AppHost.DeviceFolder, "Camera", name), picture.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
+                AppHost.Run(() => Popup<AttachmentNewItemsViewModel>().OpenAttachment.Execute(null));
+                AppHost.Tap("Use camera");
+                AppHost.WaitFor(() => AppHost.Screen().Contains("Attachment added / Attachment added to the list"));
+                AppHost.Tap("OK");
+            }
+            CloseTop();
             var first = NewIncident("Lee");
             TapItem("New incident");
             var second = NewIncident("Diaz");
 
             var list = List("My incidents");
             AppHost.WaitFor(() => list.ItemsListView.Count(i => i.Description == first || i.Description == second) == 2);
+            AppHost.WaitFor(() => AttachmentNames(Server(first)).Count() == 2);
+            Assert.Equal(new[] { "gauge.png", "valve.png" }, AppHost.Run(() => AttachmentNames(Server(first))));
             foreach (var (text, customer) in new[] { (first, "Lee"), (second, "Diaz") })
             {
                 Assert.Matches("^[0-9a-f]{42}$", AppHost.Run(() => Local(text)).BusObRecId);
@@ -402,6 +418,13 @@ namespace iService.Tests
             AppHost.Tap("OK");
             return text;
         }
+
+        /// <summary>
+        /// The names of the record's attachments on the server, in order.
+        /// </summary>
+        private static IEnumerable<string> AttachmentNames(ReadResponse record) =>
+            LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectAttachmentsV1(new AttachmentsRequest { BusObId = record.BusObId, BusObRecId = record.BusObRecId })
+                .Attachments.Select(a => a.DisplayText).OrderBy(n => n).ToList();
 
         /// <summary>
         /// An incident of the 1st Level Support team, nobody's unless the fields say so, saved on the server

@@ -98,6 +98,8 @@ namespace iService.Tests
             {
                 Assert.Equal("Change successful", ChangePassword<MyProfileViewModel>(app, password, password));
                 Assert.Equal(password, AppHost.Run(() => Helpers.Settings.UserPassword));
+                // The user record that the device stores keeps no plain password.
+                Assert.NotEqual(password, AppHost.Run(() => StaticData.Instance.ActiveUser.Password));
                 Assert.True(Accepts("amorgan", password));
                 Assert.False(Accepts("amorgan", "Demo#2025"));
             }

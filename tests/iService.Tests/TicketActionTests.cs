@@ -83,6 +83,10 @@ namespace iService.Tests
             var incident = CreateIncident("Journal note");
             var list = OpenJournals<JournalListViewModel>(OpenIncident(incident));
             AppHost.WaitFor(() => list.ItemsListView?.Count == 0);
+            // A note closed without saving leaves the next one to close itself when it is saved.
+            NewJournalNote(list);
+            AppHost.Run(() => PopupNavigation.Instance.PopAsync());
+            AppHost.WaitFor(() => Top<NewJournalNote>() == null);
             var note = NewJournalNote(list);
             AppHost.Run(() => note.OpenQuickJournal.Execute(null));
             Pick("Left voicemail");

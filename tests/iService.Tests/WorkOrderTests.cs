@@ -137,11 +137,11 @@ namespace iService.Tests
             AppHost.WaitFor(() => wo.ResolveEnabled && wo.SubPage is WorkOrderResolve);
             AppHost.Run(() => wo.OpenResolutionCause.Execute(null));
             Pick("Malfunction");
-            AppHost.Run(() =>
-            {
-                wo.ClosedDescription = "Valve replaced";
-                wo.Resolve.Execute(null);
-            });
+            AppHost.Run(() => wo.ClosedDescription = "Valve replaced");
+            // In progress only closes the selector while the work order is being completed.
+            TapStatus(wo, "In progress");
+            Assert.Equal(("PreResolve", "Malfunction", "Valve replaced"), AppHost.Run(() => (wo.Status, wo.CauseCode, wo.ClosedDescription)));
+            AppHost.Run(() => wo.Resolve.Execute(null));
 
             var stored = Stored(titles[0]);
             Assert.Equal(new[] { "Work Complete", "Malfunction", "Valve replaced" },
@@ -285,9 +285,13 @@ namespace iService.Tests
             var (app, titles) = Login("In Progress");
             var wo = Open(app, titles[0]);
 
-            OpenConfigItem(wo, "PC-9999");
+            var cmdb = OpenConfigItem(wo, "PC-9999");
 
             AppHost.WaitFor(() => AppHost.Screen().Contains("No config items found"));
+            AppHost.Tap("OK");
+            // The friendly name can still be typed with no item.
+            AppHost.Run(() => Elements(PopupNavigation.Instance.PopupStack.Last()).OfType<CustomEntry>().Single().Text = "Spare");
+            Assert.Null(AppHost.Run(() => cmdb.FriendlyName));
         }
 
         private (App, string[]) Login(params string[] statuses) => Login(statuses, "Facilities Management");

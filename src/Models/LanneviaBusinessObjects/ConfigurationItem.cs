@@ -39,12 +39,12 @@ namespace iService.Models.LanneviaBusinessObjects
                 Description = readResponse.ConfigurationItemTypeName,
                 Team = readResponse.AssignedTeam,
                 BusObPublicId = readResponse.BusObPublicId,
-                Date = readResponse.CreatedDateTime == null || !DateTime.TryParse(readResponse.CreatedDateTime.ToString(),
+                Date = readResponse.CreatedDateTime == null || !DateTime.TryParse(readResponse.CreatedDateTime.Value.ToString(CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture)),
                     CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture),
                     DateTimeStyles.RoundtripKind, out var nameIdFieldCreatedDateTime)
                     ? default(DateTime).ToString("dd/MM/yyyy")
                     : nameIdFieldCreatedDateTime.ToString("dd/MM/yyyy"),
-                Time = readResponse.CreatedDateTime == null || !DateTime.TryParse(readResponse.CreatedDateTime.ToString(),
+                Time = readResponse.CreatedDateTime == null || !DateTime.TryParse(readResponse.CreatedDateTime.Value.ToString(CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture)),
                     CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture),
                     DateTimeStyles.RoundtripKind, out var texB)
                     ? default(DateTime).ToString("HH:mm")

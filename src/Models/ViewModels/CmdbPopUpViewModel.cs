@@ -170,6 +170,8 @@ namespace iService.Models.ViewModels
             get => _configurationItem?.FriendlyName;
             set
             {
+                // The entry stays editable with no item, after Clear or before a search.
+                if (_configurationItem == null) return;
                 _configurationItem.FriendlyName = value;
                 // Editing the friendly name marks the item as having data to upload on Save.
                 _configurationItemDataChanged = true;

@@ -59,9 +59,10 @@ namespace iService.Models.ViewModels
                     ReadResponse.BusObId, _relationshipId));
 
                 // This subscription is one-shot. It unsubscribes itself after the first
-                // completion, so repeated opens don't pile up handlers. If the popup is closed
-                // without sending the message, the handler stays registered until the next
-                // completion.
+                // completion. If the popup is closed without sending the message, the handler
+                // stays registered until the next open removes it, so repeated opens don't pile
+                // up handlers.
+                MessagingCenter.Unsubscribe<Message>(this, "NewJournalCompleted");
                 MessagingCenter.Subscribe<Message>(this, "NewJournalCompleted", async e =>
                     {
                         GetJournals();

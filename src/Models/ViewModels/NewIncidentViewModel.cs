@@ -306,6 +306,9 @@ namespace iService.Models.ViewModels
                 if (_attachmentsModels == null)
                     _attachmentsModels = new List<AttachmentsModel>();
 
+                // Each attachment added while the view is open is taken; the next opening
+                // replaces this subscription.
+                MessagingCenter.Unsubscribe<AttachmentsModel>(this, "AttachmentAdded");
                 MessagingCenter.Subscribe<AttachmentsModel>(this, "AttachmentAdded", messageSender =>
                 {
                     if (messageSender != null)
@@ -314,8 +317,6 @@ namespace iService.Models.ViewModels
                         Display.DisplayMessage(AppResources.AttachementAdded, AppResources.AttachementAddedToTheList,
                             AppResources.OK);
                     }
-
-                    MessagingCenter.Unsubscribe<AttachmentsModel>(this, "AttachmentAdded");
                 });
                 await PopupNavigation.Instance.PushAsync(new BasePopUpPage("Attachments", new Attachments(ReadResponse, _attachmentsModels)));
             });

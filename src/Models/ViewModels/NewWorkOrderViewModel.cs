@@ -485,8 +485,9 @@ namespace iService.Models.ViewModels
                 _attachmentsModels = new List<AttachmentsModel>();
             }
 
-            // One attachment is taken per subscription; opening the attachments view again
-            // subscribes for the next one.
+            // Each attachment added while the view is open is taken; opening the attachments
+            // view again replaces this subscription.
+            MessagingCenter.Unsubscribe<AttachmentsModel>(this, "AttachmentAdded");
             MessagingCenter.Subscribe<AttachmentsModel>(this, "AttachmentAdded", (messageSender) =>
             {
                 if (messageSender != null)
@@ -494,8 +495,6 @@ namespace iService.Models.ViewModels
                     _attachmentsModels.Add(messageSender);
                     Display.DisplayMessage(header: AppResources.AttachementAdded, body: AppResources.AttachementAddedToTheList, ok: AppResources.OK);
                 }
-
-                MessagingCenter.Unsubscribe<AttachmentsModel>(this, "AttachmentAdded");
             });
 
             await PopupNavigation.Instance.PushAsync(new BasePopUpPage(header: "Attachments", subPage: new iService.Views.Attachment.Attachments(ReadResponse, _attachmentsModels)));

@@ -336,11 +336,12 @@ namespace iService.Models.ViewModels
             
             if (update == false) return;
 
+            var page = new iService.Views.Popup.ActivityPopup();
             try
             {
                 // ConfigureAwait(false) allows the code after this await, including the finally
                 // block, to run on a thread other than the UI thread.
-                await PopupNavigation.Instance.PushAsync(new iService.Views.Popup.ActivityPopup()).ConfigureAwait(false);
+                await PopupNavigation.Instance.PushAsync(page).ConfigureAwait(false);
                 ActivityPopupViewModel.Instance.Message = $"{AppResources.UpdatingConfigurationItems}...";
 
                 using var tokenSource = new CancellationTokenSource();
@@ -365,9 +366,9 @@ namespace iService.Models.ViewModels
             }
             finally
             {
-                // The popup is only popped when one is on the stack, so nothing is popped when
-                // PushAsync failed before showing it.
-                if (PopupNavigation.Instance.PopupStack.Any())  await PopupNavigation.Instance.PopAsync();
+                // The activity popup is removed only when it is on the stack, so nothing is
+                // removed when PushAsync failed before showing it, and a message above stays.
+                if (PopupNavigation.Instance.PopupStack.Contains(page)) await PopupNavigation.Instance.RemovePageAsync(page);
 
                 // This short pause lets the popup close before the next dialog opens.
                 await Task.Delay(200);
@@ -423,11 +424,12 @@ namespace iService.Models.ViewModels
             
             if (update == false) return;
 
+            var page = new iService.Views.Popup.ActivityPopup();
             try
             {
                 // ConfigureAwait(false) allows the code after this await to run on a thread other
                 // than the UI thread.
-                await PopupNavigation.Instance.PushAsync(new iService.Views.Popup.ActivityPopup()).ConfigureAwait(false);
+                await PopupNavigation.Instance.PushAsync(page).ConfigureAwait(false);
                 ActivityPopupViewModel.Instance.Message = $"{AppResources.UpdatingDatabase}...";
 
                 using var tokenSource = new CancellationTokenSource();
@@ -448,8 +450,8 @@ namespace iService.Models.ViewModels
             }
             finally
             {
-                // The popup is only popped when one is on the stack.
-                if (PopupNavigation.Instance.PopupStack.Any())  await PopupNavigation.Instance.PopAsync();
+                // The activity popup is removed only when it is on the stack.
+                if (PopupNavigation.Instance.PopupStack.Contains(page)) await PopupNavigation.Instance.RemovePageAsync(page);
                 await Task.Delay(200);
 
                 await new DialogService().ShowOkDialogAsync(
@@ -472,11 +474,12 @@ namespace iService.Models.ViewModels
             
             if (update == false) return;
             
+            var page = new iService.Views.Popup.ActivityPopup();
             try
             {
                 // ConfigureAwait(false) allows the code after this await to run on a thread other
                 // than the UI thread.
-                await PopupNavigation.Instance.PushAsync(new iService.Views.Popup.ActivityPopup()).ConfigureAwait(false);
+                await PopupNavigation.Instance.PushAsync(page).ConfigureAwait(false);
                 ActivityPopupViewModel.Instance.Message = $"{AppResources.UpdatingCustomers}...";
 
                 using var tokenSource = new CancellationTokenSource();
@@ -497,9 +500,9 @@ namespace iService.Models.ViewModels
             }
             finally
             {
-                // The popup is only popped when one is on the stack, and the completed dialog
-                // follows in every outcome.
-                if (PopupNavigation.Instance.PopupStack.Any())  await PopupNavigation.Instance.PopAsync();
+                // The activity popup is removed only when it is on the stack, and the completed
+                // dialog follows in every outcome.
+                if (PopupNavigation.Instance.PopupStack.Contains(page)) await PopupNavigation.Instance.RemovePageAsync(page);
                 await Task.Delay(200);
 
                 IDialogService dialog2 = new DialogService();
@@ -523,11 +526,12 @@ namespace iService.Models.ViewModels
             
             if (update == false) return;
             
+            var page = new iService.Views.Popup.ActivityPopup();
             try
             {
                 // ConfigureAwait(false) allows the code after this await to run on a thread other
                 // than the UI thread.
-                await PopupNavigation.Instance.PushAsync(new iService.Views.Popup.ActivityPopup()).ConfigureAwait(false);
+                await PopupNavigation.Instance.PushAsync(page).ConfigureAwait(false);
                 ActivityPopupViewModel.Instance.Message = $"{AppResources.UpdatingCustomers}...";
 
                 using var tokenSource = new CancellationTokenSource();
@@ -549,9 +553,9 @@ namespace iService.Models.ViewModels
             }
             finally
             {
-                // The popup is only popped when one is on the stack, and the completed dialog
-                // follows in every outcome.
-                if (PopupNavigation.Instance.PopupStack.Any())  await PopupNavigation.Instance.PopAsync();
+                // The activity popup is removed only when it is on the stack, and the completed
+                // dialog follows in every outcome.
+                if (PopupNavigation.Instance.PopupStack.Contains(page)) await PopupNavigation.Instance.RemovePageAsync(page);
                 await Task.Delay(200);
 
                 IDialogService dialog2 = new DialogService();

@@ -44,10 +44,10 @@ namespace iService.Views.WorkOrder
             };
             _progress.OnItemTapped += (e, p) =>
             {
-                // When the status is "PrePend" or "PreClose", tapping progress only closes the
+                // When the status is "PrePend" or "PreResolve", tapping progress only closes the
                 // pop-up and leaves the status and the pending and closure fields unchanged. Any
                 // other status moves to "In Progress" and clears them.
-                if (_incidentViewModel.Status != "PrePend" && _incidentViewModel.Status != "PreClose")
+                if (_incidentViewModel.Status != "PrePend" && _incidentViewModel.Status != "PreResolve")
                 {
                     _incidentViewModel.Status = "In Progress";
                     _incidentViewModel.PendingReason = string.Empty;

@@ -321,9 +321,9 @@ namespace iService.SelfService.Models.ViewModels
                         Persist = true
                     };
                     saveResponse = LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(request, true);
-                    // A null response skips the refresh of the button states and the completion
-                    // message in finally.
-                    if (saveResponse == null)
+                    // A null or failed response skips the refresh of the button states and the
+                    // completion message in finally.
+                    if (saveResponse == null || saveResponse.HasError == true)
                     {
                         return;
                     }
@@ -353,9 +353,9 @@ namespace iService.SelfService.Models.ViewModels
             }
             finally
             {
-                // The success message needs a response. The activity popup is removed whether the
-                // save succeeded or not.
-                if (saveResponse != null)
+                // The success message needs a response without an error. The activity popup is
+                // removed whether the save succeeded or not.
+                if (saveResponse != null && saveResponse.HasError != true)
                     Display.DisplayMessage(AppResources.Completed, "Approval " + saveResponse?.BusObPublicId + " " + AppResources.SuccessfullyUploadedToLannevia, AppResources.OK);
                 await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(page);
             }

@@ -65,8 +65,10 @@ namespace iService.SelfService.Models.ViewModels
         public ICommand NewJournal => new Command(async () => 
         {
             _page = new iService.Views.Journals.Journals(new CustomerJournalRequestViewModel(ReadResponse.BusObId, ReadResponse.BusObRecId, JournalsRelationshipName));
-            // The subscription is removed after the first message, so each tap on "new" registers
-            // once and refreshes once; the list reloads before the request popup is closed.
+            // The subscription is removed after the first message, and any left by a popup closed
+            // without saving goes before the new one, so each tap on "new" registers once and
+            // refreshes once; the list reloads before the request popup is closed.
+            MessagingCenter.Unsubscribe<Message>(this, "NewJournalCompleted");
             MessagingCenter.Subscribe<Message>(this, "NewJournalCompleted", async e =>
             {
                 await GetJournals();

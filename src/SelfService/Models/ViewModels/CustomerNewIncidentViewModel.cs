@@ -388,10 +388,11 @@ namespace iService.SelfService.Models.ViewModels
                                                                                   new List<AttachmentsModel>();
                                                                           }
 
-                                                                          // This is a one-shot subscription, like the
-                                                                          // configuration item one. Each AttachmentAdded
-                                                                          // message after a tap appends one entry and then
-                                                                          // removes the handler.
+                                                                          // Each AttachmentAdded message while the view is
+                                                                          // open appends one entry; the next tap replaces
+                                                                          // this subscription.
+                                                                          MessagingCenter.Unsubscribe
+                                                                              <AttachmentsModel>(this, "AttachmentAdded");
                                                                           MessagingCenter.Subscribe
                                                                               <AttachmentsModel>(this, "AttachmentAdded",
                                                                                    messageSender =>
@@ -408,12 +409,6 @@ namespace iService.SelfService.Models.ViewModels
                                                                                                     .AttachementAddedToTheList,
                                                                                                 AppResources.OK);
                                                                                        }
-
-                                                                                       MessagingCenter
-                                                                                           .Unsubscribe
-                                                                                               <AttachmentsModel>
-                                                                                                   (this,
-                                                                                                    "AttachmentAdded");
                                                                                    }
                                                                                   );
 
@@ -578,7 +573,7 @@ namespace iService.SelfService.Models.ViewModels
 
                                                                         saveResponse =
                                                                             LanneviaBusinessObjectApi.Instance
-                                                                            .BusinessObjectSaveBusinessObjectV1(request);
+                                                                            .BusinessObjectSaveBusinessObjectV1(request, true);
 
                                                                         // When the save reports an error, no attachments are
                                                                         // uploaded. A null HasError counts as success.
@@ -599,7 +594,7 @@ namespace iService.SelfService.Models.ViewModels
                                                                                                      .BusinessObjectUploadBusinessObjectAttachmentByIdAndRecIdV1(attachmentsModel.Body,
                       attachmentsModel.FileName, attachmentsModel.BusObId,
                       saveResponse?.BusObRecId, attachmentsModel.Offset, attachmentsModel.TotalSize,
-                      attachmentsModel.AttachmentId, attachmentsModel.DisplayText);
+                      attachmentsModel.AttachmentId, attachmentsModel.DisplayText, true);
 
                                                                         }
                                                                     }, tokenSource.Token);

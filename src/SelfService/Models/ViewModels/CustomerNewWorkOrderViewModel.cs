@@ -478,6 +478,9 @@ namespace iService.SelfService.Models.ViewModels
                         {
                             _attachmentsModels = new List<AttachmentsModel>();
                         }
+                        // Each attachment added while the view is open is taken; the next
+                        // opening replaces this subscription.
+                        MessagingCenter.Unsubscribe<AttachmentsModel>(this, "AttachmentAdded");
                         MessagingCenter.Subscribe<AttachmentsModel>(this, "AttachmentAdded", messageSender =>
                         {
                             if (messageSender != null)
@@ -485,8 +488,6 @@ namespace iService.SelfService.Models.ViewModels
                                 _attachmentsModels.Add(messageSender);
                                 Display.DisplayMessage(AppResources.AttachementAdded, AppResources.AttachementAddedToTheList, AppResources.OK);
                             }
-
-                            MessagingCenter.Unsubscribe<AttachmentsModel>(this, "AttachmentAdded");
                         });
 
                         // The same list instance is passed to the attachments view, so both see
