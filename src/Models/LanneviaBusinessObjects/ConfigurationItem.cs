@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using iService.Connector.Model;
 using iService.Helpers;
@@ -39,16 +38,8 @@ namespace iService.Models.LanneviaBusinessObjects
                 Description = readResponse.ConfigurationItemTypeName,
                 Team = readResponse.AssignedTeam,
                 BusObPublicId = readResponse.BusObPublicId,
-                Date = readResponse.CreatedDateTime == null || !DateTime.TryParse(readResponse.CreatedDateTime.Value.ToString(CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture)),
-                    CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture),
-                    DateTimeStyles.RoundtripKind, out var nameIdFieldCreatedDateTime)
-                    ? default(DateTime).ToString("dd/MM/yyyy")
-                    : nameIdFieldCreatedDateTime.ToString("dd/MM/yyyy"),
-                Time = readResponse.CreatedDateTime == null || !DateTime.TryParse(readResponse.CreatedDateTime.Value.ToString(CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture)),
-                    CultureInfo.GetCultureInfo(StaticData.Instance.ActiveServiceInfo.CsmCulture),
-                    DateTimeStyles.RoundtripKind, out var texB)
-                    ? default(DateTime).ToString("HH:mm")
-                    : texB.ToString("HH:mm"),
+                Date = (readResponse.CreatedDateTime ?? default(DateTime)).ToString("dd/MM/yyyy"),
+                Time = (readResponse.CreatedDateTime ?? default(DateTime)).ToString("HH:mm"),
                 Icon = Models.BusinessObjects.Major.ConfigurationItem.StatusImage(readResponse.Status,
                     (Color) Application.Current.Resources["Secondary"],
                     (Color) Application.Current.Resources["Primary"]),
