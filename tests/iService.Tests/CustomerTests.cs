@@ -116,7 +116,7 @@ namespace iService.Tests
             AppHost.Tap("OK");
             AppHost.Run(() => incident.OpenService.Execute(null));
             Pick("Email");
-            AppHost.Run(() => incident.Save.Execute(null));
+            AppHost.RaisesOnUiThread(incident, nameof(incident.SaveVisible), () => AppHost.Run(() => incident.Save.Execute(null)));
             var done = Message();
 
             var saved = Find("Incident", "ShortDescription", text);
@@ -144,7 +144,7 @@ namespace iService.Tests
             AppHost.Tap("OK");
             AppHost.Run(() => order.OpenSubCategory.Execute(null));
             Pick("Broken light");
-            AppHost.Run(() => order.Save.Execute(null));
+            AppHost.RaisesOnUiThread(order, nameof(order.SaveVisible), () => AppHost.Run(() => order.Save.Execute(null)));
             var done = Message();
             AppHost.Tap("OK");
 
@@ -248,6 +248,7 @@ namespace iService.Tests
             AppHost.Run(() => cmdb.Save.Execute(null));
 
             AppHost.WaitFor(() => Find("Incident", "ShortDescription", incident).ReadFieldInformation("ConfigItemRecID") == laptop.BusObRecId);
+            Assert.Equal("LT-0001", Find("Incident", "ShortDescription", incident).ReadFieldInformation("ConfigItemDisplayName"));
         }
 
         [Fact]

@@ -116,6 +116,7 @@ namespace iService.Tests
         {
             Ready();
             var unowned = ServiceDeskIncident();
+            var teamless = ServiceDeskIncident();
             var own = Log();
 
             TapItem("Teams incidents");
@@ -139,6 +140,17 @@ namespace iService.Tests
             Assert.Equal(new[] { "Accept on site", "Accept remote" }, AppHost.Run(() => Enabled(PopupNavigation.Instance.PopupStack.Last()).ToArray()));
             Choose("Accept remote", own, "Accept Remote");
             Move(incident, "In progress", own, "In Progress");
+
+            // A technician in no team takes ownership; the incident keeps its team.
+            Flyout("Incidents");
+            TapItem("Teams incidents");
+            incident = Open(teamless);
+            AppHost.Run(() => StaticData.Instance.ActiveUser.Teams.Clear());
+            AppHost.Run(() => incident.StatusTapped.Execute(null));
+            AppHost.Tap("YES");
+            Choose("Accept on site", teamless, "Accept on Site");
+            taken = AppHost.Run(() => Server(teamless));
+            Assert.Equal((Morgan, "1st Level Support"), (taken.ReadFieldInformation("AssignedToID"), taken.ReadFieldInformation("AssignedTeam")));
         }
 
         [Fact]
@@ -331,8 +343,11 @@ namespace iService.Tests
             AppHost.WaitFor(() => Popup<CmdbPopUpViewModel>().FriendlyName == "PR-0003" && PopupNavigation.Instance.PopupStack.Count == 1);
             AppHost.Run(() => Popup<CmdbPopUpViewModel>().Save.Execute(null));
 
-            var printer = AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<ConfigurationItem>().ToList().Single(c => c.FriendlyName == "PR-0003").BusObRecId);
-            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("ConfigItemRecID") == printer && PopupNavigation.Instance.PopupStack.Last() is Views.ConfigurationItem.CMDBPopUp);
+            var printer = AppHost.Run(() => SqlDbBase.Instance.DatabaseConnection.Table<ConfigurationItem>().ToList().Single(c => c.FriendlyName == "PR-0003"));
+            AppHost.WaitFor(() => Server(text)?.ReadFieldInformation("ConfigItemRecID") == printer.BusObRecId && PopupNavigation.Instance.PopupStack.Last() is Views.ConfigurationItem.CMDBPopUp);
+            var linked = AppHost.Run(() => Server(text));
+            Assert.Equal(("PR-0003", "Printer", printer.ConfigurationItemTypeID),
+                (linked.ReadFieldInformation("ConfigItemDisplayName"), linked.ReadFieldInformation("ConfigItemType"), linked.ReadFieldInformation("ConfigItemTypeID")));
             AppHost.Run(() => Popup<CmdbPopUpViewModel>().Close.Execute(null));
         }
 

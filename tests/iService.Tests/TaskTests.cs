@@ -24,7 +24,7 @@ namespace iService.Tests
         {
             var app = Steps.Ready();
             var (title, recId) = NewTask(null, null);
-            NewTask(null, null);
+            var (teamless, teamlessId) = NewTask(null, null);
             var task = Steps.Open<TaskViewModel>(app, "Tasks", title, true);
 
             AppHost.Run(() => task.StatusTapped.Execute(null));
@@ -39,6 +39,15 @@ namespace iService.Tests
             AppHost.Run(() => task.StatusTapped.Execute(null));
             AppHost.RaisesOnUiThread(task, nameof(task.SubPage), () => Steps.TapStatus("In progress"));
             Steps.Server("Task", recId, r => r.ReadFieldInformation("Status") == "In Progress");
+
+            // A technician in no team takes ownership; the task keeps its team.
+            task = Steps.Open<TaskViewModel>(app, "Tasks", teamless, true);
+            AppHost.Run(() => StaticData.Instance.ActiveUser.Teams.Clear());
+            AppHost.Run(() => task.StatusTapped.Execute(null));
+            AppHost.Tap("YES");
+            Steps.TapStatus("Acknowledged");
+            var kept = Steps.Server("Task", teamlessId, r => r.ReadFieldInformation("Status") == "Acknowledged");
+            Assert.Equal((saved.ReadFieldInformation("AssignedToID"), "1st Level Support"), (kept.ReadFieldInformation("AssignedToID"), kept.ReadFieldInformation("AssignedTeam")));
         }
 
         [Fact]

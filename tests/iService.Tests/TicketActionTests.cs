@@ -96,7 +96,7 @@ namespace iService.Tests
 
             AppHost.Run(() => note.OpenPriority.Execute(null));
             Pick("High");
-            AppHost.Run(() => note.Save.Execute(null));
+            AppHost.RaisesOnUiThread(list, nameof(list.ItemsListView), () => AppHost.Run(() => note.Save.Execute(null)));
             AppHost.WaitFor(() => AppHost.Screen().Contains("Your JournalNote Has been successfully uploaded."), 60);
             AppHost.Tap("OK");
             AppHost.WaitFor(() => Top<NewJournalNote>() == null && list.ItemsListView.Count == 1);

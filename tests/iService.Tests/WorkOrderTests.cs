@@ -276,7 +276,8 @@ namespace iService.Tests
             AppHost.WaitFor(() => cmdb.FriendlyName == "PC-0002");
             AppHost.Run(() => cmdb.Save.Execute(null));
 
-            Assert.Equal("23eef1b4fea700552981bd35045ae7aa206b5894c3", Stored(titles[0]).ReadFieldInformation("ConfigItemRecID"));
+            var stored = Stored(titles[0]);
+            Assert.Equal(("23eef1b4fea700552981bd35045ae7aa206b5894c3", "PC-0002"), (stored.ReadFieldInformation("ConfigItemRecID"), stored.ReadFieldInformation("ConfigItemDisplayName")));
         }
 
         [Fact]

@@ -142,11 +142,13 @@ namespace iService.Models.ViewModels
                         return;
                     }
 
-                    // This is reached when the user has one team or none. With none, indexing
-                    // element zero throws, so every active user is assumed to belong to at least
-                    // one team.
-                    OwnedByTeam = StaticData.Instance.ActiveUser.Teams[0].TeamName;
-                    OwnedByTeamID = StaticData.Instance.ActiveUser.Teams[0].TeamId;
+                    // This is reached when the user has one team or none. With none, the item
+                    // keeps its owning team.
+                    if (teamList.Count == 1)
+                    {
+                        OwnedByTeam = StaticData.Instance.ActiveUser.Teams[0].TeamName;
+                        OwnedByTeamID = StaticData.Instance.ActiveUser.Teams[0].TeamId;
+                    }
                 }
 
                 // After taking ownership above, OwnedByID equals the active user's record ID, so

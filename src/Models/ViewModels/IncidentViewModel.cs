@@ -614,10 +614,9 @@ namespace iService.Models.ViewModels
                                 return;
 
                             }
-                            else
+                            else if (teamSource.Count == 1)
                             {
-                                // Teams[0] assumes the active user belongs to at least one team.
-                                // An empty team list throws here.
+                                // With no team, the incident keeps its owning team.
                                 OwnedByTeam = StaticData.Instance.ActiveUser.Teams[0].TeamName;
                                 OwnedByTeamID = StaticData.Instance.ActiveUser.Teams[0].TeamId;
                             }
@@ -789,9 +788,10 @@ namespace iService.Models.ViewModels
                         {
                             if (messageSender != null)
                             {
-                                // Only the record ID is copied; ConfigItemDisplayName,
-                                // ConfigItemType and ConfigItemTypeID keep their old values.
                                 ConfigItemRecID = messageSender.BusObRecId;
+                                ConfigItemDisplayName = messageSender.FriendlyName;
+                                ConfigItemType = messageSender.ConfigurationItemTypeName;
+                                ConfigItemTypeID = messageSender.ConfigurationItemTypeID;
 
                                 if (StoreAndUploadReadResponse.CanExecute(null))
                                 {

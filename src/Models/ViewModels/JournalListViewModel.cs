@@ -136,7 +136,7 @@ namespace iService.Models.ViewModels
                     // WhenAny over a single task only completes when that task does, so this
                     // always returns here. The cancel-and-wait branch below is reached only if the
                     // await throws.
-                    if (await Task.WhenAny(new[] { workerTask }).ConfigureAwait(false) == workerTask) return;
+                    if (await Task.WhenAny(new[] { workerTask }) == workerTask) return;
 
                     tokenSource.Cancel();
                     workerTask.Wait(tokenSource.Token);

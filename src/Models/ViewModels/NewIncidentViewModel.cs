@@ -109,6 +109,9 @@ namespace iService.Models.ViewModels
                     if (messageSender != null)
                     {
                         ConfigItemRecID = messageSender.BusObRecId;
+                        ConfigItemDisplayName = messageSender.FriendlyName;
+                        ConfigItemType = messageSender.ConfigurationItemTypeName;
+                        ConfigItemTypeID = messageSender.ConfigurationItemTypeID;
                     }
 
                     MessagingCenter.Unsubscribe<Models.BusinessObjects.Major.ConfigurationItem>(this, "ConfigurationItemSelected");

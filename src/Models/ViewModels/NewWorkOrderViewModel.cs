@@ -430,13 +430,14 @@ namespace iService.Models.ViewModels
                     }.ProvideValue(),
                     TapCommand = new Command(async () =>
                     {
-                        // The selection only sets ConfigItemRecID. ConfigItemType and
-                        // ConfigItemTypeID stay as they were.
                         MessagingCenter.Subscribe<iService.Models.BusinessObjects.Major.ConfigurationItem>(this, "ConfigurationItemSelected", (messageSender) =>
                         {
                             if (messageSender != null)
                             {
                                 ConfigItemRecID = messageSender.BusObRecId;
+                                ConfigItemDisplayName = messageSender.FriendlyName;
+                                ConfigItemType = messageSender.ConfigurationItemTypeName;
+                                ConfigItemTypeID = messageSender.ConfigurationItemTypeID;
                             }
 
                             MessagingCenter.Unsubscribe<iService.Models.BusinessObjects.Major.ConfigurationItem>(this, "ConfigurationItemSelected");

@@ -122,10 +122,9 @@ namespace iService.Models.ViewModels
                                         new ListViewPage(new LookupTableViewCell(), teamResults, messageId, nameof(LookupTableListItem.LookupTableItem))));
                                 return;
                             }
-                            else
+                            else if (teamResults.Count == 1)
                             {
-                                // Reached with zero teams as well as one, and Teams[0] then
-                                // throws; the user is assumed to belong to at least one team.
+                                // With no team, the task keeps its owning team.
                                 OwnedByTeam = StaticData.Instance.ActiveUser.Teams[0].TeamName;
                                 OwnedByTeamID = StaticData.Instance.ActiveUser.Teams[0].TeamId;
                             }

@@ -470,6 +470,9 @@ namespace iService.Models.ViewModels
                             if (messageSender != null)
                             {
                                 ConfigItemRecID = messageSender.BusObRecId;
+                                ConfigItemDisplayName = messageSender.FriendlyName;
+                                ConfigItemType = messageSender.ConfigurationItemTypeName;
+                                ConfigItemTypeID = messageSender.ConfigurationItemTypeID;
                                 if (StoreAndUploadReadResponse.CanExecute(null)) StoreAndUploadReadResponse.Execute(null);
                             }
 

@@ -287,6 +287,9 @@ namespace iService.SelfService.Models.ViewModels
                             if (messageSender != null)
                             {
                                 ConfigItemRecID = messageSender.BusObRecId;
+                                ConfigItemDisplayName = messageSender.FriendlyName;
+                                ConfigItemType = messageSender.ConfigurationItemTypeName;
+                                ConfigItemTypeID = messageSender.ConfigurationItemTypeID;
                                 // Customers keep no local database, so the new config item is saved
                                 // on the server straight away.
                                 Task.Run(() => LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(new SaveRequest

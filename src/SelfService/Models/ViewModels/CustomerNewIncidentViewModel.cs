@@ -81,11 +81,9 @@ namespace iService.SelfService.Models.ViewModels
 
             try
             {
-                // ConfigureAwait(false) lets the code after this await run off the UI thread. The
-                // lookups below are run through Task.Run for the same reason, so the busy popup
-                // stays responsive while the template loads.
-                await PopupNavigation.Instance.PushAsync(page)
-                                     .ConfigureAwait(false);
+                // The lookups below are run through Task.Run, so the busy popup stays responsive
+                // while the template loads.
+                await PopupNavigation.Instance.PushAsync(page);
 
                 ActivityPopupViewModel.Instance.Message =
                     $"{AppResources.SettingUpNewIncident}...";
@@ -231,10 +229,9 @@ namespace iService.SelfService.Models.ViewModels
                     // Task.WhenAny over a single task completes when that task finishes, whether
                     // it ran to completion, faulted or was cancelled, and it does not rethrow the
                     // task's exception, so the task is awaited to hand that to the catch.
-                    if (await Task.WhenAny(task)
-                                  .ConfigureAwait(false) == task)
+                    if (await Task.WhenAny(task) == task)
                     {
-                        await task.ConfigureAwait(false);
+                        await task;
                         return;
                     }
 
@@ -346,6 +343,9 @@ namespace iService.SelfService.Models.ViewModels
                                                                                                         // unchanged.
                                                                                                         ConfigItemRecID =
                                                                                                             messageSender.BusObRecId;
+                                                                                                        ConfigItemDisplayName = messageSender.FriendlyName;
+                                                                                                        ConfigItemType = messageSender.ConfigurationItemTypeName;
+                                                                                                        ConfigItemTypeID = messageSender.ConfigurationItemTypeID;
                                                                                                     }
 
                                                                                                     MessagingCenter
@@ -553,8 +553,7 @@ namespace iService.SelfService.Models.ViewModels
 
                                        try
                                        {
-                                           await PopupNavigation.Instance.PushAsync(page)
-                                                                .ConfigureAwait(false);
+                                           await PopupNavigation.Instance.PushAsync(page);
 
                                            ActivityPopupViewModel.Instance.Message =
                                                $"{AppResources.Uploading} {AppResources.New} {StaticData.Instance.CustomerSelectLanneviaObjects.GetType().Name}...";
@@ -601,10 +600,9 @@ namespace iService.SelfService.Models.ViewModels
 
                                                // As in setup, this completes once the save and
                                                // upload work has finished, and rethrows its error.
-                                               if (await Task.WhenAny(task)
-                                                             .ConfigureAwait(false) == task)
+                                               if (await Task.WhenAny(task) == task)
                                                {
-                                                   await task.ConfigureAwait(false);
+                                                   await task;
                                                    return;
                                                }
 
@@ -631,8 +629,7 @@ namespace iService.SelfService.Models.ViewModels
                                                SaveVisible = false;
                                            }
 
-                                           // This is not ConfigureAwait(false), unlike the push
-                                           // above. The popup is removed on every path.
+                                           // The popup is removed on every path.
                                            await PopupNavigation.Instance.RemovePageAsync(page);
                                        }
                                    }

@@ -61,7 +61,7 @@ namespace iService.SelfService.Models.ViewModels
             try
             {
                 // Add the page to the navigation stack
-                await PopupNavigation.Instance.PushAsync(page, true).ConfigureAwait(false);
+                await PopupNavigation.Instance.PushAsync(page, true);
                 ActivityPopupViewModel.Instance.Message = $"{AppResources.SettingUpNewWorkOrder}...";
 
                 using CancellationTokenSource tokenSource = new();
@@ -147,7 +147,7 @@ namespace iService.SelfService.Models.ViewModels
 
                 // WhenAny over a single task always completes with that task, so this branch is
                 // never taken and the await simply waits for the task to finish.
-                if (await Task.WhenAny(task).ConfigureAwait(false) != task)
+                if (await Task.WhenAny(task) != task)
                 {
                     // Our Task is not finished yet
                     tokenSource.Cancel(); // We cancel it
@@ -224,7 +224,7 @@ namespace iService.SelfService.Models.ViewModels
             try
             {
                 // Add the page to the navigation stack
-                await PopupNavigation.Instance.PushAsync(page, true).ConfigureAwait(false);
+                await PopupNavigation.Instance.PushAsync(page, true);
                 ActivityPopupViewModel.Instance.Message = $"{AppResources.Uploading} {AppResources.New} {StaticData.Instance.CustomerSelectLanneviaObjects.GetType().Name}...";
 
                 using CancellationTokenSource tokenSource = new();
@@ -266,7 +266,7 @@ namespace iService.SelfService.Models.ViewModels
                     }
                 }, tokenSource.Token);
 
-                if (await Task.WhenAny(task).ConfigureAwait(false) != task)
+                if (await Task.WhenAny(task) != task)
                 {
                     // Our Task is not finished yet
                     tokenSource.Cancel(); // We cancel it
@@ -454,6 +454,9 @@ namespace iService.SelfService.Models.ViewModels
                             if (messageSender != null)
                             {
                                 ConfigItemRecID = messageSender.BusObRecId;
+                                ReadResponse.SetFieldInformation(messageSender.FriendlyName, "ConfigItemDisplayName");
+                                ConfigItemType = messageSender.ConfigurationItemTypeName;
+                                ConfigItemTypeID = messageSender.ConfigurationItemTypeID;
                             }
 
                             MessagingCenter.Unsubscribe<ConfigurationItem>(this, "ConfigurationItemSelected");

@@ -327,6 +327,9 @@ namespace iService.SelfService.Models.ViewModels
                                             // A null selection closes the subscription without
                                             // changing or uploading the configuration item.
                                             ConfigItemRecID = messageSender.BusObRecId;
+                                            ReadResponse.SetFieldInformation(messageSender.FriendlyName, "ConfigItemDisplayName");
+                                            ConfigItemType = messageSender.ConfigurationItemTypeName;
+                                            ReadResponse.SetFieldInformation(messageSender.ConfigurationItemTypeID, "ConfigItemTypeID");
 
                                             // Customers keep no local database, so the new config
                                             // item is saved on the server straight away.
