@@ -102,6 +102,20 @@ namespace iService.Tests
             var saved = Steps.Server("ConfigurationItem", Laptop, r => r.ReadFieldInformation("LastModifiedDateTime") != before);
             Assert.Equal("Down", saved.ReadFieldInformation("AssetStatus"));
             Assert.Equal("Down", Steps.Open<ConfigurationItemViewModel>(app, "Configuration items", "LT-0001").AssetStatus);
+
+            // A technician in no team takes ownership of an item nobody owns; it keeps its team.
+            AppHost.Run(() =>
+            {
+                var printer = SqlDbBase.Instance.DatabaseConnection.Get<ConfigurationItem>(Printer);
+                printer.AssignedToID = printer.AssignedTo = string.Empty;
+                SqlDbBase.Instance.DatabaseConnection.Update(printer);
+            });
+            item = Steps.Open<ConfigurationItemViewModel>(app, "Configuration items", "PR-0003", true);
+            AppHost.Run(() => StaticData.Instance.ActiveUser.Teams.Clear());
+            AppHost.Run(() => item.StatusTapped.Execute(null));
+            AppHost.Tap("YES");
+            Steps.TapStatus("Down");
+            Assert.Equal("Facilities Dispatch", Steps.Server("ConfigurationItem", Printer, r => r.ReadFieldInformation("AssetStatus") == "Down").ReadFieldInformation("AssignedTeam"));
         }
 
         [Fact]

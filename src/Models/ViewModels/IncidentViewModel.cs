@@ -616,7 +616,7 @@ namespace iService.Models.ViewModels
                             }
                             else if (teamSource.Count == 1)
                             {
-                                // With no team, the incident keeps its owning team.
+                                // The one team is used; with none, the incident keeps its owning team.
                                 OwnedByTeam = StaticData.Instance.ActiveUser.Teams[0].TeamName;
                                 OwnedByTeamID = StaticData.Instance.ActiveUser.Teams[0].TeamId;
                             }

@@ -124,7 +124,7 @@ namespace iService.Models.ViewModels
                             }
                             else if (teamResults.Count == 1)
                             {
-                                // With no team, the task keeps its owning team.
+                                // The one team is used; with none, the task keeps its owning team.
                                 OwnedByTeam = StaticData.Instance.ActiveUser.Teams[0].TeamName;
                                 OwnedByTeamID = StaticData.Instance.ActiveUser.Teams[0].TeamId;
                             }
