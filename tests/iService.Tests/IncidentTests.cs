@@ -79,9 +79,7 @@ namespace iService.Tests
             AppHost.WaitFor(() => Popup<AttachmentNewItemsViewModel>() != null);
             foreach (var (name, width) in new[] { ("gauge.png", 120), ("valve.png", 80) })
             {
-                Directory.CreateDirectory(Path.Combine(AppHost.DeviceFolder, "Camera"));
-                using (var picture = new SkiaSharp.SKBitmap(width, 60))
-                    File.WriteAllBytes(Path.Combine(AppHost.DeviceFolder, "Camera", name), picture.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
+                TicketActionTests.WriteImage("Camera", name, width, 60);
                 AppHost.Run(() => Popup<AttachmentNewItemsViewModel>().OpenAttachment.Execute(null));
                 AppHost.Tap("Use camera");
                 AppHost.WaitFor(() => AppHost.Screen().Contains("Attachment added / Attachment added to the list"));

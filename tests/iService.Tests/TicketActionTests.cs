@@ -595,7 +595,7 @@ namespace iService.Tests
         /// <summary>
         /// Puts a PNG picture in a folder of the device (Camera, Files).
         /// </summary>
-        private static void WriteImage(string folder, string name, int width, int height)
+        internal static void WriteImage(string folder, string name, int width, int height)
         {
             Directory.CreateDirectory(Path.Combine(AppHost.DeviceFolder, folder));
             using (var bitmap = new SKBitmap(width, height))
